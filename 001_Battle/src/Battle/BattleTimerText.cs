@@ -1,0 +1,34 @@
+using TMPro;
+using UnityEngine;
+
+namespace Battle
+{
+    public class BattleTimerText : MonoBehaviour
+    {
+        [SerializeField]
+        private BattleTimer timer;
+
+        [SerializeField]
+        private TextMeshPro timerText;
+
+        private void Awake()
+        {
+            timerText.text = string.Empty;
+        }
+
+        private void Update()
+        {
+            if (timer.InCount && !(timer.RemainingTime <= 0f))
+            {
+                // Rounds up so the display reads 1 until time actually hits zero, e.g. 0.2 seconds
+                // shows 1; above 10 the text stays hidden.
+                int num = Mathf.CeilToInt(timer.RemainingTime);
+                timerText.text = ((num > 10) ? string.Empty : num.ToString());
+            }
+            else
+            {
+                timerText.text = string.Empty;
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+// 親から受信するデータ
+public class CardCardPowerupPageData : ReceivableDataBase {
+	public EvolutionsCardModel eCardModel;
+}

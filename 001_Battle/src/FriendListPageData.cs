@@ -1,0 +1,7 @@
+/// <summary>
+/// Page data for FriendListPage, which carries the display type.
+/// </summary>
+public class FriendListPageData : ReceivableDataBase
+{
+    public FriendListPage.DisplayType displayType;
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+using System.IO;
+using System.Collections;
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+using UniRx;
+using BestHTTP;
+
+public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
+{
+    public MasterModel master = new MasterModel();
+
+    private bool _isInit;
+    public const string MasterDirName = "Master/";
+
+    protected override void Awake()
+    {
+        base.Awake();
+        DontDestroyOnLoad(this.gameObject);
+
+    }
+
+    // Use this for initialization
+    private void Start()
+    {
+    }
+
+    private string GetDirectory()
+    {
+        return Path.Combine(Application.persistentDataPath, MasterDirName);
+    }
+
+
+    private string GetPath(string fileName)
+    {
+        return GetDirectory() + fileName;
+    }
+
+    public IEnumerator MasterDataLoadAll(UniRx.IProgress<float> inProgress = null)
+    {
+        SafeReport(inProgress, 0f);
+        if (!Directory.Exists(GetDirectory()))
+        {
+            Directory.CreateDirectory(GetDirectory());
+        }
+        var v = ObservableClient.Get<VersionResponse>("versions", false);
+        yield return v;
+        // Only logged; v.Result is still read below, so a failed version request fails at that
+        // point.
+        if (v.Error != null)
+        {
+            Debug.LogError(v.Error.ToString());
+        }
+
+        // With no local version file every master named by the server is fetched; otherwise only
+        // new or higher-versioned ones.
+        var localV = BinaryUtil.Read<VersionModel[]>(GetPath("Versions"));
+        if (localV == null)
+        {
+            yield return GetMasterDataFromServer(v.Result.Versions.Select(x => x.Name).ToArray(), inProgress);
+        }
+        else
+        {
+            var diff = GetVersionDiff(localV, v.Result.Versions).Select(x => x.Name).ToArray();
+            if (diff.Length > 0)
+            {
+                yield return GetMasterDataFromServer(diff, inProgress);
+            }
+        }
+
+        // Each public field of MasterModel is filled from a file named after the field; a missing
+        // file leaves the field as it was.
+        foreach (var field in master.GetType().GetFields())
+        {
+            object obj = BinaryUtil.Read(GetPath(field.Name));
+            if (obj == null)
+            {
+                continue;
+            }
+            field.SetValue(master, Convert.ChangeType(obj, field.FieldType));
+        }
+        // Versions are written only after the data is loaded, so an interrupted run downloads the
+        // diff again next time.
+        BinaryUtil.Write(GetPath("Versions"), v.Result.Versions);
+
+        // Later requests send the version of the entry named "versions" and throw if the server
+        // list has none.
+        ObservableClient.headers["X-Master-Version"] = v.Result.Versions.First(x => x.Name == "versions").Version.ToString();
+
+        SafeReport(inProgress, 1f);
+        _isInit = true;
+    }
+
+    /// <summary>
+    /// サーバーから必要なファイルを取得して保存する
+    /// </summary>
+    /// <param name="list">差分リスト</param>
+    /// <returns>The master data from server.</returns>
+    private IEnumerator GetMasterDataFromServer(string[] list, UniRx.IProgress<float> inProgress = null)
+    {
+        // All needed masters are fetched in one request, e.g. "masters/a,b".
+        var p = ObservableClient.Get<MatersResponse>("masters/" + string.Join(",", list), false);
+
+        yield return p;
+
+        if (p.Error != null)
+        {
+            Debug.LogError(p.Error.ToString());
+
+            // マスタ取得 失敗
+            var dialog = SingletonMonoBehaviour<UIManager>.Instance
+                        .ShowDialog(Dialog.Single, new SingleDialogData
+                    {
+                        text = "マスターデータの取得に失敗しました。",
+                        errorCode = 0
+                    }, false);
+
+            yield return dialog.WaitForDecide();
+
+            // Waits while the decision is Yes, then returns to the title scene; the code below
+            // still runs after the scene load.
+            yield return new WaitWhile(() => dialog.decisionType == DecisionType.Yes);
+            SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Scene.Title.ToString());
+        }
+
+        var fieldList = p.Result.Masters.GetType().GetFields();
+        for (int i = 0; i < fieldList.Length; i++)
+        {
+            var f = fieldList[i];
+            var v = p.Result.Masters.GetType().GetField(f.Name).GetValue(p.Result.Masters);
+
+            if (v != null)
+            {
+                BinaryUtil.Write(GetPath(f.Name), v);
+            }
+            // Progress runs per field, e.g. 3 of 12 fields gives 0.25.
+            SafeReport(inProgress, (float)(i + 1) / fieldList.Length);
+        }
+    }
+
+    /// <summary>
+    /// 新しいバージョンのみ取得
+    /// </summary>
+    /// <returns>The version diff.</returns>
+    /// <param name="vOld">V old.</param>
+    /// <param name="vNew">V new.</param>
+    private VersionModel[] GetVersionDiff(VersionModel[] vOld, VersionModel[] vNew)
+    {
+        var list = new List<VersionModel>();
+        foreach (var v in vNew)
+        {
+            if (!vOld.Any(x => x.Name == v.Name))
+            {
+                list.Add(v);
+            }
+            else if (v.Version > vOld.First(x => x.Name == v.Name).Version)
+            {
+                list.Add(v);
+            }
+        }
+
+        return list.ToArray();
+    }
+
+    private void SafeReport(UniRx.IProgress<float> inProgress, float progress)
+    {
+        if (inProgress != null)
+        {
+            inProgress.Report(progress);
+        }
+    }
+
+}

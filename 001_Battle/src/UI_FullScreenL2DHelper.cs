@@ -1,0 +1,42 @@
+using UnityEngine;
+using DG.Tweening;
+
+/// <summary>
+/// Moves and zooms the upper camera and enlarges and tints the background when going full screen.
+/// </summary>
+public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
+{
+    // Use this for initialization
+    void Start ()
+    {
+		
+	}
+
+    public override Sequence GetSequence()
+    {
+        var l = base.GetSequence();
+        var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(-0.6f, DURATION_VALUE);
+        var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1.6f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
+        var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(new Vector3(1.5f, 1.5f, 1.5f), DURATION_VALUE);
+        var bgTone = SingletonMonoBehaviour<BgEffectParts>.Instance.BGToneSet(3);
+
+        // Append starts the first tween and each Join runs at the same time, so the whole sequence
+        // lasts DURATION_VALUE.
+        l.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
+        return l;
+    }
+
+    public override Sequence GetSequenceRewind()
+    {
+        var l = base.GetSequenceRewind();
+        var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(0f, DURATION_VALUE);
+        var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
+        // The rewind background scale is 1.6, not the 1.0 camera size, so the background does not
+        // go back to its start scale.
+        var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(new Vector3(1.6f, 1.6f, 1.6f), DURATION_VALUE);
+        var bgTone = SingletonMonoBehaviour<BgEffectParts>.Instance.BGToneSet(0);
+
+        l.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
+        return l;
+    }
+}

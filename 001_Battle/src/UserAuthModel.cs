@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+[System.Serializable]
+public class UserAuthModel
+{
+    [DataMember(Name = "uuid")]
+    public string Uuid;
+
+    [DataMember(Name = "session_id")]
+    public string SessionId;
+}

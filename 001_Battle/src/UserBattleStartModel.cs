@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+// バトル開始モジュール
+[System.Serializable]
+public class UserBattleStartModel
+{
+	[DataMember(Name = "token")]
+	public int Token;
+}
