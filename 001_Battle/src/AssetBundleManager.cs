@@ -51,7 +51,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 		return GetDirectory () + fileName;
 	}
 
-	public IEnumerator Load<TImage>(IObserver<Unit> observer, string assetBundleName, ImageSize size, TImage image) where TImage : Component
+	public IEnumerator Load<TImage>(UniRx.IObserver<Unit> observer, string assetBundleName, ImageSize size, TImage image) where TImage : Component
 	{
 		yield return new WaitForEndOfFrame ();
 		assetBundleName = assetBundleName.ToLower ();
@@ -135,7 +135,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 	/// Compares server checksums with the list saved in PlayerPrefs and downloads only entries that
 	/// are new or changed, then reports progress from 0 to 1.
 	/// </summary>
-	public IEnumerator Download(IProgress<float> inProgress = null, bool isTutorial = false)
+	public IEnumerator Download(UniRx.IProgress<float> inProgress = null, bool isTutorial = false)
     {
 		SafeReport(inProgress, 0.0f);
 		var localPatchList = new List<PatchModel> ();
@@ -267,7 +267,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 		yield return new WaitForEndOfFrame ();
 	}
 
-	private void SafeReport (IProgress<float> inProgress, float progress)
+	private void SafeReport (UniRx.IProgress<float> inProgress, float progress)
 	{
 		if (inProgress != null) {
 			inProgress.Report (progress);

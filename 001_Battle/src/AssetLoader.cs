@@ -72,7 +72,7 @@ public class AssetLoader : SingletonMonoBehaviour<AssetLoader>
 		}
 	}
 
-	private IEnumerator CoSetTexture<TImage>(IObserver<Unit> observer, string fileName, ImageSize size, TImage image) where TImage : Component
+	private IEnumerator CoSetTexture<TImage>(UniRx.IObserver<Unit> observer, string fileName, ImageSize size, TImage image) where TImage : Component
 	{
 		if (size != ImageSize.UnSpecified) {
 			fileName = string.Format (fileName, size.ToString ());
@@ -97,17 +97,17 @@ public class AssetLoader : SingletonMonoBehaviour<AssetLoader>
 	/// Fetches from the web texture folder, unlike SetTextureAsObservable, which reads bundles or
 	/// built-in resources.
 	/// </summary>
-	public IObservable<Unit> TextureAsObservable<TImage>(string filePath, ImageSize size, TImage image) where TImage : Component
+	public UniRx.IObservable<Unit> TextureAsObservable<TImage>(string filePath, ImageSize size, TImage image) where TImage : Component
 	{
 		return Observable.FromCoroutine<Unit> (observer => CoSetTexture<TImage> (observer, filePath, size, image));
 	}
 
-	public IObservable<Unit> SetTextureAsObservable<TImage>(string filePath, ImageSize size, TImage image) where TImage : Component
+	public UniRx.IObservable<Unit> SetTextureAsObservable<TImage>(string filePath, ImageSize size, TImage image) where TImage : Component
 	{
 		return Observable.FromCoroutine<Unit> (observer => SingletonMonoBehaviour<AssetBundleManager>.Instance.Load<TImage> (observer, filePath, size, image));
 	}
 
-	public IObservable<Unit> SetTextureAsObservable<TImage>(TImage image, int itemType, int itemId = 0) where TImage : Component
+	public UniRx.IObservable<Unit> SetTextureAsObservable<TImage>(TImage image, int itemType, int itemId = 0) where TImage : Component
 	{
 		var filePath = string.Empty;
 		// Only item type 1 includes the item id in the icon name, e.g. type 1, id 5 gives

@@ -110,7 +110,7 @@ public class BattleCardDetailDialog : PresenterBase
         // Only hides if still shown or about to show, so a dialog already hidden or hiding is left
         // alone.
         if(displayState == DisplayState.Show ||
-            (displayState == DisplayState.ReserveShow))
+            (displayState == DisplayState.Showing))
         {
             Hide(true);
         }

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UniRx;
-using Extensions;
 
 /// <summary>
 /// Lets the player follow the battle opponent; whether it hides or leaves the home scene, this page

@@ -1,3 +1,4 @@
+using Assets;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Extensions;
 public class BattleResultMultiPageData : ReceivableDataBase
 {
 	public bool winner;

@@ -1,4 +1,5 @@
 using System.Collections;
+using Assets;
 using DG.Tweening;
 using UniRx;
 using UnityEngine;

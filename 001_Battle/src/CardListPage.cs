@@ -111,7 +111,7 @@ public class CardListPage : PagePresenter, IRightNavigationParts, IHelpParts, IU
 
 
 				//並び替えの実行
-				if(SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == DisplayOrderCategory.Asc){
+				if(SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == OrderCategory.Asc){
                 SingletonMonoBehaviour<UserDataRepository>.Instance.displayingCards =  cards.OrderBy(x => x.GetSortResult(SingletonMonoBehaviour<UserDataRepository>.Instance.displaySortCategory,_userCardNumCache[x.CardId])).ThenBy(x => x.CardId).ToArray() ;
 			}else{
                 SingletonMonoBehaviour<UserDataRepository>.Instance.displayingCards = cards.OrderByDescending(x => x.GetSortResult(SingletonMonoBehaviour<UserDataRepository>.Instance.displaySortCategory, _userCardNumCache[x.CardId])).ThenBy(x => x.CardId).ToArray();
@@ -187,7 +187,7 @@ public class CardListPage : PagePresenter, IRightNavigationParts, IHelpParts, IU
             
 
         //並び替えの実行
-        if ( SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == DisplayOrderCategory.Asc ) {
+        if ( SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == OrderCategory.Asc ) {
             SingletonMonoBehaviour<UserDataRepository>.Instance.displayingEvolutionCards = evolutionCards.OrderBy( x => x.GetCardMaster().GetSortResult( SingletonMonoBehaviour<UserDataRepository>.Instance.displaySortCategory, _userCardNumCache[x.CardId] ) ).ThenBy( x => x.CardId ).ToArray();
         } else {
             SingletonMonoBehaviour<UserDataRepository>.Instance.displayingEvolutionCards = evolutionCards.OrderByDescending( x => x.GetCardMaster().GetSortResult( SingletonMonoBehaviour<UserDataRepository>.Instance.displaySortCategory, _userCardNumCache[x.CardId] ) ).ThenBy( x => x.CardId ).ToArray();

@@ -21,11 +21,11 @@ public class CardTopPage : PagePresenter, IRightNavigationParts, IHelpParts, IBg
         
         // Card list and powerup share one page, switched by displayType in the passed data.
         _cardList.button.OnClickAsObservable()
-                        .Subscribe(_ => SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.CardList, showOnTop: true, receivableData: new CardListPageData{ displayType = CardListPage.DisplayType.CardList }))
+                        .Subscribe(_ => SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.CardList, isAdditive: true, data: new CardListPageData{ displayType = CardListPage.DisplayType.CardList }))
                         .AddTo(gameObject);
         
         _powerUp.button.OnClickAsObservable()
-                       .Subscribe(_ => SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.CardList, showOnTop: true, receivableData: new CardListPageData{ displayType = CardListPage.DisplayType.CardPowerupList }))
+                       .Subscribe(_ => SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.CardList, isAdditive: true, data: new CardListPageData{ displayType = CardListPage.DisplayType.CardPowerupList }))
                        .AddTo(gameObject);
     }
     

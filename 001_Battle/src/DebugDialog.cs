@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UnityEngine.SceneManagement;
-using Stores;
 using Battle;
 
 /// <summary>

@@ -121,7 +121,7 @@ public class DeckEditPage : PagePresenter, IRightNavigationParts, IHelpParts, IB
         // cards that an earlier filter hid.
         var editingCards = SingletonMonoBehaviour<UserDataRepository>.Instance.editingRawCards.Where(x => ModelsUtil.GetFilterResult(x, SingletonMonoBehaviour<UserDataRepository>.Instance.displayFilter));
 
-        if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == SortFilterDialog.OrderCategory.Asc) {
+        if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayOrderCategory == OrderCategory.Asc) {
             // ThenBy(CardId) keeps the order stable when sort keys are equal. It stays ascending
             // even when the main order is descending.
             editingCards = editingCards.OrderBy(x => ModelsUtil.GetSortResult(x, SingletonMonoBehaviour<UserDataRepository>.Instance.displaySortCategory)).ThenBy(x => x.CardId);

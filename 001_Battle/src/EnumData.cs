@@ -233,6 +233,7 @@ public enum FilterCategory
 
 public enum FriendStatus
 {
+	None = 0,
 	Follow = 1,
 	Follower = 2,
 	Mutual = 3,

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using UniRx;
 using UnityEngine;
 
@@ -23,6 +22,12 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
         Follower,
         Mutual
     } 
+
+    public enum RequestFollow
+    {
+        Unfollow,
+        Follow
+    }
 
     [SerializeField]
     private UnityEngine.UI.Text cautionText;
@@ -105,11 +110,11 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
     
     /// <summary>
     /// _enable == 1 means follow, any other value means unfollow. The value is sent as "status" and
-    /// also picks the Normal or Cancel confirmation dialog.
+    /// also picks the Follow or Remove confirmation dialog.
     /// </summary>
     public IEnumerator OnClickFollow(string _playerID, int _enable)
     {
-        var _dialogDisplayType = _enable == 1 ? FriendFollowDialog.DisplayType.Normal : FriendFollowDialog.DisplayType.Cancel;
+        var _dialogDisplayType = _enable == 1 ? FriendFollowDialog.DisplayType.Follow : FriendFollowDialog.DisplayType.Remove;
         var dialog = SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.FriendFollow, new FriendFollowDialogData
         {
             displayType = _dialogDisplayType

@@ -1,4 +1,3 @@
-using UI;
 using UniRx;
 using UnityEngine;
 

@@ -27,7 +27,7 @@ public class GachaTopPageBannerItem : MonoBehaviour, IScrollItem
 
 	private void OnSubmit()
 	{
-		SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.GachaContent, addBackStack: true, new GachaContentPageData
+		SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.GachaContent, isAdditive: true, new GachaContentPageData
 		{
 			gachaModel = _gachaModelCache
 		});
@@ -37,7 +37,7 @@ public class GachaTopPageBannerItem : MonoBehaviour, IScrollItem
 	{
 		// count indexes the filtered list of gachas, Type 1 for the rare view and Type 2
 		// otherwise, not the full list, so it must be below that filtered count.
-		_gachaModelCache = ((SingletonMonoBehaviour<UserDataRepository>.Instance.gachaTopPageDisplayType != GachaTopPageDisplayType.RareGacha) ? (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
+		_gachaModelCache = ((SingletonMonoBehaviour<UserDataRepository>.Instance.gachaTopPageDisplayType != GachaTopPage.DisplayType.Gacha) ? (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
 			where x.Type == 2
 			select x).ToArray()[count] : (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
 			where x.Type == 1

@@ -19,25 +19,25 @@ public class HTTPResult
 
 public class HTTPClient
 {
-    public static IObservable<HTTPResult> Get(Uri uri)
+    public static UniRx.IObservable<HTTPResult> Get(Uri uri)
     {
         return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, uri, HTTPMethods.Get, null));
     }
 
-    public static IObservable<HTTPResult> Get(string uri, Dictionary<string, string> header)
+    public static UniRx.IObservable<HTTPResult> Get(string uri, Dictionary<string, string> header)
     {
         string path = uri.Replace("\\", "/");
         var test = new Uri(path);
         return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, test, HTTPMethods.Get, null));
     }
 
-    public static IObservable<HTTPResult> Post(string uri, Dictionary<string, string> values,
+    public static UniRx.IObservable<HTTPResult> Post(string uri, Dictionary<string, string> values,
         Dictionary<string, string> data = null)
     {
         return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, new Uri(uri), HTTPMethods.Post, values, data));
     }
 
-    private static IEnumerator Request(IObserver<HTTPResult> observer, Uri uri, HTTPMethods methods,
+    private static IEnumerator Request(UniRx.IObserver<HTTPResult> observer, Uri uri, HTTPMethods methods,
         Dictionary<string, string> values, Dictionary<string, string> data = null)
     {
         Debug.Log(data);

@@ -19,7 +19,7 @@ public class HeaderParts : PartsPresenter {
         // プロフィール
         _profile.OnClickAsObservable()
             .Where(_ => !UIManager.Instance.isUIChangingOrGuarding)
-            .Subscribe(_ => UIManager.Instance.ShowPage(Page.Profile, isStackSkip: true)).AddTo(gameObject);
+            .Subscribe(_ => UIManager.Instance.ShowPage(Page.Profile, isAdditive: false)).AddTo(gameObject);
 
         // This button has no guard check, unlike the other header and footer buttons.
         _openGem.OnClickAsObservable().Subscribe(_ => UIManager.Instance.ShowPage(Page.ShopTop)).AddTo(gameObject);

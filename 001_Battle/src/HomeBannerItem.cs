@@ -71,7 +71,7 @@ public class HomeBannerItem : MonoBehaviour
 			// FirstOrDefault gives null when no gacha has this product id, and the page is still
 			// opened with it.
 			UserGachaModel content = SingletonMonoBehaviour<UserDataRepository>.Instance.gachas.Where((UserGachaModel g) => g.ProductId == bannerModel.ContentId).FirstOrDefault();
-			SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.GachaContent, addBackStack: true, new GachaContentPageData
+			SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.GachaContent, isAdditive: true, new GachaContentPageData
 			{
 				gachaModel = content
 			});
@@ -110,7 +110,7 @@ public class HomeBannerItem : MonoBehaviour
 				birthdayString = string.Format("{0:D4}{1:D2}{2:D2}", int.Parse(dialog.GetYear()), int.Parse(dialog.GetMonth()), int.Parse(dialog.GetDay()));
 				PlayerPrefs.SetString("prefix_playerprefs_birthday", birthdayString);
 			}
-			SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.ShopContent, addBackStack: true);
+			SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.ShopContent, isAdditive: true);
 			break;
 		}
 		}

@@ -24,7 +24,7 @@ public class HomeInitPage : PagePresenter
 			}
 			else if (SingletonMonoBehaviour<UserDataRepository>.Instance.common.Tutorial >= 5 && SingletonMonoBehaviour<UserDataRepository>.Instance.common.Tutorial < 10)
 			{
-				SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.TutorialWindow, false, new TutorialWindowPageData() { key = "tutorial_002" });
+				SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.TutorialWindow, false, new TutorialWindowPageData() { tutorialKey = "tutorial_002" });
 			}
 			else
 			{

@@ -1,5 +1,4 @@
 using Battle;
-using Briberex.Data;
 using UnityEngine;
 
 public interface IBackButton

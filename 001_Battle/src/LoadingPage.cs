@@ -7,7 +7,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityRoyalStars;
 
 /// <summary>
 /// Loading screen that loads master data, sound data and asset bundles with a progress bar, while
@@ -114,7 +113,7 @@ public class LoadingPage : PagePresenter
                 }
                 else
                 {
-                    SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.TutorialWindow,false,new TutorialWindowPageData() { key = "tutorial_002" });
+                    SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.TutorialWindow,false,new TutorialWindowPageData() { tutorialKey = "tutorial_002" });
                 }
                 break;
             default:

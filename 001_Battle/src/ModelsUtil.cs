@@ -8,7 +8,7 @@ public static class ModelsUtil
     /// </summary>
     /// <param name="model">カードマスター</param>
     /// <param name="filter">フィルター</param>
-    public static bool GetFilterResult(MasterCardModel model, Dictionary<FilterCategory, Dictionary<int, bool>> filter)
+    public static bool GetFilterResult(this MasterCardModel model, Dictionary<FilterCategory, Dictionary<int, bool>> filter)
     {
         var result = true;
 
@@ -76,7 +76,7 @@ public static class ModelsUtil
     /// </summary>
     /// <param name="model">カード情報</param>
     /// <param name="filter">フィルター</param>
-    public static bool GetFilterResult(UserCardModel model, Dictionary<FilterCategory, Dictionary<int, bool>> filter)
+    public static bool GetFilterResult(this UserCardModel model, Dictionary<FilterCategory, Dictionary<int, bool>> filter)
     {
         // The test runs on the card's master data, so filters see master values, never per-user
         // state.
@@ -87,7 +87,7 @@ public static class ModelsUtil
     /// Returns the key used to sort cards in the given category; categories with no case here fall
     /// back to CardId. Num has no master value, so the caller passes it in optionalUserNum.
     /// </summary>
-    public static int GetSortResult(MasterCardModel model, SortCategory category, int optionalUserNum = 0)
+    public static int GetSortResult(this MasterCardModel model, SortCategory category, int optionalUserNum = 0)
     {
         switch (category)
         {

@@ -44,7 +44,7 @@ public class MultiRankMatchPage : PagePresenter, IRightNavigationParts, IHelpPar
         {
             // Every event-dependent action here reads Schedule[0], so the schedule must contain at
             // least one entry while this page is in use.
-            SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.MultiRankMatchReward, new MultiRankMatchRewardPageData
+            SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.MultiRankMatchReward, true, new MultiRankMatchRewardPageData
             {
                 eventId = SingletonMonoBehaviour<UserDataRepository>.Instance.multiBattleHomeModel.Schedule[0].EventId,
             });

@@ -91,6 +91,11 @@ public class NotificationDialog : DialogPresenter, IBackButton, IDataReceiver
         public string update_date;
     }
 
+    public static class Category
+    {
+        public const int Information = 0;
+    }
+
     private bool isRefresh = true;
     /// <summary>
     /// Builds the news query URL. Test and production servers ask for status 1 and the rest for

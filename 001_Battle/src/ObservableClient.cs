@@ -80,7 +80,7 @@ public static class ObservableClient
 
     }
 
-    private static IObservable<TModel> CommonHandler<TModel>(this IObservable<UnityWebRequest> self, bool throwOnError = false) where TModel : ResponseBase
+    private static UniRx.IObservable<TModel> CommonHandler<TModel>(this UniRx.IObservable<UnityWebRequest> self, bool throwOnError = false) where TModel : ResponseBase
     {
         return self
             .Timeout(TimeSpan.FromSeconds(30)) // 30秒でタイムアウト
@@ -148,7 +148,7 @@ public static class ObservableClient
             .ToYieldInstruction(throwOnError: throwOnError);
     }
 
-    public static ObservableYieldInstruction<TModel> Post<TModel>(string uri, Dictionary<string, string> data, bool throwOnError = false) where TModel : ResponseBase
+    public static ObservableYieldInstruction<TModel> Post<TModel>(string uri, Dictionary<string, string> data = null, bool throwOnError = false) where TModel : ResponseBase
     {
         return ObservableUnityWebRequest
             .PostWWW(GetUri(uri), headers, data)

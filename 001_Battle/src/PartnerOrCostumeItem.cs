@@ -40,7 +40,7 @@ public class PartnerOrCostumeItem : MonoBehaviour, IScrollItem
 
     private void OnSelect()
     {
-        if(UserDataRepository.Instance.soloPartnerPageDisplayType == PartnerPage.DisplayType.Partner)
+        if(UserDataRepository.Instance.soloPartnerPageDisplayType == SoloPartnerPage.DisplayType.Partner)
         {
             UserDataRepository.Instance.editingPartner = UserDataRepository.Instance.partners[_indexCache];
         }
@@ -90,7 +90,7 @@ public class PartnerOrCostumeItem : MonoBehaviour, IScrollItem
         // Kept so the click handler resolves the same row that was last drawn; recycled items
         // rebind here.
         _indexCache = count;
-        if(UserDataRepository.Instance.soloPartnerPageDisplayType == PartnerPage.DisplayType.Partner)
+        if(UserDataRepository.Instance.soloPartnerPageDisplayType == SoloPartnerPage.DisplayType.Partner)
         {
             SetPartnerInformation(_indexCache);
         }

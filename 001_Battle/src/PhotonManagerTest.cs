@@ -4,9 +4,6 @@ using ExitGames.Client.Photon;
 using System;
 
 using Battle.Network;
-using Battle.Data;
-using Battle.Entitiy;
-using RandomExtensions;
 
 /// <summary>
 /// OnGUI panel for testing Photon connections and the turn-end retry timer by hand.

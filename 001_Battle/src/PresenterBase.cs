@@ -176,7 +176,7 @@ public abstract class PresenterBase : MonoBehaviour
     /// </summary>
     /// <param name="alpha"></param>
     /// <param name="interactable"></param>
-    protected void SetCanvasGroup(float alpha, bool interactable)
+    protected void SetCanvasGroup(float alpha, bool interactable = false)
     {
         // This writes the group directly. A tween running on alpha can overwrite the value on its
         // next update.

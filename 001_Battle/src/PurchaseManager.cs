@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MasterDataPackages;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;

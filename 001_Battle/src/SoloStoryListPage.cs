@@ -56,7 +56,7 @@ public class SoloStoryListPage : PagePresenter, IRightNavigationParts, IHelpPart
 	/// </summary>
 	public override IEnumerator OnPreShow ()
 	{
-		var api = ObservableClient.Get<DeckResponse>("decks", requireSession: true);
+		var api = ObservableClient.Get<DeckResponse>("decks", throwOnError: true);
 		yield return api;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.decks = api.Result.Decks;
 	}

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Linq;
 using System;
 using UniRx;
-using Rev.TimeUtil;
 
 /// <summary>
 /// One of the two models is expected; questModel wins if both are set.

@@ -13,7 +13,6 @@ using Utage;
 /// </summary>
 public class TutorialWindowPageData : ReceivableDataBase
 {
-    public string key;
     public string tutorialKey;
     public AdvEngine advEngine;
     public Action callback;
@@ -343,7 +342,7 @@ public class TutorialWindowPage : PagePresenter, IDataReceiver
     {
         // Expects TutorialWindowPageData. Any other type makes the cast null, and the member
         // access then throws.
-        key = (data as TutorialWindowPageData).key;
+        key = (data as TutorialWindowPageData).tutorialKey;
         callback = (data as TutorialWindowPageData).callback;
         advEngine = (data as TutorialWindowPageData).advEngine;
     }

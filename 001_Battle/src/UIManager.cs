@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Respawn;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -155,7 +154,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 
 	private IEnumerator ShowPageTask(Page page, bool isAdditive, ReceivableDataBase data)
 	{
-		if (page == Page.None) yield break;
+		if (page == Page.UnSpecified) yield break;
 
 		var newTopPage = FindPageComponent(page);
 		var oldTopPage = _displayPages.LastOrDefault();
@@ -244,7 +243,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 		}
 	}
 
-	public void ShowPage(Page page, bool isAdditive, ReceivableDataBase data)
+	public void ShowPage(Page page, bool isAdditive = true, ReceivableDataBase data = null)
 	{
 		StartCoroutine(ShowPageTask(page, isAdditive, data));
 	}
@@ -266,7 +265,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 	/// Without isOverRay the dialog below is hidden; HideDialog shows it again once the new one
 	/// closes.
 	/// </summary>
-	public DialogPresenter ShowDialog(Dialog dialog, ReceivableDataBase data, bool isOverRay = false)
+	public DialogPresenter ShowDialog(Dialog dialog, ReceivableDataBase data = null, bool isOverRay = false, bool animation = true)
 	{
 		_isDialogChanging = true;
 		using (Disposable.Create(() => { _isDialogChanging = false; }))
@@ -278,7 +277,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 			var nextDialog = FindDialogComponent(dialog);
 			SetReceivableData(nextDialog, data);
 			_displayDialogs.Add(nextDialog);
-			nextDialog.Show(true);
+			nextDialog.Show(animation);
 			SetBackEvent();
 
 			return nextDialog;

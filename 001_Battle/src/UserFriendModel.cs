@@ -21,12 +21,12 @@ public class UserFriendModel : UserCommonModel
 		bool result = false;
 		switch (Status)
 		{
-			case (int)FriendStatus.NO_RELATION:
-			case (int)FriendStatus.FOLLOWER:
+			case (int)FriendStatus.None:
+			case (int)FriendStatus.Follower:
 				result = false;
 				break;
-			case (int)FriendStatus.FOLLOW:
-			case (int)FriendStatus.FRIEND:
+			case (int)FriendStatus.Follow:
+			case (int)FriendStatus.Mutual:
 				result = true;
 				break;
 		}
@@ -39,12 +39,12 @@ public class UserFriendModel : UserCommonModel
 		bool result = false;
 		switch (Status)
 		{
-			case (int)FriendStatus.NO_RELATION:
-			case (int)FriendStatus.FOLLOW:
+			case (int)FriendStatus.None:
+			case (int)FriendStatus.Follow:
 				result = false;
 				break;
-			case (int)FriendStatus.FOLLOWER:
-			case (int)FriendStatus.FRIEND:
+			case (int)FriendStatus.Follower:
+			case (int)FriendStatus.Mutual:
 				result = true;
 				break;
 		}

@@ -52,9 +52,9 @@ namespace Battle{
 
 
 		// #バトルタイプの列挙
-		public BattleType BattleType {
+		public global::BattleType BattleType {
 			// Unlisted integers still cast, giving an enum value with no named member.
-			get { return (BattleType)this.battleType;}
+			get { return (global::BattleType)this.battleType;}
 		}
 		// #ユーザーが先行か後攻か
 		public bool IsFirst {
@@ -68,8 +68,8 @@ namespace Battle{
 		}
 
 		// #バトル決着理由の列挙
-		public BattleVictoryReason VictoryReason{
-			get{ return (BattleVictoryReason)this.victoryReason;}
+		public global::BattleVictoryReason VictoryReason{
+			get{ return (global::BattleVictoryReason)this.victoryReason;}
 		}
 		// #対象のユーザーが自分かどうか
 		public bool IsUserSelf(long userId) {

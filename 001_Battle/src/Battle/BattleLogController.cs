@@ -945,7 +945,7 @@ namespace Battle
 		private IEnumerator OpenTutorialDialog(BattleAction action) {
 			var isDone = false;
 			var data = new TutorialWindowPageData() {
-				key = action.tutorialDialog,
+				tutorialKey = action.tutorialDialog,
 				callback = () => {
 					isDone = true;
 				}

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
 using UnityEngine;
-using Wizard.Common;
 using MessagePack;
 
 namespace Battle{

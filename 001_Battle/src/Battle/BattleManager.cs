@@ -99,15 +99,15 @@ namespace Battle
 			}
 		}
 
-		public BattleType BattleType {
+		public global::BattleType BattleType {
 			get {
-				return current != null ? current.common.BattleType : BattleType.UNKNOWN;
+				return current != null ? current.common.BattleType : global::BattleType.UNKNOWN;
 			}
 		}
 
 		public bool IsTutorialBattle {
 			get {
-				return BattleType == BattleType.CPU_TUTORIAL;
+				return BattleType == global::BattleType.CPU_TUTORIAL;
 			}
 		}
 
@@ -122,7 +122,7 @@ namespace Battle
 				yield return new WaitForSeconds(0.5f);
 				var data = new TutorialWindowPageData 
 				{ 
-					key = SingletonMonoBehaviour<UserDataRepository>.Instance.tutorialKey,
+					tutorialKey = SingletonMonoBehaviour<UserDataRepository>.Instance.tutorialKey,
 					callback = BattleStart 
 				};
 				SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.TutorialWindow, true, data);
@@ -505,11 +505,11 @@ namespace Battle
 
 			// The give-up dialog appears only to the winner, while the timeout dialogs appear on
 			// both sides and are worded by the result.
-			if (winner && current.common.VictoryReason == BattleVictoryReason.GiveUp) {
+			if (winner && current.common.VictoryReason == global::BattleVictoryReason.GiveUp) {
 				yield return battleDialog.OpenEnemyGiveUpDialogCoroutine();
 			}
 
-			if (current.common.VictoryReason == BattleVictoryReason.Timeout) {
+			if (current.common.VictoryReason == global::BattleVictoryReason.Timeout) {
 				if (winner) {
 					yield return battleDialog.OpenEnemyTimeoutDialogCoroutine();
 				} else {
@@ -534,7 +534,7 @@ namespace Battle
 			yield return null;
 		}
 
-		public void DamageShake(float _time){
+		public void DamageShake(float _time = 0.2f){
 			Camera.main.transform.DOShakePosition (_time, new Vector3 (0.2f, 0.2f, 0.0f), 10, 90, false, true);
 		}
 
@@ -828,8 +828,8 @@ namespace Battle
 			int field_place = fieldId % 100;
 			CardLocate checkLocate =	(field_place >= 1 && field_place <= 3)	? CardLocate.Attack :
 										(field_place >= 4 && field_place <= 6)	? CardLocate.Trigger : 
-										(field_place == 7)						? CardLocate.Landform :
-										(field_place == 99)						? CardLocate.Deletion : CardLocate.None;
+										(field_place == 7)						? CardLocate.Energy :
+										(field_place == 99)						? CardLocate.Player : CardLocate.None;
 
 			if(checkLocate == CardLocate.None) {
 				return;

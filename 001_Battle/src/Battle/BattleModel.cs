@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using Wizard.Common;
 
 namespace Battle{
 	[Serializable]

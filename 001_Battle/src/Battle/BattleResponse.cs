@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 
-using Wizard.Common;
 
 namespace Battle {
 	[Serializable]

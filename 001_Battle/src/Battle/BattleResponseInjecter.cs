@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using Battle.Network;
-using Battle.Info;
 using Utf8Json;
 
 namespace Battle

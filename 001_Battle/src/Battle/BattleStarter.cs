@@ -31,7 +31,7 @@ namespace Battle
         /// Creates the battle on the server, then starts it; on any API error it only logs and
         /// ends, with onBattleStart never called.
         /// </summary>
-        public IEnumerator CreatePVP(string myPid, string enemyPid, BattleType type = BattleType.MATCH_FRIEND, Action<string> onBattleStart = null)
+        public IEnumerator CreatePVP(string myPid, string enemyPid, global::BattleType type = global::BattleType.MATCH_FRIEND, Action<string> onBattleStart = null)
         {
             // BattleStart
             var api = ObservableClient.CreateBattleAsyncByPid(type, enemyPid);
@@ -159,7 +159,7 @@ namespace Battle
         /// <summary>
         /// The lesson id is sent in the opponent player id slot.
         /// </summary>
-        public IEnumerator StartLessonBattle(int lessonId, System.Action callback, BattleType type = BattleType.CPU_LESSON)
+        public IEnumerator StartLessonBattle(int lessonId, System.Action callback, global::BattleType type = global::BattleType.CPU_LESSON)
         {
             var api = ObservableClient.CreateBattleAsyncByPid(type, lessonId.ToString());
             yield return api;
@@ -173,7 +173,7 @@ namespace Battle
             yield return StartCoroutine(StartBattle(battleId, callback));
         }
 
-        public IEnumerator StartAiBattle(AiBattleDifficulty aiDiff, System.Action callback, BattleType type = BattleType.CPU)
+        public IEnumerator StartAiBattle(AiBattleDifficulty aiDiff, System.Action callback, global::BattleType type = global::BattleType.CPU)
         {
             // The difficulty's numeric value is sent in the opponent player id slot.
             var nDiff = (int)aiDiff;
@@ -193,7 +193,7 @@ namespace Battle
         {
             yield return StartCoroutine(_SetupPhoton());
 
-            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(BattleType.MATCH_RANK);
+            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(global::BattleType.MATCH_RANK);
             SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchingCallback(callback);
             SingletonMonoBehaviour<PhotonManager>.Instance.StartRankedQueue();
             yield break;
@@ -267,7 +267,7 @@ namespace Battle
         {
             yield return StartCoroutine(_SetupPhoton());
 
-            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(BattleType.MATCH_FRIEND);
+            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(global::BattleType.MATCH_FRIEND);
             SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchingCallback(callback);
             SingletonMonoBehaviour<PhotonManager>.Instance.JoinFriendRoom(GetFriendMatchRoomKey(friendId), null);
             yield break;
@@ -280,7 +280,7 @@ namespace Battle
         {
             yield return StartCoroutine(_SetupPhoton());
 
-            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(BattleType.MATCH_FRIEND);
+            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(global::BattleType.MATCH_FRIEND);
             SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchingCallback(callback);
             SingletonMonoBehaviour<PhotonManager>.Instance.JoinFriendRoom(GetFriendMatchRoomKey(friendId), null);
             yield break;
@@ -321,7 +321,7 @@ namespace Battle
         {
             yield return StartCoroutine(_SetupPhoton());
 
-            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(BattleType.MATCH_ROOM);
+            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(global::BattleType.MATCH_ROOM);
             SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchingCallback(callback);
             SingletonMonoBehaviour<PhotonManager>.Instance.JoinFriendRoom(roomId.ToString(), null);
             yield break;
@@ -331,7 +331,7 @@ namespace Battle
         {
             yield return StartCoroutine(_SetupPhoton());
 
-            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(BattleType.MATCH_ROOM);
+            SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchType(global::BattleType.MATCH_ROOM);
             SingletonMonoBehaviour<PhotonManager>.Instance.SetMatchingCallback(callback);
             SingletonMonoBehaviour<PhotonManager>.Instance.JoinFriendRoom(roomId.ToString(), null);
             yield break;

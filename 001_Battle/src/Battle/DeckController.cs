@@ -1,5 +1,4 @@
 using System.Collections;
-using Stores;
 using TMPro;
 using UniRx;
 using UnityEngine;

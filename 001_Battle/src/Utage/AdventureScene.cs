@@ -128,7 +128,7 @@ namespace Utage
             switch (progress)
             {
                 case 1:
-                    var api = ObservableClient.Get<StoryProgressResponse>(string.Format("story/progress/{0}/{1}", UserDataRepository.Instance.token, progress), isShowDialog: false);
+                    var api = ObservableClient.Get<StoryProgressResponse>(string.Format("story/progress/{0}/{1}", UserDataRepository.Instance.token, progress), throwOnError: false);
                     yield return api;
                     yield return ObservableClient.DialogHandler(api);
                     if (api.HasError)
@@ -141,7 +141,7 @@ namespace Utage
                     UserDataRepository.Instance.battleId = api.Result.Story.BattleId;
                     break;
                 case 4:
-                    var api2 = ObservableClient.Get<StoryBattleResultResponse>(string.Format("story/progress/{0}/{1}", UserDataRepository.Instance.token, progress), isShowDialog: false);
+                    var api2 = ObservableClient.Get<StoryBattleResultResponse>(string.Format("story/progress/{0}/{1}", UserDataRepository.Instance.token, progress), throwOnError: false);
                     yield return api2;
                     yield return ObservableClient.DialogHandler(api2);
                     if (api2.HasError)
@@ -195,13 +195,13 @@ namespace Utage
 
         /// <summary>
         /// Story-only runs and view mode never go to Battle. If an end scenario is pending they go
-        /// to AdvStoryBackHome, otherwise to Home.
+        /// to Adventure again, otherwise to Home.
         /// </summary>
         Scene GetNextScene(bool isPlayAdvOnly, bool mustPlayEndAdv)
         {
             if (isPlayAdvOnly || UserDataRepository.Instance.viewAdvMode)
             {
-                return mustPlayEndAdv ? Scene.AdvStoryBackHome : Scene.Home;
+                return mustPlayEndAdv ? Scene.Adventure : Scene.Home;
             }
             return Scene.Battle;
         }

@@ -11,15 +11,8 @@ namespace awsS3
 {
     public class S3Loader
     {
-        /// <summary>
-        /// The brackets make a character class, so this matches "Sound/" followed by any one of A,
-        /// D, V or underscore, not the prefix "ADV_".
-        /// </summary>
-        public static System.Text.RegularExpressions.Regex SOUND_ADVENTURE = new Regex(@"Sound/[ADV_].*");
-        /// <summary>
-        /// This is also one character: anything after "Sound/" that is not A, D, V or underscore.
-        /// </summary>
-        public static System.Text.RegularExpressions.Regex SOUND_NOT_ADVENTURE = new Regex(@"Sound/[^ADV_].*");
+        public static System.Text.RegularExpressions.Regex SOUND_ADVENTURE = new Regex(@"Sound/ADV_.*");
+        public static System.Text.RegularExpressions.Regex SOUND_NOT_ADVENTURE = new Regex(@"Sound/(?!ADV_).*");
         private static System.Text.RegularExpressions.Regex RegexOnlyNumber = new System.Text.RegularExpressions.Regex("[^0-9]");
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Battle.Network
         public Action onTurnEnd = null;
 
         [SerializeField]
-        private BattleType matchType = BattleType.None;
+        private global::BattleType matchType = global::BattleType.UNKNOWN;
 
         //matching
         private BattleStarter.MatchingCallback matchCallback = null;
@@ -436,7 +436,7 @@ namespace Battle.Network
             view.SendMessageRPC("rpc test message", PhotonTargets.All);
         }
 
-        public void SetMatchType(BattleType type)
+        public void SetMatchType(global::BattleType type)
         {
             this.matchType = type;
         }
