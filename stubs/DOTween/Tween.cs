@@ -298,7 +298,7 @@ namespace DG.Tweening
         }
     }
 
-    public sealed class DOTweenUpdater : MonoBehaviour
+    sealed class DOTweenUpdater : MonoBehaviour
     {
         void Update() { TweenManager.Update(Time.deltaTime); }
     }

@@ -136,8 +136,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && go.GetComponent(req) == null) AddComponent(go, req.IsAbstract ? Placeholders.Concrete(req) : req);
             var c = CreateComponent(go, t);
-            if (go.deferred && building != null) { }
-            else if (!go.isAsset && go.activeInHierarchy && c is MonoBehaviour mb) AwakeEnable(mb);
+            if (!go.deferred && !go.isAsset && go.activeInHierarchy && c is MonoBehaviour mb) AwakeEnable(mb);
             return c;
         }
         internal static Component CreateComponent(GameObject go, Type t)
