@@ -71,6 +71,14 @@ namespace BestHTTP
             this.callback = callback;
         }
 
+        // The proxy is looked up per request from HttpClient.DefaultProxy (http_proxy by default), so later changes apply.
+        sealed class DefaultProxy : System.Net.IWebProxy
+        {
+            public System.Net.ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) => HttpClient.DefaultProxy.GetProxy(destination);
+            public bool IsBypassed(Uri host) => HttpClient.DefaultProxy.IsBypassed(host);
+        }
+
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
 
         public HTTPRequest Send()
@@ -79,7 +87,7 @@ namespace BestHTTP
             State = HTTPRequestStates.Processing;
             if (!clients.TryGetValue(ConnectTimeout, out var client))
             {
-                client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = ConnectTimeout }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+                client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = ConnectTimeout, Proxy = new DefaultProxy() }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
                 clients[ConnectTimeout] = client;
             }
             var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);

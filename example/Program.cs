@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Net;
+using UnityEngine;
+
+/// <summary>
+/// The start. It plays the engine's part: starts the game server stand-in on this machine, points
+/// the client's HTTP at it (as its proxy), builds the Title scene and runs the frame loop, acting
+/// for the player only through taps.
+/// </summary>
+public static class Program
+{
+    public static string Root => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+
+    /// <summary>Starts the server stand-in, the engine host and the Title scene, on an empty data folder.</summary>
+    public static GameServerStandIn.GameServer Boot(string persistentDataPath)
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(persistentDataPath)) Directory.Delete(persistentDataPath, true);
+        EngineHost.PersistentDataPath = persistentDataPath;
+        EngineHost.ResourcesPath = Path.Combine(Root, "001_Battle", "Resources");
+        var server = new GameServerStandIn.GameServer();
+        server.Start();
+        System.Net.Http.HttpClient.DefaultProxy = new WebProxy(server.Url);
+        Scenes.RegisterAll();
+        EngineHost.LoadScene("Title");
+        return server;
+    }
+
+    public static int Main(string[] args)
+    {
+        EngineHost.LogToConsole = args.Length > 0 && args[0] == "--log";
+        using (var server = Boot(Path.Combine(Path.GetTempPath(), "card-battle-example")))
+        {
+            Console.WriteLine("== A new player");
+            Journey.NewPlayer("ミナト", Console.WriteLine);
+            // The tutorial's story and battle would move the player to step 4; the stand-in's state stands in for them.
+            server.Players[PlayerPrefs.GetString("prefix_playerprefs_uuid")].Tutorial = 4;
+            Console.WriteLine("== Started again at tutorial step 4: login by the stored uuid " + PlayerPrefs.GetString("prefix_playerprefs_uuid"));
+            EngineHost.LoadScene("Title");
+            Journey.Download(Console.WriteLine);
+        }
+        return 0;
+    }
+}

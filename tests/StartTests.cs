@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The start: Title, terms, login, name entry, master data, then the routes by tutorial step.
+[Collection("engine")]
+public class StartTests
+{
+    public static GameServerStandIn.GameServer Boot() =>
+        Program.Boot(Path.Combine(Path.GetTempPath(), "card-battle-tests-" + System.Environment.ProcessId));
+
+    [Fact]
+    public void NewPlayerIsNamedAndLaterLogsInByTheStoredUuid()
+    {
+        using var server = Boot();
+        Journey.NewPlayer("アオイ", _ => { });
+        var player = server.Players.Values.Single();
+        Assert.Equal(("アオイ", 1), (player.Name, player.Tutorial));
+        Assert.Equal(1, PlayerPrefs.GetInt("prefix_playerprefs_agreement", 0));
+        Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Master", "Versions")));
+
+        player.Tutorial = 4;
+        EngineHost.LoadScene("Title");
+        Journey.Download(_ => { });
+        Assert.Single(server.Players);
+        Assert.Equal(player.Uuid, UserDataRepository.Instance.auth.Uuid);
+        Assert.Equal(5, player.Tutorial);
+        Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Sound", "BGM.acb")));
+    }
+
+    [Fact]
+    public void AnEmptyNameIsRefused()
+    {
+        using var server = Boot();
+        Player.Tap(Player.Wait<TitlePage>(), "_panel");
+        Player.Tap(Player.Wait<AgreementWebViewDialog>(), "_submit");
+        var input = Player.Wait<InputDialog>();
+        Player.Type(input, "_input", "");
+        Player.Tap(input, "_submit");
+        EngineHost.RunFrames(60);
+        Assert.Same(input, Player.Find<InputDialog>());
+        Assert.Equal(0, server.Players.Values.Single().Tutorial);
+    }
+}
