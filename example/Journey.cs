@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>The player's runs through the game, as taps.</summary>
-public static class Journey
+public static partial class Journey
 {
     /// <summary>Title, a tap, the terms accepted, login, name entry, download, loading, Home.</summary>
     public static void NewPlayer(string name, Action<string> log)
