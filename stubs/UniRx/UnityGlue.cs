@@ -92,26 +92,23 @@ namespace UniRx
             });
         }
 
-        // Resubscribes each time the source completes, until the GameObject is destroyed.
+        // Resubscribes each time the source completes, until the GameObject is destroyed; a source that completes during its own
+        // subscription (e.g. while the GameObject is being destroyed) is resubscribed on the next frame instead of looping.
         public static IObservable<T> RepeatUntilDestroy<T>(this IObservable<T> source, GameObject target)
         {
             return Create<T>(o =>
             {
                 var serial = new SerialDisposable();
-                bool running = false, again = false, disposed = false;
+                bool subscribing = false, disposed = false;
                 Action next = null;
                 next = () =>
                 {
-                    if (running) { again = true; return; }
-                    running = true;
-                    do
-                    {
-                        again = false;
-                        if (disposed) break;
-                        if (target == null) { o.OnCompleted(); break; }
-                        serial.Disposable = source.Subscribe(Obs<T>(o.OnNext, o.OnError, next));
-                    } while (again);
-                    running = false;
+                    if (disposed) return;
+                    if (target == null) { o.OnCompleted(); return; }
+                    if (subscribing) { MainThreadDispatcher.EveryFrame(() => { next(); return false; }); return; }
+                    subscribing = true;
+                    serial.Disposable = source.Subscribe(Obs<T>(o.OnNext, o.OnError, next));
+                    subscribing = false;
                 };
                 next();
                 return Disposable.Create(() => { disposed = true; serial.Dispose(); });
