@@ -22,6 +22,7 @@ public static class Program
         var server = new GameServerStandIn.GameServer();
         server.Start();
         System.Net.Http.HttpClient.DefaultProxy = new WebProxy(server.Url);
+        BestHTTP.HTTPRequest.PlainHttpHosts.Add(GameServerStandIn.GameServer.NewsHost); // the news host's stand-in is the server, over http
         Scenes.RegisterAll();
         EngineHost.LoadScene("Title");
         return server;

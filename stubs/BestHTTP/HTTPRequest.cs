@@ -1,6 +1,7 @@
 // Stand-in for BestHTTP's HTTPRequest, which is not available here: requests are sent with .NET's
 // HttpClient (which honours the proxy environment variables); the result is published, and the callback
-// run, on the main thread by the engine stand-in's frame loop or by a coroutine yielding on the request.
+// run, on the main thread by the engine stand-in's frame loop or by a coroutine yielding on the request. A setting,
+// PlainHttpHosts, names hosts whose https requests go out as plain http, so that a local HTTP proxy can answer them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,6 +65,9 @@ namespace BestHTTP
         public HTTPRequest(Uri uri, HTTPMethods methodType) : this(uri, methodType, null) { }
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, callback) { }
 
+        // Hosts whose https requests are sent as plain http (e.g. to a local stand-in reached as the HTTP proxy).
+        public static readonly HashSet<string> PlainHttpHosts = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
         {
             Uri = uri;
@@ -90,7 +94,8 @@ namespace BestHTTP
                 client = new HttpClient(new SocketsHttpHandler { ConnectTimeout = ConnectTimeout, Proxy = new DefaultProxy() }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
                 clients[ConnectTimeout] = client;
             }
-            var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
+            var target = Uri.Scheme == "https" && PlainHttpHosts.Contains(Uri.Host) ? new UriBuilder(Uri) { Scheme = "http", Port = -1 }.Uri : Uri;
+            var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, target);
             if (fields.Count > 0 || MethodType == HTTPMethods.Post) message.Content = new FormUrlEncodedContent(fields);
             cancel = new CancellationTokenSource();
             var timeout = Timeout;

@@ -87,6 +87,7 @@ namespace GameServerStandIn
         JObject Login(Request r, Player p)
         {
             p.SessionId = Guid.NewGuid().ToString("N");
+            p.CountLogin(DateTime.Now);
             var reply = new JObject { ["auth"] = new JObject { ["uuid"] = p.Uuid, ["session_id"] = p.SessionId } };
             var embeds = r.Embeds;
             if (embeds.Contains("commons")) reply["commons"] = p.Commons();

@@ -1,6 +1,6 @@
 // Stand-in for the game's server, which is not available here: a small HTTP/1.1 server on 127.0.0.1 that the
 // client reaches as its HTTP proxy (requests arrive with absolute URLs). Hosts containing ".api." get the JSON API
-// (Api.cs), hosts containing ".asset." the files in data/asset (Assets.cs); any other host gets 404.
+// (Api.cs), hosts containing ".asset." the files in data/asset (Assets.cs), the news host its list (Home.cs); any other host gets 404.
 using System;
 using System.Reflection;
 using System.Collections.Generic;
@@ -196,6 +196,7 @@ namespace GameServerStandIn
 
             if (req.Host.Contains(".api.")) return (200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(Api(req).ToString(Formatting.None)));
             if (req.Host.Contains(".asset.")) return Asset(req.Path);
+            if (req.Host == NewsHost) return NewsList(req);
             return NotFound();
         }
 

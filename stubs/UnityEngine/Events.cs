@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events and UnityEngine.EventSystems, which are not available here: events keep runtime
-// listeners and invoke them when the code (or a host simulating a tap) calls Invoke; no input module drives them.
+// listeners and persistent ones (a scene file's, copied by Instantiate) and invoke them when the code (or a host
+// simulating a tap) calls Invoke; no input module drives them.
 using System;
 using System.Collections.Generic;
 
@@ -16,16 +17,33 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => Clear();
         internal abstract void Clear();
         public abstract int GetPersistentEventCount();
+        internal abstract UnityEventBase CloneWith(Func<object, object> remap);
     }
     [Serializable]
     public abstract class UnityEventOf<TAction> : UnityEventBase where TAction : Delegate
     {
         [NonSerialized] protected List<TAction> calls = new List<TAction>();
+        // Listeners as a scene file holds them (target and method); Instantiate copies them, the targets remapped to the clones.
+        [NonSerialized] List<(object Target, System.Reflection.MethodInfo Method)> persistent = new List<(object, System.Reflection.MethodInfo)>();
         public void AddListener(TAction call) => (calls ??= new List<TAction>()).Add(call);
         public void RemoveListener(TAction call) => calls?.Remove(call);
+        // Host API (the scene builder's part): a listener saved with the scene, as the editor's UnityEventTools adds one.
+        public void AddPersistentListener(TAction call) => (persistent ??= new List<(object, System.Reflection.MethodInfo)>()).Add((call.Target, call.Method));
         internal override void Clear() => calls?.Clear();
-        public override int GetPersistentEventCount() => 0;
-        protected TAction[] Snapshot() => calls == null ? Array.Empty<TAction>() : calls.ToArray();
+        public override int GetPersistentEventCount() => persistent?.Count ?? 0;
+        internal override UnityEventBase CloneWith(Func<object, object> remap)
+        {
+            var copy = (UnityEventOf<TAction>)Activator.CreateInstance(GetType(), true);
+            if (persistent != null) foreach (var p in persistent) copy.AddPersistentListener((TAction)Delegate.CreateDelegate(typeof(TAction), remap(p.Target), p.Method));
+            return copy;
+        }
+        protected TAction[] Snapshot()
+        {
+            var all = new List<TAction>();
+            if (persistent != null) foreach (var p in persistent) all.Add((TAction)Delegate.CreateDelegate(typeof(TAction), p.Target, p.Method));
+            if (calls != null) all.AddRange(calls);
+            return all.ToArray();
+        }
     }
     [Serializable] public class UnityEvent : UnityEventOf<UnityAction> { public void Invoke() { foreach (var c in Snapshot()) c(); } }
     [Serializable] public class UnityEvent<T0> : UnityEventOf<UnityAction<T0>> { public void Invoke(T0 a) { foreach (var c in Snapshot()) c(a); } }

@@ -1,0 +1,160 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The Home scene's hub, news, profile, level, menu and Live2D objects, set up as the scene file holds them.
+/// </summary>
+public static partial class Scenes
+{
+    /// <summary>A child object named <paramref name="name"/> under <paramref name="parent"/>, holding a T.</summary>
+    static T Part<T>(Component parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static Component Part(Component parent, string name, System.Type type)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform);
+        return go.GetComponent(type) ?? go.AddComponent(type);
+    }
+
+    /// <summary>Each named field gets its own child holding the field's type, as a prefab's parts (so each clone has its own).</summary>
+    static void Children(Component owner, params string[] fields)
+    {
+        foreach (var field in fields)
+        {
+            var type = owner.GetType();
+            System.Reflection.FieldInfo info = null;
+            for (; info == null && type != null; type = type.BaseType)
+                info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            Set(owner, field, info.FieldType == typeof(GameObject) ? Part<RectTransform>(owner, field).gameObject : Part(owner, field, info.FieldType));
+        }
+    }
+
+    /// <summary>A vertical recycling list (InfiniteScrollEx) in a ScrollRect, its rows cloned from the template row T.</summary>
+    static InfiniteScrollEx List<T>(Component owner, string name, out T row) where T : Component
+    {
+        var list = Part<InfiniteScrollEx>(Part<ScrollRect>(owner, name), "Content");
+        list.direction = InfiniteScroll.Direction.Vertical;
+        list.instantateItemCount = 6;
+        list.GetComponent<ItemControllerLimitedEx>().max = 0; // no rows until the code refreshes the list
+        row = Part<T>(list, "Row");
+        list.itemBase = (RectTransform)row.transform;
+        return list;
+    }
+
+    /// <summary>A template kept inactive in the scene, as a prefab the code clones.</summary>
+    static GameObject Template(Component parent, string name, params System.Type[] parts)
+    {
+        var go = Part<RectTransform>(parent, name).gameObject;
+        foreach (var type in parts) Part<RectTransform>(go.transform, type.Name).gameObject.AddComponent(type);
+        go.SetActive(false);
+        return go;
+    }
+
+    static void Wire(HomePage page)
+    {
+        // Each badge's number sits inside the badge, which the page shows or hides.
+        foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" }) Set(page, badge, Part<Text>(Part<Image>(page, badge + "Badge"), "Num"));
+        Set(page, "_notifyProto", Template(page, "NoticeProto", typeof(Button), typeof(Text)));
+        Set(page, "_notifyParent", Part<RectTransform>(page, "Notices").gameObject);
+        Set(page, "_pageToggle", Template(page, "PageToggleProto"));
+        ((GameObject)Get(page, "_pageToggle")).AddComponent<Toggle>();
+        Set(page, "_pageParent", Part<RectTransform>(page, "PageToggles").gameObject);
+
+        // The banners: a one-row recycling grid of HomeBannerItem cells in a paging scroll view.
+        var view = Part<PagingView>(page, "Banners");
+        var scroll = Part<ScrollRect>(view, "Scroll");
+        ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 240);
+        scroll.horizontal = true;
+        scroll.vertical = false;
+        var grid = Part<GridLayoutGroupEx>(scroll, "Content");
+        var layout = grid.GetComponent<GridLayoutGroup>() ?? grid.gameObject.AddComponent<GridLayoutGroup>();
+        layout.constraint = GridLayoutGroup.Constraint.FixedRowCount;
+        layout.constraintCount = 1;
+        layout.cellSize = new Vector2(600, 240);
+        scroll.content = (RectTransform)grid.transform;
+        grid.layoutGroup = layout;
+        grid.scrollRect = scroll;
+        var cell = Part<LayoutElementEx>(view, "BannerCell");
+        cell.panel = Part<Image>(cell, "Panel").gameObject;
+        var item = cell.gameObject.AddComponent<HomeBannerItem>();
+        Set(item, "_homePage", page);
+        Set(item, "_img", cell.panel.GetComponent<Image>());
+        Set(item, "_submit", Part<Button>(cell.panel.GetComponent<Image>(), "Button"));
+        cell.onRefresh.AddPersistentListener(item.OnRefreshElement);
+        cell.gameObject.SetActive(false);
+        grid.container = cell;
+        var paging = scroll.gameObject.AddComponent<ScrollRectPaging>();
+        paging.scrollRect = scroll;
+        paging.layoutGroupEx = grid;
+        paging.mode = ScrollRectPaging.Mode.Repeat;
+        paging.onPageChanged.AddPersistentListener(page.OnValueChange);
+        view.layoutGroupPage = grid;
+        view.scrollRectPaging = paging;
+        Set(page, "_pagingView", view);
+    }
+
+    /// <summary>The Live2D character's two renderings (master and shadow), each drawn into a RawImage.</summary>
+    static void Wire(L2DCrossFade fade)
+    {
+        fade.uGUIRawMaster = Part<RawImage>(fade, "RawMaster").gameObject;
+        fade.uGUIRawShadow = Part<RawImage>(fade, "RawShadow").gameObject;
+        Set(fade, "resMasterMat", new[] { new Material((Shader)null) { name = "Normal" }, new Material((Shader)null) { name = "OldTv" } });
+    }
+
+    /// <summary>The news list: NotificationItem rows, each with its own parts.</summary>
+    static void Wire(NotificationDialog dialog)
+    {
+        Set(dialog, "_scroll", List(dialog, "News", out NotificationItem row));
+        Set(row, "_parent", dialog);
+        Set(row, "_bg", row.gameObject.AddComponent<Image>());
+        Children(row, "_new", "_arrow", "_text", "_dateTIme", "_submit");
+    }
+
+    /// <summary>The click catcher laid over the Live2D character.</summary>
+    static void Wire(L2DDraw draw) => Set(draw, "clickSender", Part<uGUIClickSender>(draw, "ClickSender"));
+
+    /// <summary>The titles list: rows of two title buttons; the before/after tabs and the sort tabs.</summary>
+    static void Wire(TitleDialog dialog)
+    {
+        Set(dialog, "_scroll", List(dialog, "Titles", out TitleItems row));
+        Set(row, "_children", new[] { Template(row, "Left", typeof(Button), typeof(Text)), Template(row, "Right", typeof(Button), typeof(Text)) });
+        foreach (var tabs in new[] { "_titleTab", "_sortTab" })
+        {
+            var group = Part<UI_TabGroup>(dialog, tabs);
+            var list = new System.Collections.Generic.List<UI_Tab>();
+            for (var i = 0; i < 2; i++)
+            {
+                var tab = Part<UI_Tab>(group, "Tab" + i);
+                tab.gameObject.AddComponent<Image>();
+                tab.button = tab.gameObject.AddComponent<Button>();
+                list.Add(tab);
+            }
+            Set(group, "_list", list);
+            Set(dialog, tabs, group);
+        }
+    }
+
+    static void Wire(LevelRewardPage page)
+    {
+        Set(page, "_scroll", List(page, "Rewards", out LevelRewardItem row));
+        Children(row, "_title", "_reward", "_rewardItem");
+    }
+
+    /// <summary>The web view prefab the menu pages open a page in.</summary>
+    static GameObject WebViewProto(Component page) => Template(page, "WebViewProto", typeof(UniWebView));
+    static void Wire(MenuTopPage page) => Set(page, "_webviewProto", WebViewProto(page));
+    static void Wire(MenuOtherPage page) => Set(page, "_webviewProto", WebViewProto(page));
+
+    /// <summary>The chapters' download buttons: a "download all" button and one a chapter, each a button with its label.</summary>
+    static void Wire(MenuSoundDLPage page)
+    {
+        Set(page, "_parent", Part<VerticalLayoutGroup>(page, "Buttons").gameObject);
+        Set(page, "_downloadAllProto", Template(page, "DownloadAllProto", typeof(Button), typeof(Text)));
+        Set(page, "_downloadEachProto", Template(page, "DownloadEachProto", typeof(Button), typeof(Text)));
+    }
+}
