@@ -25,4 +25,13 @@ public static partial class Journey
         log("Home page shown, tutorial step " + UserDataRepository.Instance.common.Tutorial);
         return home;
     }
+
+    /// <summary>Waits for Home's news check; when its rules open the news, the player closes it.</summary>
+    public static void CloseNewsPopup()
+    {
+        Player.Until(() => PlayerPrefs.HasKey("LastNewsList"), "the news check");
+        EngineHost.Step();
+        if (Player.Find<NotificationDialog>() != null) Player.Tap(Player.Wait<NotificationDialog>(), "_cancel");
+        Player.Wait<HomePage>();
+    }
 }

@@ -130,8 +130,8 @@ public static partial class Scenes
             for (var i = 0; i < 2; i++)
             {
                 var tab = Part<UI_Tab>(group, "Tab" + i);
-                tab.gameObject.AddComponent<Image>();
                 tab.button = tab.gameObject.AddComponent<Button>();
+                tab.button.targetGraphic = tab.gameObject.AddComponent<Image>();
                 list.Add(tab);
             }
             Set(group, "_list", list);

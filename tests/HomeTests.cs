@@ -1,41 +1,106 @@
+using System;
+using System.IO;
 using System.Linq;
+using GameServerStandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
-// The home hub (HomePage after HomeInit): the home summary, banners, notices, badges, and the header and footer.
+// The home hub (HomePage after HomeInit) and the news (NotificationDialog and Home's popup rules).
 [Collection("engine")]
 public class HomeTests
 {
-    readonly ITestOutputHelper output;
-    public HomeTests(ITestOutputHelper output) { this.output = output; }
-
     static string Text(Component owner, string field) => ((Text)Scenes.Get(owner, field)).text;
 
     [Fact]
-    public void HomeHubShowsBadgesAndNoticesAndOpensItsPages()
+    public void HomeShowsItsSummaryAndPartnerAndOpensThePagesOfItsButtons()
     {
         using var server = StartTests.Boot();
-        try {
-        var home = Journey.HomeAtStep10(server, output.WriteLine);
-        var player = server.Players.Values.Single();
+        var home = Journey.HomeAtStep10(server, _ => { });
+        Journey.CloseNewsPopup();
+        var model = UnityEngine.Object.FindObjectOfType<Live2D.Cubism.Core.CubismModel>();
+        Assert.Equal(File.ReadAllBytes(Path.Combine(server.AssetRoot, "Character/live2d/partner_001.moc3")), model.MocBytes);
         Assert.Equal(new[] { "gacha", "shop", "http://game.example/webview/event/", "multi" }, home.model.Select(b => b.Link));
 
-        // The footer and header open their pages; Home again reloads the summary.
         var footer = Player.Find<FooterParts>();
+        var header = Player.Find<HeaderParts>();
         Player.Tap(footer, "_card"); Player.Wait<CardTopPage>();
         Player.Tap(footer, "_pack"); Player.Wait<GachaTopPage>();
-        Player.Tap(footer, "_shop"); Player.Wait<ShopTopPage>();
         Player.Tap(footer, "_menu"); Player.Wait<MenuTopPage>();
-        Player.Tap(Player.Find<HeaderParts>(), "_openGem"); Player.Wait<ShopTopPage>();
-        Player.Tap(Player.Find<HeaderParts>(), "_profile"); Player.Wait<ProfilePage>();
+        Player.Tap(header, "_openGem"); Player.Wait<ShopTopPage>();
+        Player.Tap(header, "_profile"); Player.Wait<ProfilePage>();
+
+        // Home again reads a new summary: the badges, and the notices of a new mission and of a friend's call.
+        var player = server.Players.Values.Single();
         (player.UnopenPresents, player.NewMissions, player.RewardMissions, player.FriendCall) = (2, new() { 7 }, new() { 8, 9 }, 1);
         Player.Tap(footer, "_home");
         Player.Wait<HomePage>();
         Assert.Equal(("2", "3"), (Text(home, "_presentNum"), Text(home, "_missionNum")));
-        } finally {
-            foreach (var l in EngineHost.Logs) output.WriteLine(l.Length > 300 ? l.Substring(0, 300) : l);
-        }
+        var notices = (GameObject)Scenes.Get(home, "_notifyParent");
+        Text call = null;
+        Player.Until(() => (call = notices.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text == LangaugeManager.Instance.LocalizeText("Home_NotifyButtleText"))) != null, "the friend call's notice");
+        Assert.Contains(notices.GetComponentsInChildren<Text>(true), t => t.text == LangaugeManager.Instance.LocalizeText("Home_NotifyMissionText"));
+        call.transform.parent.GetComponentInChildren<Button>().onClick.Invoke();
+        Player.Until(() => UserDataRepository.Instance.isFriendMatch, "the friend match room");
+    }
+
+    [Fact]
+    public void BannersRouteByTheirLink()
+    {
+        using var server = StartTests.Boot();
+        Journey.HomeAtStep10(server, _ => { });
+        Journey.CloseNewsPopup();
+        HomeBannerItem Banner(string link) => UnityEngine.Object.FindObjectsOfType<HomeBannerItem>().Single(b => ((UserBannerModel)Scenes.Get(b, "bannerModel")).Link == link);
+
+        Player.Tap(Banner("http://game.example/webview/event/"), "_submit");
+        Assert.Contains("http://game.example/webview/event/", EngineHost.OpenedUrls);
+        Player.Tap(Banner("gacha"), "_submit");
+        Player.Until(() => UserDataRepository.Instance.displayingGacha?.ProductId == 1, "the gacha content page asked for the banner's gacha");
+
+        // Shop: the age check first, then the shop content, which asks for the shops of that birthday.
+        Journey.TitleToHome(_ => { });
+        Journey.CloseNewsPopup();
+        Player.Tap(Banner("shop"), "_submit");
+        Player.Tap(Player.Wait<AgeVerificationDialog>(), "_submit");
+        Player.Tap(Player.Wait<AgeVerificationConfirmDialog>(), "_submit");
+        var birthday = DateTime.Now.Year + "0101";
+        Assert.Equal(birthday, PlayerPrefs.GetString("prefix_playerprefs_birthday"));
+        Player.Until(() => EngineHost.Logs.Any(l => l.Contains("/shops/" + birthday)), "the shop content page");
+    }
+
+    [Fact]
+    public void NewsComesFromTheNewsHostAndOpensByItsRules()
+    {
+        using var server = StartTests.Boot();
+        var home = Journey.HomeAtStep10(server, _ => { });
+        Player.Until(() => PlayerPrefs.HasKey("LastNewsList"), "the news check");
+        EngineHost.Step();
+        // The first visit after 4 a.m. opens the news by itself and keeps the time.
+        var afterFour = DateTime.Now.Hour >= 4;
+        Assert.Equal(afterFour, Player.Find<NotificationDialog>() != null);
+        Assert.Equal(afterFour, PlayerPrefs.GetInt("OpenNewsTime", 0) > 0);
+        Journey.CloseNewsPopup();
+        Assert.Equal("2", Text(home, "_newsNum"));
+
+        // The news button: the list; an article opens in the web view and counts as read.
+        Player.Tap(home, "_notice");
+        var news = Player.Wait<NotificationDialog>();
+        var row = UnityEngine.Object.FindObjectsOfType<NotificationItem>().Single(r => Text(r, "_text") == "メンテナンスのお知らせ");
+        Player.Tap(row, "_submit");
+        Player.Wait<WebViewDialog>();
+        Assert.Equal(UniWebViewHelper.PersistentDataURLForPath("index.html"), Player.Find<UniWebView>().Url);
+        Assert.Contains("<p>メンテナンスを行います。</p>", File.ReadAllText(Path.Combine(EngineHost.PersistentDataPath, "index.html")));
+        Player.Find<UniWebView>().Close();
+        Player.Tap(Player.Wait<NotificationDialog>(), "_cancel");
+        Player.Until(() => Text(home, "_newsNum") == "1", "the news badge");
+
+        // A changed list opens the news by itself, whatever the hour.
+        server.News.Add(GameServer.Article(3, "イベント開催", "<p>イベントを開催します。</p>"));
+        Player.Tap(Player.Find<FooterParts>(), "_menu");
+        Player.Wait<MenuTopPage>();
+        Player.Tap(Player.Find<FooterParts>(), "_home");
+        Player.Wait<NotificationDialog>();
+        Assert.Equal("{\"IdList\":[1,2,3]}", PlayerPrefs.GetString("LastNewsList"));
+        Assert.Equal("{\"IdList\":[1]}", PlayerPrefs.GetString("OpenNewsID"));
     }
 }

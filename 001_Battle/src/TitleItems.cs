@@ -26,7 +26,7 @@ public class TitleItems : MonoBehaviour, IScrollItem
             // Slots past the end of the list stay hidden, so the last row may be partly filled.
             if (index + i >= titles.Length) continue;
             var title = titles[index + i];
-            var text = _children[i].GetComponentInChildren<Text>();
+            var text = _children[i].GetComponentInChildren<Text>(true);
             // Best-fit can only shrink text, capped at the authored size; it is turned on only
             // above 6 characters.
             text.resizeTextMaxSize = text.fontSize;
@@ -34,8 +34,8 @@ public class TitleItems : MonoBehaviour, IScrollItem
             text.resizeTextForBestFit = text.text.Length > 6;
             // Listeners are cleared first because recycled rows would otherwise keep firing for
             // titles they showed before.
-            _children[i].GetComponentInChildren<Button>().onClick.RemoveAllListeners();
-            _children[i].GetComponentInChildren<Button>().onClick.AddListener(() =>
+            _children[i].GetComponentInChildren<Button>(true).onClick.RemoveAllListeners();
+            _children[i].GetComponentInChildren<Button>(true).onClick.AddListener(() =>
             {
                 // A Before title replaces only Item1, an After title only Item2; the other half of
                 // the pair is kept.
