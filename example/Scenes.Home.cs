@@ -46,22 +46,29 @@ public static partial class Scenes
         return list;
     }
 
-    /// <summary>A template kept inactive in the scene, as a prefab the code clones.</summary>
-    static GameObject Template(Component parent, string name, params System.Type[] parts)
+    /// <summary>A child holding the given parts, each on its own child object.</summary>
+    static GameObject Group(Component parent, string name, params System.Type[] parts)
     {
         var go = Part<RectTransform>(parent, name).gameObject;
         foreach (var type in parts) Part<RectTransform>(go.transform, type.Name).gameObject.AddComponent(type);
-        go.SetActive(false);
         return go;
+    }
+
+    /// <summary>A prefab the code clones: kept under an inactive holder, so that it is out of the scene while its clones come out active.</summary>
+    static GameObject Prefab(Component owner, string name, params System.Type[] parts)
+    {
+        var holder = owner.transform.Find("Prefabs") ?? Part<RectTransform>(owner, "Prefabs").transform;
+        holder.gameObject.SetActive(false);
+        return Group(holder, name, parts);
     }
 
     static void Wire(HomePage page)
     {
         // Each badge's number sits inside the badge, which the page shows or hides.
         foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" }) Set(page, badge, Part<Text>(Part<Image>(page, badge + "Badge"), "Num"));
-        Set(page, "_notifyProto", Template(page, "NoticeProto", typeof(Button), typeof(Text)));
+        Set(page, "_notifyProto", Prefab(page, "NoticeProto", typeof(Button), typeof(Text)));
         Set(page, "_notifyParent", Part<RectTransform>(page, "Notices").gameObject);
-        Set(page, "_pageToggle", Template(page, "PageToggleProto"));
+        Set(page, "_pageToggle", Prefab(page, "PageToggleProto"));
         ((GameObject)Get(page, "_pageToggle")).AddComponent<Toggle>();
         Set(page, "_pageParent", Part<RectTransform>(page, "PageToggles").gameObject);
 
@@ -122,7 +129,7 @@ public static partial class Scenes
     static void Wire(TitleDialog dialog)
     {
         Set(dialog, "_scroll", List(dialog, "Titles", out TitleItems row));
-        Set(row, "_children", new[] { Template(row, "Left", typeof(Button), typeof(Text)), Template(row, "Right", typeof(Button), typeof(Text)) });
+        Set(row, "_children", new[] { Group(row, "Left", typeof(Button), typeof(Text)), Group(row, "Right", typeof(Button), typeof(Text)) });
         foreach (var tabs in new[] { "_titleTab", "_sortTab" })
         {
             var group = Part<UI_TabGroup>(dialog, tabs);
@@ -146,7 +153,7 @@ public static partial class Scenes
     }
 
     /// <summary>The web view prefab the menu pages open a page in.</summary>
-    static GameObject WebViewProto(Component page) => Template(page, "WebViewProto", typeof(UniWebView));
+    static GameObject WebViewProto(Component page) => Prefab(page, "WebViewProto", typeof(UniWebView));
     static void Wire(MenuTopPage page) => Set(page, "_webviewProto", WebViewProto(page));
     static void Wire(MenuOtherPage page) => Set(page, "_webviewProto", WebViewProto(page));
 
@@ -154,7 +161,16 @@ public static partial class Scenes
     static void Wire(MenuSoundDLPage page)
     {
         Set(page, "_parent", Part<VerticalLayoutGroup>(page, "Buttons").gameObject);
-        Set(page, "_downloadAllProto", Template(page, "DownloadAllProto", typeof(Button), typeof(Text)));
-        Set(page, "_downloadEachProto", Template(page, "DownloadEachProto", typeof(Button), typeof(Text)));
+        Set(page, "_downloadAllProto", Prefab(page, "DownloadAllProto", typeof(Button), typeof(Text)));
+        Set(page, "_downloadEachProto", Prefab(page, "DownloadEachProto", typeof(Button), typeof(Text)));
+    }
+
+    /// <summary>The volume sliders run from 0 to 10 (ten times the volume); each toggle is an on and an off button.</summary>
+    static void Wire(MenuSettingPage page)
+    {
+        Children(page, "_se", "_bgm", "_navi", "_voice");
+        foreach (var field in new[] { "_se", "_bgm", "_navi", "_voice" }) ((Slider)Get(page, field)).maxValue = 10;
+        Children(page, "_turnEnd", "_cutin", "_legend", "_emote");
+        foreach (var field in new[] { "_turnEnd", "_cutin", "_legend", "_emote" }) Children((Component)Get(page, field), "_on", "_off");
     }
 }

@@ -31,6 +31,7 @@ public class MenuSoundDLPage : PagePresenter, IRightNavigationParts, IHelpParts,
         // Clears the previous buttons before rebuilding, so calling Display again after a download
         // leaves no stale or duplicate entries.
         _children.Destroy(true, true);
+        _children.Clear();
 
         foreach (var model in _loadChapters)
         {
