@@ -173,4 +173,13 @@ public static partial class Scenes
         Children(page, "_turnEnd", "_cutin", "_legend", "_emote");
         foreach (var field in new[] { "_turnEnd", "_cutin", "_legend", "_emote" }) Children((Component)Get(page, field), "_on", "_off");
     }
+
+    /// <summary>The Live2D loading test scene: FSMAssetLoad beside the FSM that starts its Load, pointed at the asset host's partner model.</summary>
+    static void RegisterLive2DLoadScene() => EngineHost.RegisterScene("Live2DLoad", () =>
+    {
+        var load = Add<FSMAssetLoad>();
+        load.gameObject.AddComponent<PlayMakerFSM>();
+        load.Server = "http://dev.asset.revolve.example/";
+        load.targetCharaName = "live2d/partner_001";
+    });
 }

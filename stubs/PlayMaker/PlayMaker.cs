@@ -1,5 +1,6 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker), which is not available here: a plain FSM host that enters one
-// action as a state would (Init, OnEnter; Finish marks it done; Exit calls OnExit) and runs its coroutines on the owner.
+// action as a state would (Init, OnEnter; Finish marks it done; Exit calls OnExit) and runs its coroutines on the owner;
+// with PlayMaker's own StartCoroutine action (starts a behaviour's coroutine by name).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -145,6 +146,25 @@ namespace HutongGames.PlayMaker
     {
         public CheckForComponentAttribute(Type type) { Type = type; }
         public Type Type { get; }
+    }
+}
+
+namespace HutongGames.PlayMaker.Actions
+{
+    // PlayMaker's "Start Coroutine" action: starts the named coroutine of a behaviour on the target, then finishes.
+    public class StartCoroutine : FsmStateAction
+    {
+        public FsmOwnerDefault gameObject = new FsmOwnerDefault();
+        public FsmString behaviour;
+        public FsmString functionName;
+
+        public override void OnEnter()
+        {
+            var target = Fsm.GetOwnerDefaultTarget(gameObject);
+            var component = target == null ? null : target.GetComponent(behaviour.Value) as MonoBehaviour;
+            if (component != null) component.StartCoroutine(functionName.Value);
+            Finish();
+        }
     }
 }
 
