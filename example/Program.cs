@@ -12,15 +12,18 @@ public static class Program
 {
     public static string Root => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
 
-    /// <summary>Starts the server stand-in, the engine host and the Title scene, on an empty data folder.</summary>
-    public static GameServerStandIn.GameServer Boot(string persistentDataPath)
+    /// <summary>Starts the server stand-in (or keeps the one given), the engine host and the Title scene, on an empty data folder.</summary>
+    public static GameServerStandIn.GameServer Boot(string persistentDataPath, GameServerStandIn.GameServer server = null)
     {
         EngineHost.Reset();
         if (Directory.Exists(persistentDataPath)) Directory.Delete(persistentDataPath, true);
         EngineHost.PersistentDataPath = persistentDataPath;
         EngineHost.ResourcesPath = Path.Combine(Root, "001_Battle", "Resources");
-        var server = new GameServerStandIn.GameServer();
-        server.Start();
+        if (server == null)
+        {
+            server = new GameServerStandIn.GameServer();
+            server.Start();
+        }
         System.Net.Http.HttpClient.DefaultProxy = new WebProxy(server.Url);
         Scenes.RegisterAll();
         EngineHost.LoadScene("Title");

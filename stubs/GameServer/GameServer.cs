@@ -204,7 +204,8 @@ namespace GameServerStandIn
         JObject Api(Request req)
         {
             var segs = req.Path.Split('/');
-            foreach (var (method, pattern, handler) in routes)
+            // A literal segment wins over a {name} one ("auth/takeover" before "auth/{uuid}").
+            foreach (var (method, pattern, handler) in routes.OrderBy(r => r.Pattern.Count(s => s.StartsWith("{"))))
             {
                 if (method != req.Method || pattern.Length != segs.Length) continue;
                 var ps = new Dictionary<string, string>();
