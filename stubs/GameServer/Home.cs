@@ -15,7 +15,6 @@ namespace GameServerStandIn
         public int UnopenPresents, FriendCall;                                     // presents not yet opened; friends calling to a match
         public List<int> NewMissions = new List<int>(), RewardMissions = new List<int>(); // missions new, or with a reward waiting
         public HashSet<int> Titles = new HashSet<int>();                            // titles won; those of reward group 0 every player holds
-        public HashSet<int> Cards = new HashSet<int>();                             // card ids held besides the leader card
         public SortedSet<DateTime> LoginDays = new SortedSet<DateTime>();           // days with a login
         public Dictionary<string, int> BattleStats = new Dictionary<string, int>(); // the details' battle counts, by their names
 
@@ -92,7 +91,7 @@ namespace GameServerStandIn
             if (embeds.Contains("commons")) reply["commons"] = p.Commons();
             if (embeds.Contains("titles")) reply["titles"] = new JArray(OwnedTitles(p).Select(t => new JObject { ["title_id"] = t["id"], ["created_at"] = 0 }));
             if (embeds.Contains("story/number")) reply["story"] = p.QuestStates.Values.Count(s => s == 2);
-            if (embeds.Contains("cards/number")) reply["cards"] = p.Cards.Append(p.LeaderCardId).Distinct().Count();
+            if (embeds.Contains("cards/number")) reply["cards"] = p.Cards.Keys.Append(p.LeaderCardId).Distinct().Count();
             if (embeds.Contains("partners/number"))
                 reply["partners"] = Masters["master_partner_costumes"].Where(c => p.Costumes.Contains((int)c["id"])).Select(c => (int)c["partner_id"]).Distinct().Count();
             return reply;
