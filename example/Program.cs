@@ -16,6 +16,7 @@ public static class Program
     public static GameServerStandIn.GameServer Boot(string persistentDataPath)
     {
         EngineHost.Reset();
+        PhotonCloud.Reset();
         if (Directory.Exists(persistentDataPath)) Directory.Delete(persistentDataPath, true);
         EngineHost.PersistentDataPath = persistentDataPath;
         EngineHost.ResourcesPath = Path.Combine(Root, "001_Battle", "Resources");

@@ -1,0 +1,131 @@
+using Battle.Network;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>The multiplayer and friend pages' scene parts: the Photon RPC prefab, the scroll lists, the reward tabs.</summary>
+public static partial class Scenes
+{
+    /// <summary>The Battle scene, minimal: its managers and the Photon manager, as far as a match goes here.</summary>
+    private static void RegisterBattleScene() => EngineHost.RegisterScene("Battle", () =>
+    {
+        Managers(Page.UnSpecified);
+        Add<PhotonManager>();
+    });
+
+    /// <summary>The RPC prefab: one GameObject holding a PhotonView and the MessageRPCView, instantiated in Awake.</summary>
+    private static void Wire(PhotonManager manager)
+    {
+        EngineHost.FillPlaceholders(manager.gameObject);
+        manager.rpcPrefab.AddComponent<PhotonView>();
+        manager.rpcPrefab.AddComponent<MessageRPCView>();
+    }
+
+    private static void Wire(MultiTopPage page) => Profile(page);
+
+    private static void Wire(MultiRankMatchPage page) => Profile(page);
+
+    private static void Wire(MultiRoomPage page)
+    {
+        Profile(page);
+        var item = Scroll<MultiFriendItem>(page, "_scroll");
+        Set(item, "_parent", page);
+        Card(item, "_defCard");
+    }
+
+    private static void Wire(MultiMatchingDialog dialog)
+    {
+        Card(dialog, "_myLeaderCard");
+        Card(dialog, "_enemyLeaderCard");
+    }
+
+    private static void Wire(FriendListPage page)
+    {
+        var item = Scroll<FriendItem>(page, "_scroll");
+        Set(item, "_friendListPage", page);
+        Card(item, "_defCard");
+    }
+
+    /// <summary>Two tabs (rank rewards, point rewards), the point list and the rank rows' prototype.</summary>
+    private static void Wire(MultiRankMatchRewardPage page)
+    {
+        Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward");
+        var tabs = Child(page.transform, "Tab", typeof(UI_TabGroup));
+        var list = new System.Collections.Generic.List<UI_Tab>();
+        for (var i = 0; i < 2; i++)
+        {
+            var tab = (UI_Tab)Child(tabs.transform, "Tab" + i, typeof(UI_Tab));
+            tab.gameObject.SetActive(true);
+            tab.button = tab.gameObject.AddComponent<Button>();
+            list.Add(tab);
+        }
+        tabs.gameObject.SetActive(true);
+        Set(tabs, "_list", list);
+        Set(page, "_tab", tabs);
+        var proto = (RankMatchRankRewardItem)Child(page.transform, "RewardProto", typeof(RankMatchRankRewardItem));
+        var rewards = new System.Collections.Generic.List<GameObject>();
+        for (var i = 0; i < 3; i++)
+        {
+            var reward = new GameObject("Reward" + i, typeof(Image));
+            reward.transform.SetParent(proto.transform);
+            new GameObject("Text", typeof(Text)).transform.SetParent(reward.transform);
+            rewards.Add(reward);
+        }
+        Set(proto, "rewardList", rewards);
+        foreach (var place in new[] { "_rankTop", "_rankBottom" })
+        {
+            var digits = new GameObject(place);
+            digits.transform.SetParent(proto.transform);
+            for (var i = 0; i < 3; i++) new GameObject("Digit" + i, typeof(Image)).transform.SetParent(digits.transform);
+            Set(proto, place, digits);
+        }
+        Set(page, "_rewardProto", proto.gameObject);
+        var parent = new GameObject("Rewards");
+        parent.transform.SetParent(page.transform);
+        Set(page, "_rewardParent", parent);
+    }
+
+    /// <summary>The player's profile panel with its leader card.</summary>
+    private static void Profile(Component page)
+    {
+        var profile = new GameObject("Profile", typeof(ReuseProfile));
+        profile.transform.SetParent(page.transform);
+        Card(profile.GetComponent<ReuseProfile>(), "_defCard");
+        Set(page, "_profile", profile.GetComponent<ReuseProfile>());
+    }
+
+    private static FixedSpriteDictionary cardSprites;
+
+    /// <summary>A card face; its element and frame sprites cover the element and rarity values 0 to 9.</summary>
+    private static void Card(Component owner, string field)
+    {
+        if (cardSprites == null)
+        {
+            var sprites = new IntSpriteDictionary();
+            for (var i = 0; i < 10; i++) sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            cardSprites = ScriptableObject.CreateInstance<FixedSpriteDictionary>();
+            Set(cardSprites, "_sprites", sprites);
+        }
+        var card = new GameObject(field, typeof(CardItemDeformed));
+        card.transform.SetParent(owner.transform);
+        Set(card.GetComponent<CardItemDeformed>(), "_elements", cardSprites);
+        Set(card.GetComponent<CardItemDeformed>(), "_frames", cardSprites);
+        Set(owner, field, card.GetComponent<CardItemDeformed>());
+    }
+
+    /// <summary>A scroll view as the list pages hold it: ScrollRect, its content (the scroll and its item controller) and the item template.</summary>
+    private static T Scroll<T>(Component page, string field) where T : Component
+    {
+        var view = new GameObject(field, typeof(ScrollRect));
+        view.transform.SetParent(page.transform);
+        var content = new GameObject("Content", typeof(ItemControllerLimitedEx), typeof(InfiniteScrollEx));
+        content.transform.SetParent(view.transform);
+        content.GetComponent<ItemControllerLimitedEx>().max = 0;
+        var item = new GameObject("Item", typeof(T));
+        item.transform.SetParent(content.transform);
+        ((RectTransform)item.transform).sizeDelta = new Vector2(600, 100);
+        var scroll = content.GetComponent<InfiniteScrollEx>();
+        scroll.itemBase = (RectTransform)item.transform;
+        Set(page, field, scroll);
+        return item.GetComponent<T>();
+    }
+}
