@@ -30,6 +30,7 @@ public static partial class Scenes
         var item = Scroll<MultiFriendItem>(page, "_scroll");
         Set(item, "_parent", page);
         Card(item, "_defCard");
+        Parts(item, "_name", "_submit", "_btnSwitch");
     }
 
     private static void Wire(MultiMatchingDialog dialog)
@@ -43,12 +44,13 @@ public static partial class Scenes
         var item = Scroll<FriendItem>(page, "_scroll");
         Set(item, "_friendListPage", page);
         Card(item, "_defCard");
+        Parts(item, "_name", "_playerId", "_level", "_submit", "_statusImageList");
     }
 
     /// <summary>Two tabs (rank rewards, point rewards), the point list and the rank rows' prototype.</summary>
     private static void Wire(MultiRankMatchRewardPage page)
     {
-        Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward");
+        Parts(Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward"), "_pointText", "_itemName", "_getIcon");
         var tabs = Child(page.transform, "Tab", typeof(UI_TabGroup));
         var list = new System.Collections.Generic.List<UI_Tab>();
         for (var i = 0; i < 2; i++)
@@ -56,6 +58,7 @@ public static partial class Scenes
             var tab = (UI_Tab)Child(tabs.transform, "Tab" + i, typeof(UI_Tab));
             tab.gameObject.SetActive(true);
             tab.button = tab.gameObject.AddComponent<Button>();
+            tab.button.image = tab.gameObject.AddComponent<Image>();
             list.Add(tab);
         }
         tabs.gameObject.SetActive(true);
@@ -82,6 +85,29 @@ public static partial class Scenes
         var parent = new GameObject("Rewards");
         parent.transform.SetParent(page.transform);
         Set(page, "_rewardParent", parent);
+    }
+
+    /// <summary>
+    /// The item's own parts for the named fields, as children, so that each copy of a list item shows its own:
+    /// a Text, a GameObject, or a sprite switch with sprites named by their keys 0 to 3.
+    /// </summary>
+    private static void Parts(Component item, params string[] fields)
+    {
+        foreach (var field in fields)
+        {
+            var type = item.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+            var part = new GameObject(field);
+            part.transform.SetParent(item.transform);
+            if (type == typeof(GameObject)) { Set(item, field, part); continue; }
+            if (type == typeof(UI_SpriteSwitch))
+            {
+                part.AddComponent<Image>();
+                var sprites = new IntSpriteDictionary();
+                for (var i = 0; i < 4; i++) { sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); sprites[i].name = i.ToString(); }
+                Set(part.AddComponent<UI_SpriteSwitch>(), "_imageList", sprites);
+            }
+            Set(item, field, part.GetComponent(type) ?? part.AddComponent(type));
+        }
     }
 
     /// <summary>The player's profile panel with its leader card.</summary>

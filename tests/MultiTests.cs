@@ -74,4 +74,39 @@ public class MultiTests
         Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, battle.PlayerIds);
         Assert.False(rival.Peer.Room.IsOpen);
     }
+
+    [Fact]
+    public void RankMatchRewardsShowTheRankAndPointTables()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        me.Record("rank/1").Point = 120;
+        Journey.TapMenu(Journey.ToMultiTop(), "_rank");
+        Player.Tap(Player.Wait<MultiRankMatchPage>(), "_rewardList");
+        var page = Player.Wait<MultiRankMatchRewardPage>();
+
+        var rows = ((GameObject)Scenes.Get(page, "_rewardParent")).GetComponentsInChildren<RankMatchRankRewardItem>();
+        Assert.Equal(new[] { "ジェム x1000", "ジェム x500", "ジェム x50", "ジェム x300" },
+            rows.Select(r => ((System.Collections.Generic.List<GameObject>)Scenes.Get(r, "rewardList"))[0].GetComponentInChildren<Text>().text));
+
+        var tabs = (System.Collections.Generic.List<UI_Tab>)Scenes.Get(Scenes.Get(page, "_tab"), "_list");
+        tabs[1].button.onClick.Invoke();
+        EngineHost.Step();
+        var items = ((InfiniteScrollEx)Scenes.Get(page, "_scrollPointReward")).GetComponentsInChildren<RankMatchPointRewardItem>();
+        Assert.Equal(new[] { ("30pt以上で獲得", true), ("100pt以上で獲得", true), ("300pt以上で獲得", false) },
+            items.Select(i => (((Text)Scenes.Get(i, "_pointText")).text, ((GameObject)Scenes.Get(i, "_getIcon")).activeSelf)));
+        Assert.Equal("180pt", ((Text)Scenes.Get(page, "_nextPoint")).text);
+    }
+
+    [Fact]
+    public void ReplayPageOpensAndGoesBack()
+    {
+        using var server = StartTests.Boot();
+        Journey.ToHome(server, 1000, Log);
+        Journey.TapMenu(Journey.ToMultiTop(), "_replay");
+        Player.Wait<MultiReplayPage>();
+        Journey.Back();
+        Player.Wait<MultiTopPage>();
+        Assert.Null(Player.Find<MultiReplayPage>());
+    }
 }
