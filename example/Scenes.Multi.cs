@@ -12,6 +12,14 @@ public static partial class Scenes
         Add<PhotonManager>();
     });
 
+    /// <summary>The Photon test screen's scene: the managers, the Photon manager and the test panel.</summary>
+    private static void RegisterPhotonTestScene() => EngineHost.RegisterScene("PhotonTest", () =>
+    {
+        Managers(Page.UnSpecified);
+        Add<PhotonManager>();
+        Add<PhotonManagerTest>();
+    });
+
     /// <summary>The RPC prefab: one GameObject holding a PhotonView and the MessageRPCView, instantiated in Awake.</summary>
     private static void Wire(PhotonManager manager)
     {

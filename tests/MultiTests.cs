@@ -109,4 +109,116 @@ public class MultiTests
         Player.Wait<MultiTopPage>();
         Assert.Null(Player.Find<MultiReplayPage>());
     }
+
+    [Fact]
+    public void FriendMatchCallsTheFriendIntoTheirRoomAndCreatesTheBattle()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        var rival = new Rival(server, "ライバル");
+        me.Follows.Add(rival.Player.PlayerId);
+        rival.Player.Follows.Add(me.PlayerId);
+        Journey.TapMenu(Journey.ToMultiTop(), "_friend");
+        Player.Wait<MultiRoomPage>();
+        var friend = Player.Find<MultiFriendItem>();
+        Assert.Equal("ライバル", ((Text)Scenes.Get(friend, "_name")).text);
+
+        Player.Tap(friend, "_submit");
+        Player.Wait<MultiMatchingDialog>();
+        Assert.Contains(me.PlayerId, rival.Player.FriendCalls);
+        var key = $"friend_{me.PlayerId}_{rival.Player.PlayerId}";
+        Player.Until(() => rival.Peer.GetRoomList().Any(r => r.Name == key), "the friend room " + key);
+        Assert.True(rival.Peer.JoinRoom(key));
+        rival.Send("Prepare");
+        rival.Await("Ready");
+        rival.Send("Start_" + rival.Player.PlayerId);
+
+        var scene = rival.Await("SceneChange");
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        var battle = server.Battles.Values.Single();
+        Assert.Equal(("SceneChange_" + battle.Id, battle.Id, 13), (scene, UserDataRepository.Instance.battleId, battle.Type));
+        Assert.Empty(rival.Player.FriendCalls);
+    }
+
+    [Fact]
+    public void RoomMatchSharesTheCodeHostsTheRoomAndCreatesTheBattle()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        Journey.TapMenu(Journey.ToMultiTop(), "_room");
+        var page = Player.Wait<MultiRoomPage>();
+        Player.Type(page, "_roomId", "4321");
+        Player.Tap(page, "_copy");
+        Player.Tap(page, "_line");
+        Player.Tap(page, "_twitter");
+        Assert.Equal("4321", UniClipboard.GetText());
+        Assert.Equal(2, EngineHost.OpenedUrls.Count(u => (u.StartsWith("http://line.me/") || u.StartsWith("http://twitter.com/share")) && u.Contains("4321")));
+        Player.Tap(page, "_start");
+        Player.Wait<MultiMatchingDialog>();
+        var rival = new Rival(server, "ライバル");
+        Player.Until(() => rival.Peer.JoinRoom("4321"), "the room 4321");
+        rival.Send("Prepare");
+        rival.Await("Ready");
+        rival.Send("Start_" + rival.Player.PlayerId);
+
+        var scene = rival.Await("SceneChange");
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        var battle = server.Battles.Values.Single();
+        Assert.Equal(("SceneChange_" + battle.Id, battle.Id, 12), (scene, UserDataRepository.Instance.battleId, battle.Type));
+        Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, battle.PlayerIds);
+    }
+
+    [Fact]
+    public void RankMatchJoinsAWaitingRoomOnlyWithinItsTierRangeAndShowsTheOpponent()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        var rival = new Rival(server, "ライバル");
+        rival.Peer.CreateRoom("waiting", new RoomOptions { MaxPlayers = 2, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable { { "match_type", "ranked" }, { "tier", 2 } },
+            CustomRoomPropertiesForLobby = new[] { "match_type", "tier" } });
+        Journey.TapMenu(Journey.ToMultiTop(), "_rank");
+        Player.Tap(Player.Wait<MultiRankMatchPage>(), "_start");
+        var matching = Player.Wait<MultiMatchingDialog>();
+
+        Player.Until(() => PhotonNetwork.room != null, "a room");
+        Assert.NotEqual("waiting", PhotonNetwork.room.Name);
+        rival.Await("Prepare");
+        Assert.Equal("waiting", PhotonNetwork.room.Name);
+        rival.Send($"Ready_{rival.Player.PlayerId}_{rival.Player.PartnerId}_{rival.Player.LeaderCardId}");
+        Player.Until(() => ((GameObject)Scenes.Get(matching, "_enemyInfo")).activeSelf, "the opponent shown");
+        Assert.Equal("Start_" + me.PlayerId, rival.Await("Start"));
+
+        var battle = server.CreateBattle(rival.Player, 11, me.PlayerId, 1);
+        rival.Send("SceneChange_" + battle.Id);
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        Assert.Equal((battle.Id, rival.Player.PlayerId), (UserDataRepository.Instance.battleId, UserDataRepository.Instance.battleEnemyPid));
+    }
+
+    [Fact]
+    public void PhotonTestScreenButtonsConnectHostAndMessageAndTimeTheTurnEnd()
+    {
+        using var server = StartTests.Boot();
+        EngineHost.LoadScene("PhotonTest");
+        void Tap(string button, int nth = 0) { EngineHost.Step(); EngineHost.TapGuiButton(button, nth); EngineHost.Step(); }
+        bool Logged(string text) => EngineHost.Logs.Any(l => l.Contains(text));
+
+        Tap("Connect");
+        Player.Until(() => PhotonManager.Instance.IsReady(), "Photon ready");
+        Tap("Create Friend Room");
+        var rival = new Rival(server, "ライバル");
+        Player.Until(() => rival.Peer.JoinRoom("hogehoge"), "the friend room hogehoge");
+        Assert.Equal("friend", PhotonNetwork.room.CustomProperties["match_type"]);
+        Tap("Send Message Test");
+        Assert.Equal("Prepare", rival.Await("Prepare"));
+        Assert.StartsWith("Ready_", rival.Await("Ready"));
+        Tap("Dump Info");
+        Assert.True(Logged("hogehoge") && Logged("is Master ? True"));
+
+        Tap("CoroutineTest", 0);
+        Tap("CoroutineTest", 1);
+        Assert.True(Logged("Start Turn End Success"));
+        Tap("CoroutineTest", 0);
+        Player.Until(() => Logged("Start Turn End Failed"), "the turn end to fail after its retries");
+        Assert.Equal(3, EngineHost.Logs.Count(l => l.Contains("リトライ処理を開始します")));
+    }
 }

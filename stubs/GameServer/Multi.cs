@@ -219,7 +219,7 @@ namespace GameServerStandIn
 
         // A player as a friend row: their commons, the relation to the viewer (0 none, 1 followed by the viewer,
         // 2 following the viewer, 3 both), their last login, whether they called the viewer, and their rank-match
-        // title and rank in the current event.
+        // title, rank and rank image in the current event.
         JObject FriendRow(Player viewer, Player o)
         {
             var row = o.Commons();
@@ -230,6 +230,7 @@ namespace GameServerStandIn
             var status = ev == null ? null : RankStatus(o, ev.Id);
             row["title"] = status?["title"] ?? "";
             row["rank"] = status?["rank"] ?? "";
+            if (status != null) row["rank_img_path"] = (string)row["title"] == "GOD" ? "Rank/GOD.png" : $"Rank/{row["title"]}_{row["rank"]}.png";
             return row;
         }
     }

@@ -386,9 +386,18 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static bool enabled { get; set; } = true;
         public static GUISkin skin { get; } = new GUISkin();
-        public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
-        public static bool Button(Rect position, GUIContent content) => false;
+        public static bool Button(Rect position, string text) => Pressed(position, text);
+        public static bool Button(Rect position, string text, GUIStyle style) => Pressed(position, text);
+        public static bool Button(Rect position, GUIContent content) => Pressed(position, content?.text);
+        // The buttons drawn in the last OnGUI pass, and a tap the host put at a point for the next pass.
+        internal static readonly List<(string text, Rect rect)> drawn = new List<(string, Rect)>();
+        internal static Vector2? tap;
+        static bool Pressed(Rect position, string text)
+        {
+            drawn.Add((text, position));
+            if (tap is Vector2 p && position.Contains(p)) { tap = null; return true; }
+            return false;
+        }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, string text) { }

@@ -36,6 +36,8 @@ namespace UnityEngine
         public static void Reset() => Engine.Reset();
         // Work in flight outside the frame loop (HTTP...): while any is pending, Step waits up to deltaTime of real time for it.
         public static void TrackTask(System.Threading.Tasks.Task task) { lock (Engine.pending) Engine.pending.Add(task); }
+        // Taps the nth OnGUI button of that label drawn in the last frame; it reports the press in the next frame's OnGUI.
+        public static void TapGuiButton(string text, int nth = 0) => GUI.tap = GUI.drawn.Where(b => b.text == text).ElementAt(nth).rect.center;
     }
 
     internal sealed class InvokeEntry { public MonoBehaviour target; public string method; public float time, repeat; }
@@ -390,6 +392,9 @@ namespace UnityEngine
                 if (!inv.target.destroyed && inv.target.isActiveAndEnabled) { var m = inv.target.GetType().GetMethod(inv.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null); if (m != null) Call(inv.target, m); }
             }
             foreach (var mb in live) if (mb.started && mb.onEnabled && !mb.destroyed) { var m = FindMethod(mb.GetType(), "LateUpdate"); if (m != null) Call(mb, m); }
+            GUI.drawn.Clear();
+            foreach (var mb in live) if (mb.started && mb.onEnabled && !mb.destroyed) { var m = FindMethod(mb.GetType(), "OnGUI"); if (m != null) Call(mb, m); }
+            GUI.tap = null;
             RunCoroutines(true);
             coroutines.RemoveAll(c => c.done);
             var due = destroyQueue.Where(d => d.time <= Time.time).ToList();
