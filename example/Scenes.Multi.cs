@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using Battle.Network;
 using UnityEngine;
 using UnityEngine.UI;
@@ -60,7 +62,7 @@ public static partial class Scenes
     {
         Parts(Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward"), "_pointText", "_itemName", "_getIcon");
         var tabs = Child(page.transform, "Tab", typeof(UI_TabGroup));
-        var list = new System.Collections.Generic.List<UI_Tab>();
+        var list = new List<UI_Tab>();
         for (var i = 0; i < 2; i++)
         {
             var tab = (UI_Tab)Child(tabs.transform, "Tab" + i, typeof(UI_Tab));
@@ -73,7 +75,7 @@ public static partial class Scenes
         Set(tabs, "_list", list);
         Set(page, "_tab", tabs);
         var proto = (RankMatchRankRewardItem)Child(page.transform, "RewardProto", typeof(RankMatchRankRewardItem));
-        var rewards = new System.Collections.Generic.List<GameObject>();
+        var rewards = new List<GameObject>();
         for (var i = 0; i < 3; i++)
         {
             var reward = new GameObject("Reward" + i, typeof(Image));
@@ -103,7 +105,7 @@ public static partial class Scenes
     {
         foreach (var field in fields)
         {
-            var type = item.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType;
+            var type = item.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
             var part = new GameObject(field);
             part.transform.SetParent(item.transform);
             if (type == typeof(GameObject)) { Set(item, field, part); continue; }

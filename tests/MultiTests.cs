@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Battle.Network;
 using UnityEngine;
@@ -87,9 +88,9 @@ public class MultiTests
 
         var rows = ((GameObject)Scenes.Get(page, "_rewardParent")).GetComponentsInChildren<RankMatchRankRewardItem>();
         Assert.Equal(new[] { "ジェム x1000", "ジェム x500", "ジェム x50", "ジェム x300" },
-            rows.Select(r => ((System.Collections.Generic.List<GameObject>)Scenes.Get(r, "rewardList"))[0].GetComponentInChildren<Text>().text));
+            rows.Select(r => ((List<GameObject>)Scenes.Get(r, "rewardList"))[0].GetComponentInChildren<Text>().text));
 
-        var tabs = (System.Collections.Generic.List<UI_Tab>)Scenes.Get(Scenes.Get(page, "_tab"), "_list");
+        var tabs = (List<UI_Tab>)Scenes.Get(Scenes.Get(page, "_tab"), "_list");
         tabs[1].button.onClick.Invoke();
         EngineHost.Step();
         var items = ((InfiniteScrollEx)Scenes.Get(page, "_scrollPointReward")).GetComponentsInChildren<RankMatchPointRewardItem>();
