@@ -4,9 +4,9 @@ using UnityEngine;
 public static partial class Journey
 {
     /// <summary>A new player taken through the tutorial's start and download, then, past the tutorial (step 10), to the Home page.</summary>
-    public static HomePage HomeAtStep10(GameServerStandIn.GameServer server, Action<string> log)
+    public static HomePage HomeAtStep10(GameServerStandIn.GameServer server, Action<string> log, bool newPlayer = true)
     {
-        NewPlayer("ミナト", log);
+        if (newPlayer) NewPlayer("ミナト", log);
         // The tutorial's story, battle and window would move the player on; the stand-in's state stands in for them.
         server.Players[PlayerPrefs.GetString("prefix_playerprefs_uuid")].Tutorial = 4;
         EngineHost.LoadScene("Title");

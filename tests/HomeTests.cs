@@ -32,7 +32,8 @@ public class HomeTests
 
         // Home again reads a new summary: the badges, and the notices of a new mission and of a friend's call.
         var player = server.Players.Values.Single();
-        (player.UnopenPresents, player.NewMissions, player.RewardMissions, player.FriendCall) = (2, new() { 7 }, new() { 8, 9 }, 1);
+        (player.UnopenPresents, player.NewMissions, player.RewardMissions) = (2, new() { 7 }, new() { 8, 9 });
+        player.FriendCalls.Add("100000099");
         Player.Tap(footer, "_home");
         Player.Wait<HomePage>();
         Assert.Equal(("2", "3"), (Text(home, "_presentNum"), Text(home, "_missionNum")));

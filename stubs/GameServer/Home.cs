@@ -12,7 +12,7 @@ namespace GameServerStandIn
 {
     public partial class Player
     {
-        public int UnopenPresents, FriendCall;                                     // presents not yet opened; friends calling to a match
+        public int UnopenPresents;                                                 // presents not yet opened
         public List<int> NewMissions = new List<int>(), RewardMissions = new List<int>(); // missions new, or with a reward waiting
         public HashSet<int> Titles = new HashSet<int>();                            // titles won; those of reward group 0 every player holds
         public SortedSet<DateTime> LoginDays = new SortedSet<DateTime>();           // days with a login
@@ -61,7 +61,7 @@ namespace GameServerStandIn
 
         JObject Home(Player p) => new JObject
         {
-            ["unopen_presents"] = p.UnopenPresents, ["friend_call"] = p.FriendCall,
+            ["unopen_presents"] = p.UnopenPresents, ["friend_call"] = p.FriendCalls.Count,
             ["solo_new_stories"] = new JArray(OpenQuests(p)), ["partner_new_stories"] = new JArray(OpenPartnerQuests(p)),
             ["new_mission"] = new JArray(p.NewMissions), ["reward_mission"] = new JArray(p.RewardMissions), ["banner"] = Banners,
         };
