@@ -170,9 +170,12 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && curDown;
         public static bool GetMouseButtonDown(int button) => button == 0 && curDown && !prevDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && !curDown && prevDown;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static Touch[] touches => new Touch[0];
+        // The host's pointer is also the one finger: pressed it is a touch, and in the frame it lifts the touch ends.
+        public static int touchCount => curDown || prevDown ? 1 : 0;
+        public static Touch GetTouch(int index) => index < touchCount
+            ? new Touch { position = mousePosition, tapCount = 1, phase = !curDown ? TouchPhase.Ended : prevDown ? TouchPhase.Stationary : TouchPhase.Began }
+            : throw new ArgumentException("Index out of bounds.");
+        public static Touch[] touches => touchCount == 0 ? new Touch[0] : new[] { GetTouch(0) };
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchSupported => false;
         public static bool mousePresent => true;

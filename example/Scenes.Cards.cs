@@ -1,0 +1,247 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The card, deck, power-up, trade and partner pages and dialogs of the Home scene, with the parts their prefabs hold:
+/// scrolls with their row templates, card cells, tabs, toggles and the card detail pages.
+/// </summary>
+public static partial class Scenes
+{
+    static readonly List<Component> cardDetailUsers = new List<Component>(); // pages that hold the scene's CardDetailDialog
+
+    /// <summary>The footer that opens the card menu; the Home page's badge numbers, each inside its badge (unless the Home
+    /// hub's own wiring has set these).</summary>
+    static void Wire(CardTopPage page)
+    {
+        if (UnityEngine.Object.FindObjectOfType<FooterParts>() == null) Add<FooterParts>();
+        var home = page.transform.parent.Find("HomePage").GetComponent<HomePage>();
+        foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" })
+            if (Get(home, badge) == null) Set(home, badge, CardParts.Part<Text>(CardParts.Part<Image>(home, badge + "Badge"), "Num"));
+    }
+
+    static void Wire(CardListPage page)
+    {
+        Set(page, "_scroll", CardParts.Scroll<CardItemGroupCardListPage>(page, row => CardParts.Cells<CardItemScrollable>(row, 5)));
+        CardParts.Switch(page, "_filter");
+        CardParts.Switch(page, "_sort");
+    }
+
+    static void Wire(SortFilterDialog dialog)
+    {
+        Set(dialog, "_ui", CardParts.Tabs(dialog, "_ui", 2));
+        Set(dialog, "_category", CardParts.Tabs(dialog, "_category", Enum.GetValues(typeof(SortCategory)).Length));
+        Set(dialog, "_order", CardParts.Tabs(dialog, "_order", 2));
+        // One toggle per key: elements 1-6 and races 1-8 (keyed from 0), costs 0-9, rarities 1-4, levels 0-4.
+        foreach (var (field, count) in new[] { ("_element", 6), ("_race", 8), ("_cost", 10), ("_rare", 4), ("_level", 5) })
+            Set(dialog, field, Enumerable.Range(0, count).Select(i => CardParts.Part<UI_ToggleOneButton>(dialog, field + i)).ToArray());
+    }
+
+    static void Wire(CardDetailDialog dialog)
+    {
+        foreach (var user in cardDetailUsers) Set(user, "_dialog", dialog);
+        cardDetailUsers.Clear();
+
+        // A paging view over a one-row recycling grid; each page holds a CardItemDetailElement.
+        var view = CardParts.Part<PagingView>(dialog, "Paging");
+        var scroll = CardParts.Part<ScrollRect>(view, "Scroll");
+        ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 800);
+        scroll.vertical = false;
+        var grid = CardParts.Part<GridLayoutGroupEx>(scroll, "Content");
+        grid.layoutGroup = grid.GetComponent<GridLayoutGroup>();
+        grid.layoutGroup.constraint = GridLayoutGroup.Constraint.FixedRowCount;
+        grid.layoutGroup.constraintCount = 1;
+        grid.layoutGroup.cellSize = new Vector2(600, 800);
+        grid.scrollRect = scroll;
+        scroll.content = (RectTransform)grid.transform;
+        var cell = CardParts.Part<LayoutElementEx>(dialog, "Page");
+        cell.panel = CardParts.Part<RectTransform>(cell, "Panel").gameObject;
+        var element = CardParts.Part<CardItemDetailElement>(cell.panel.transform, "Element");
+        Set(element, "_parent", dialog);
+        Set(element, "_cardDetail", CardParts.Own(CardParts.Part<CardItemDetail>(element, "Detail")));
+        foreach (var button in new[] { "_leader", "_voice", "_deckEdit" }) CardParts.Switch(element, button);
+        var levels = CardParts.Part<RectTransform>(element, "Levels");
+        // One button per level of a card line: every line in the master data has two.
+        Set(element, "_levelButtons", Enumerable.Range(0, 2).Select(i => CardParts.Switch(levels, null, "Level" + i)).ToArray());
+        CardParts.Own(element);
+        cell.gameObject.SetActive(false);
+        grid.container = cell;
+        var paging = scroll.gameObject.AddComponent<ScrollRectPaging>();
+        paging.scrollRect = scroll;
+        paging.layoutGroupEx = grid;
+        paging.onPageChanged.AddListener(dialog.OnValueChanged);
+        view.layoutGroupPage = grid;
+        view.scrollRectPaging = paging;
+        Set(dialog, "_pagingView", view);
+        // The pool of pages, each refreshed by its own element (the prefab's listener).
+        grid.Initialize();
+        foreach (var page in grid.elements) page.onRefresh.AddListener(page.GetComponentInChildren<CardItemDetailElement>(true).OnRefreshElement);
+    }
+
+    static void Wire(CardPowerupPage page)
+    {
+        Set(page, "_deckArea", CardParts.Part<CardItemDropAreaEditingDeck>(page, "DropArea"));
+        Set(page, "_baseCard", CardParts.Own(CardParts.Part<CardItemScrollable>(page, "BaseCard")));
+        Set(page, "_materialCard", CardParts.Own(CardParts.Part<CardItemScrollable>(page, "MaterialCard")));
+        Set(page, "_parent", CardParts.Part<RectTransform>(page, "Materials").gameObject);
+        var proto = CardParts.Draggable(page, page.transform, CardItemDraggable.OpenDisplayType.Powerup, CardParts.Lifted(page));
+        proto.gameObject.SetActive(false);
+        Set(page, "_cardItemProto", proto.gameObject);
+        var effect = CardParts.Part<PowerupEffectController>(page, "Effect");
+        foreach (var card in new[] { "_baseCard", "_materialCard", "_resultCard" }) Set(effect, card, CardParts.Own(CardParts.Part<CardItemDetail>(effect, card)));
+        effect.gameObject.SetActive(false);
+        Set(page, "powerupEffectController", effect);
+    }
+
+    static void Wire(CardPowerupDialog dialog) => Set(dialog, "_cardItem", CardParts.Own(CardParts.Part<CardItemScrollable>(dialog, "Card")));
+
+    static void Wire(CardTradePage page) => CardParts.Live2D();
+
+    static void Wire(DeckTopPage page) => Set(page, "_scroll", CardParts.Scroll<DeckItem>(page, row => { }));
+
+    static void Wire(DeckDialog dialog) => Set(dialog, "_scroll", CardParts.Scroll<CardSleeveItem>(dialog, row => Set(row, "dialog", dialog)));
+
+    static void Wire(DeckDetailPage page)
+    {
+        Set(page, "_parent", CardParts.Part<RectTransform>(page, "Cards").gameObject);
+        var proto = CardParts.Own(CardParts.Part<CardItemScrollable>(page, "CardProto"));
+        proto.gameObject.SetActive(false);
+        Set(page, "_cardItemProto", proto.gameObject);
+        CardParts.Switch(page, "_use");
+        cardDetailUsers.Add(page);
+    }
+
+    static void Wire(DeckEditPage page)
+    {
+        // The deck sits above the collection: collection cards are pulled up into the deck, deck cards down out of it.
+        Set(page, "_deckArea", CardParts.Part<CardItemDropAreaEditingDeck>(page, "DeckArea"));
+        Set(page, "_listArea", CardParts.Part<CardItemDropAreaEditingCard>(page, "ListArea"));
+        var lifted = CardParts.Lifted(page);
+        Set(page, "_deckList", CardParts.Scroll<CardItemGroupEditingDeck>(page, row =>
+        {
+            for (int i = 0; i < 2; i++) CardParts.Draggable(page, row.transform, CardItemDraggable.OpenDisplayType.DeckEditOut, lifted);
+        }));
+        Set(page, "_cardList", CardParts.Scroll<CardItemGroupEditingCard>(page, row =>
+        {
+            for (int i = 0; i < 2; i++) CardParts.Draggable(page, row.transform, CardItemDraggable.OpenDisplayType.DeckEditIn, lifted);
+        }));
+        CardParts.Switch(page, "_filter");
+        CardParts.Switch(page, "_sort");
+        cardDetailUsers.Add(page);
+    }
+
+    static void Wire(SoloPartnerPage page)
+    {
+        CardParts.Live2D();
+        Set(page, "_scroll", CardParts.Scroll<PartnerOrCostumeItem>(page, row => { }));
+        Set(page, "_tab", CardParts.Tabs(page, "_tab", 2));
+        Set(page, "_fullScreenComponents", new UI_FullScreenHelperBase[] { CardParts.Part<UI_FullScreenUIHelper>(page, "Panel") });
+    }
+}
+
+/// <summary>The parts of the card pages' prefabs.</summary>
+static class CardParts
+{
+    public static T Part<T>(Component owner, string name) where T : Component => (T)Part(owner, name, typeof(T));
+
+    static Component Part(Component owner, string name, Type type)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(owner.transform, false);
+        return go.GetComponent(type) ?? go.AddComponent(type);
+    }
+
+    /// <summary>Fills a part's empty object, button, image and text references with its own children (a text inside
+    /// its own badge), so that each copy of it carries its own.</summary>
+    public static T Own<T>(T part) where T : Component
+    {
+        for (var type = part.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.GetValue(part) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                if (f.FieldType == typeof(GameObject)) f.SetValue(part, Part<RectTransform>(part, f.Name).gameObject);
+                else if (f.FieldType == typeof(Text)) f.SetValue(part, Part<Text>(Part<Image>(part, f.Name + "Badge"), f.Name));
+                else if (f.FieldType == typeof(Button) || f.FieldType == typeof(Image) || f.FieldType == typeof(RawImage)) f.SetValue(part, Part(part, f.Name, f.FieldType));
+            }
+        return part;
+    }
+
+    /// <summary>A button that switches its sprite, set into the owner's field (or only made when field is null).</summary>
+    public static Button Switch(Component owner, string field, string name = null)
+    {
+        var button = Part<Button>(owner, name ?? field);
+        button.gameObject.AddComponent<UI_SpriteSwitch>();
+        if (field != null) Scenes.Set(owner, field, button);
+        return button;
+    }
+
+    /// <summary>A ScrollRect whose content is an InfiniteScrollEx cloning a row template.</summary>
+    public static InfiniteScrollEx Scroll<TRow>(Component owner, Action<TRow> fill) where TRow : Component
+    {
+        var view = Part<ScrollRect>(owner, "Scroll");
+        var content = Part<InfiniteScrollEx>(view, "Content");
+        content.GetComponent<ItemControllerLimitedEx>().max = 0;
+        var row = Part<TRow>(content, "Row");
+        fill(row);
+        Own(row);
+        content.itemBase = (RectTransform)row.transform;
+        return content;
+    }
+
+    public static void Cells<T>(Component row, int count) where T : CardItemBase
+    {
+        for (int i = 0; i < count; i++) Own(Part<T>(row, "Card" + i));
+    }
+
+    public static UI_TabGroup Tabs(Component owner, string name, int count)
+    {
+        var group = Part<UI_TabGroup>(owner, name);
+        Scenes.Set(group, "_list", Enumerable.Range(0, count).Select(i =>
+        {
+            var tab = Part<UI_Tab>(group, "Tab" + i);
+            tab.button = Part<Button>(tab, "Button");
+            tab.button.image = tab.button.gameObject.AddComponent<Image>();
+            return tab;
+        }).ToList());
+        return group;
+    }
+
+    /// <summary>The lifted copy's template, shown while a card is dragged.</summary>
+    public static GameObject Lifted(Component page)
+    {
+        var lifted = Own(Part<CardItemDroppable>(page, "Lifted")).gameObject;
+        lifted.SetActive(false);
+        return lifted;
+    }
+
+    public static CardItemDraggable Draggable(Component page, Transform parent, CardItemDraggable.OpenDisplayType type, GameObject lifted)
+    {
+        var go = new GameObject("Card");
+        go.transform.SetParent(parent, false);
+        var card = go.AddComponent<CardItemDraggable>();
+        Scenes.Set(card, "_openDisplayType", type);
+        Scenes.Set(card, "_parent", page.gameObject);
+        Scenes.Set(card, "_droppableItemProto", lifted);
+        return Own(card);
+    }
+
+    /// <summary>The Live2D character objects of the Home scene, unless the scene has them already; the shop's three
+    /// lines (two greetings, then leaving).</summary>
+    public static void Live2D()
+    {
+        if (UnityEngine.Object.FindObjectOfType<L2DCrossFade>() == null)
+        {
+            var fade = Scenes.Add<L2DCrossFade>();
+            fade.uGUIRawMaster = Part<RawImage>(fade, "RawMaster").gameObject;
+            fade.uGUIRawShadow = Part<RawImage>(fade, "RawShadow").gameObject;
+            Scenes.Set(fade, "resMasterMat", new[] { new Material((Shader)null) });
+            Scenes.Add<L2DCameraCtrl>();
+        }
+        if (UnityEngine.Object.FindObjectOfType<L2DDraw>() == null) Scenes.Add<L2DDraw>();
+        var draw = UnityEngine.Object.FindObjectOfType<L2DDraw>();
+        if (Scenes.Get(draw, "shopVoices") == null) Scenes.Set(draw, "shopVoices", new[] { "Shop_Hello", "Shop_Welcome", "Shop_Bye" });
+    }
+}
