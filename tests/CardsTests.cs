@@ -39,4 +39,61 @@ public class CardsTests
         var page = view.GetComponentsInChildren<LayoutElementEx>().Single(e => e.index == 2);
         Assert.Equal("影の悪魔", ((Text)Scenes.Get(page.GetComponentInChildren<CardItemDetail>(), "_name")).text);
     }
+
+    [Fact]
+    public void PowerUpUsesAFreeCopyAndRaisesTheCard()
+    {
+        using var server = StartTests.Boot();
+        var player = Journey.CardsHome(server, _ => { });
+        Journey.CardMenu("_powerUp");
+        var list = Player.Wait<CardListPage>();
+        // Card 1: three copies in the first deck (marked used), one free.
+        var used = list.GetComponentsInChildren<CardItemScrollable>().Single(c => c.evolutionsModel.CardId == 1 && c.evolutionsModel.UsedNum == 3);
+        Player.Tap(used, "_button");
+        var page = Player.Wait<CardPowerupPage>();
+        var material = ((GameObject)Scenes.Get(page, "_parent")).GetComponentsInChildren<CardItemDraggable>().Single();
+        Assert.Equal((1, 1), (material.evolutionsModel.CardId, material.evolutionsModel.Num));
+        Journey.Drag(material, (Component)Scenes.Get(page, "_deckArea"), new Vector2(0, 80));
+        Assert.True(((Button)Scenes.Get(page, "_powerup")).enabled);
+
+        Player.Tap(page, "_powerup");
+        Player.Tap(Player.Wait<DoubleDialog>(), "_submit"); // the material is Lv2 or more
+        Player.Until(() => Player.Find<PowerupEffectController>() != null, "the power-up effect");
+        Journey.TapScreen();
+        var result = Player.Wait<CardPowerupDialog>();
+        Assert.Equal(2, result.GetComponentInChildren<CardItemScrollable>().masterModel.CardId);
+        Assert.Equal((2, 1), (player.Collection[1], player.Collection[2]));
+        Assert.Equal(new[] { 1, 1, 2 }, player.Decks[0].Cards.Where(c => c <= 2).OrderBy(c => c));
+
+        Player.Tap(result, "_cancel");
+        Player.Wait<CardPowerupPage>();
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        Player.Wait<CardListPage>();
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        Player.Tap((Component)Scenes.Get(Player.Wait<CardTopPage>(), "_cardList"), "_button");
+        list = Player.Wait<CardListPage>();
+        var raised = list.GetComponentsInChildren<CardItemScrollable>().Single(c => c.masterModel.CardId == 2);
+        Assert.Equal("x1", ((Text)Scenes.Get(raised, "_num")).text);
+    }
+
+    // Nothing links to the trade page and its buttons do nothing: it is opened as UIManager would be asked to.
+    [Fact]
+    public void TradePageTalksInShopMode()
+    {
+        using var server = StartTests.Boot();
+        Journey.CardsHome(server, _ => { });
+        UIManager.Instance.ShowPage(Page.CardTrade);
+        Player.Wait<CardTradePage>();
+        Assert.True(HutongGames.PlayMaker.Actions.L2DSelectAndPlay.isShopMode);
+        Assert.Equal("Doctor_1", Scenes.Get(L2DDraw.Instance, "loadedName"));
+        var shop = Object.FindObjectsOfType<CriAtomSource>().Single(s => s.cueSheet == Assets.CRISoundPlayer.ShopCueSheet);
+        Assert.Contains(shop.cueName, new[] { "Shop_Hello", "Shop_Welcome" });
+
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        Player.Until(() => shop.cueName == "Shop_Bye", "the leaving line");
+        foreach (var line in shop.playbacks.ToArray()) line.Stop(); // the line ends
+        Player.Wait<HomePage>();
+        Assert.False(HutongGames.PlayMaker.Actions.L2DSelectAndPlay.isShopMode);
+        Assert.Equal("live2d/partner_001", Scenes.Get(L2DDraw.Instance, "loadedName"));
+    }
 }

@@ -84,6 +84,7 @@ namespace Live2D.Cubism.Framework.Json
 
             var name = string.IsNullOrEmpty(Moc) ? "CubismModel" : System.IO.Path.GetFileNameWithoutExtension(Moc);
             var go = new GameObject(name);
+            new GameObject("Drawables").transform.SetParent(go.transform); // the drawables' holder, as a built model has
             var model = go.AddComponent<CubismModel>();
             model.MocBytes = moc;
             model.Textures = textures;
