@@ -96,4 +96,83 @@ public class CardsTests
         Assert.False(HutongGames.PlayMaker.Actions.L2DSelectAndPlay.isShopMode);
         Assert.Equal("live2d/partner_001", Scenes.Get(L2DDraw.Instance, "loadedName"));
     }
+
+    static CardItemDraggable Cell(DeckEditPage page, string list, int cardId) =>
+        ((Component)Scenes.Get(page, list)).GetComponentsInChildren<CardItemDraggable>().First(c => c.userModel.CardId == cardId);
+
+    [Fact]
+    public void DecksAreEditedAndComeBack()
+    {
+        using var server = StartTests.Boot();
+        var player = Journey.CardsHome(server, _ => { });
+        Journey.CardMenu("_deck");
+        var rows = Player.Wait<DeckTopPage>().GetComponentsInChildren<DeckItem>();
+        Assert.Equal(new[] { true, false, false }, rows.Select(r => ((GameObject)Scenes.Get(r, "_use")).activeSelf));
+
+        // The first deck's sleeve.
+        Player.Tap(rows[0], "_setup");
+        var sleeves = Player.Wait<DeckDialog>();
+        Player.Tap(sleeves.GetComponentsInChildren<CardSleeveItem>()[1], "_submit");
+        Player.Until(() => ((Text)Scenes.Get(sleeves, "_cardSleeveName")).text == "星空スリーブ", "the sleeve saved");
+        Player.Tap(sleeves, "_cancel");
+        Player.Until(() => ((Text)Scenes.Get(rows[0], "_cardSleeveText")).text == "星空スリーブ", "the sleeve shown");
+
+        // The second deck: renamed, then filled by dragging cards in and out.
+        Player.Tap(rows[1], "_detail");
+        var detail = Player.Wait<DeckDetailPage>();
+        Player.Tap(detail, "_changeName");
+        var input = Player.Wait<InputDialog>();
+        Player.Type(input, "_input", "速攻");
+        Player.Tap(input, "_submit");
+        Player.Until(() => ((Text)Scenes.Get(detail, "_deckName")).text == "速攻", "the name saved");
+        Player.Tap(Player.Wait<DeckDetailPage>(), "_freeEdit");
+        var edit = Player.Wait<DeckEditPage>();
+        var deckArea = (Component)Scenes.Get(edit, "_deckArea");
+        var listArea = (Component)Scenes.Get(edit, "_listArea");
+        foreach (var id in new[] { 9, 4, 4 }) Journey.Drag(Cell(edit, "_cardList", id), deckArea, new Vector2(0, 80));
+        Assert.Equal(("9,4,4", 9), (UserDataRepository.Instance.editingDeck.Cards, UserDataRepository.Instance.editingDeck.LeaderCardId));
+        Journey.Drag(Cell(edit, "_deckList", 9), listArea, new Vector2(0, -80)); // the leader's last copy leaves
+        Assert.Equal(("4,4", 4), (UserDataRepository.Instance.editingDeck.Cards, UserDataRepository.Instance.editingDeck.LeaderCardId));
+        Player.Tap(edit, "_save");
+        Player.Tap(Player.Wait<DeckSetDialog>(), "_yes");
+        Player.Until(() => player.DeckId == 2 && UserDataRepository.Instance.common.DeckId == 2, "the deck in use");
+        Assert.Equal(("4,4", 4), (string.Join(",", player.Decks[1].Cards), player.Decks[1].LeaderCardId));
+        Player.Tap(edit, "_all");
+        Player.Tap(edit, "_save");
+        Player.Tap(Player.Wait<SingleDialog>(), "_cancel");
+        Player.Until(() => player.Decks[1].Cards.Count == 0 && player.Decks[1].LeaderCardId == 0, "the emptied deck saved");
+
+        // Auto-built: each rule's order, led by its first card.
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        detail = Player.Wait<DeckDetailPage>();
+        foreach (var (button, leader) in new[] { ("_balance", 1), ("_assist", 3), ("_power", 9) })
+        {
+            Player.Tap(detail, "_autoEdit");
+            Player.Tap(Player.Wait<DeckAutoDialog>(), button);
+            Player.Until(() => player.Decks[1].LeaderCardId == leader && Shown(detail).FirstOrDefault() == leader, "the deck built by " + button);
+            Assert.Equal(15, player.Decks[1].Cards.Count);
+        }
+        Assert.Equal(new[] { 9, 9, 9, 4, 4, 4, 3, 3, 3, 7, 7, 7, 1, 1, 1 }, player.Decks[1].Cards);
+
+        // The leader chosen in the card detail.
+        EngineHost.Step();
+        Player.Tap(detail.GetComponentsInChildren<CardItemScrollable>().First(c => c.masterModel.CardId == 7), "_button");
+        var view = (PagingView)Scenes.Get(Player.Wait<CardDetailDialog>(), "_pagingView");
+        Player.Tap(view.GetComponentsInChildren<LayoutElementEx>().Single(e => e.index == view.pageIndex).GetComponentInChildren<CardItemDetailElement>(), "_leader");
+        Player.Until(() => player.Decks[1].LeaderCardId == 7, "the leader saved");
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+
+        // The next start loads them back.
+        EngineHost.LoadScene("Title");
+        Player.Tap(Player.Wait<TitlePage>(), "_panel");
+        Player.Wait<HomePage>();
+        Journey.CardMenu("_deck");
+        rows = Player.Wait<DeckTopPage>().GetComponentsInChildren<DeckItem>();
+        Assert.Equal(new[] { "デッキ1", "速攻", "デッキ3" }, rows.Select(r => ((Text)Scenes.Get(r, "_deckText")).text));
+        Assert.Equal(new[] { false, true, false }, rows.Select(r => ((GameObject)Scenes.Get(r, "_use")).activeSelf));
+        Assert.Equal("星空スリーブ", ((Text)Scenes.Get(rows[0], "_cardSleeveText")).text);
+        Player.Tap(rows[1], "_detail");
+        Assert.Equal(new[] { 7, 7, 7, 9, 9, 9 }, Shown(Player.Wait<DeckDetailPage>()).Take(6));
+    }
 }
+

@@ -82,7 +82,7 @@ namespace GameServerStandIn
         static JArray Evolutions(Player p) => new JArray(p.Collection.OrderBy(c => c.Key)
             .Select(c => new JObject { ["card_id"] = c.Key, ["num"] = c.Value, ["used_num"] = Used(p, c.Key) }));
 
-        Deck DeckOf(Player p, Request r) => p.Decks.FirstOrDefault(d => d.Id == r.Int("id")) ?? throw new ApiError(404, "Unknown deck.");
+        static Deck DeckOf(Player p, Request r) => p.Decks.FirstOrDefault(d => d.Id.ToString() == r.Params["id"]) ?? throw new ApiError(404, "Unknown deck.");
 
         static void Take(Player p, int id)
         {
