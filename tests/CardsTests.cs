@@ -174,5 +174,42 @@ public class CardsTests
         Player.Tap(rows[1], "_detail");
         Assert.Equal(new[] { 7, 7, 7, 9, 9, 9 }, Shown(Player.Wait<DeckDetailPage>()).Take(6));
     }
+
+    [Fact]
+    public void PartnerAndCostumeAreChosenAndShownOnHome()
+    {
+        using var server = StartTests.Boot();
+        var player = Journey.CardsHome(server, _ => { });
+        Player.Tap(Player.Find<HomePage>(), "_solo");
+        Player.Tap((Component)Scenes.Get(Player.Wait<SoloTopPage>(), "_partner"), "_button");
+        var page = Player.Wait<SoloPartnerPage>();
+        PartnerOrCostumeItem[] Rows() => page.GetComponentsInChildren<PartnerOrCostumeItem>();
+        bool Locked(PartnerOrCostumeItem row) => ((GameObject)Scenes.Get(row, "_lock")).activeSelf;
+        // The third partner waits for main quest 2 to be cleared.
+        Assert.Equal(new[] { false, false, true }, Rows().Select(Locked));
+
+        Player.Tap(Rows()[1], "_button");
+        Player.Until(() => UserDataRepository.Instance.common.PartnerId == 2, "the partner saved");
+        Player.Tap(Rows()[2], "_button");
+        EngineHost.RunFrames(10);
+        Assert.Equal(2, player.PartnerId);
+
+        Journey.Tab(page, "_tab", 1);
+        Player.Until(() => Rows().Length == 2, "the partner's costumes");
+        Assert.Equal(new[] { false, true }, Rows().Select(Locked));
+        Player.Tap(Rows()[1], "_button");
+        EngineHost.RunFrames(10);
+        Assert.Equal(1, player.CostumeId);
+        Player.Tap(Rows()[0], "_button");
+        Player.Until(() => UserDataRepository.Instance.common.CostumeId == 3, "the costume saved");
+        Player.Until(() => (string)Scenes.Get(L2DDraw.Instance, "loadedName") == "live2d/partner_002", "the costume previewed");
+
+        // The next start's Home draws the chosen partner in the chosen costume.
+        EngineHost.LoadScene("Title");
+        Player.Tap(Player.Wait<TitlePage>(), "_panel");
+        Player.Wait<HomePage>();
+        Assert.Equal((2, 3), (UserDataRepository.Instance.common.PartnerId, UserDataRepository.Instance.common.CostumeId));
+        Assert.Equal("live2d/partner_002", Scenes.Get(L2DDraw.Instance, "loadedName"));
+    }
 }
 
