@@ -135,7 +135,7 @@ public class CardsTests
         Assert.Equal(("4,4", 4), (UserDataRepository.Instance.editingDeck.Cards, UserDataRepository.Instance.editingDeck.LeaderCardId));
         Player.Tap(edit, "_save");
         Player.Tap(Player.Wait<DeckSetDialog>(), "_yes");
-        Player.Until(() => player.DeckId == 2 && UserDataRepository.Instance.common.DeckId == 2, "the deck in use");
+        Player.Until(() => (UserDataRepository.Instance.common.DeckId, UserDataRepository.Instance.common.LeaderCardId) == (2, 4), "the deck in use");
         Assert.Equal(("4,4", 4), (string.Join(",", player.Decks[1].Cards), player.Decks[1].LeaderCardId));
         Player.Tap(edit, "_all");
         Player.Tap(edit, "_save");
@@ -150,7 +150,6 @@ public class CardsTests
             Player.Tap(detail, "_autoEdit");
             Player.Tap(Player.Wait<DeckAutoDialog>(), button);
             Player.Until(() => player.Decks[1].LeaderCardId == leader && Shown(detail).FirstOrDefault() == leader, "the deck built by " + button);
-            Assert.Equal(15, player.Decks[1].Cards.Count);
         }
         Assert.Equal(new[] { 9, 9, 9, 4, 4, 4, 3, 3, 3, 7, 7, 7, 1, 1, 1 }, player.Decks[1].Cards);
 

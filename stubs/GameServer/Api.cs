@@ -104,7 +104,7 @@ namespace GameServerStandIn
             ["tutorial"] = (p, v) => p.Tutorial = v,
             ["partner_id"] = (p, v) => p.PartnerId = v,
             ["costume_id"] = (p, v) => p.CostumeId = v,
-            ["deck_id"] = (p, v) => p.DeckId = v,
+            ["deck_id"] = (p, v) => { p.DeckId = v; p.LeaderCardId = p.Decks.FirstOrDefault(d => d.Id == v)?.LeaderCardId ?? p.LeaderCardId; },
             ["before_title_id"] = (p, v) => p.BeforeTitleId = v,
             ["after_title_id"] = (p, v) => p.AfterTitleId = v,
         };
