@@ -2,30 +2,16 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Newtonsoft.Json.Linq;
 
 public static partial class Journey
 {
-    /// <summary>A new player taken past the tutorial (step 10): Title again, then the Home page.</summary>
+    /// <summary>A new player taken past the tutorial (step 10): Title again, then the Home page, the news closed.</summary>
     public static GameServerStandIn.Player CardsHome(GameServerStandIn.GameServer server, Action<string> log)
     {
-        // Until the server has the Home hub's own endpoint, the hub answers with nothing new (a route added later
-        // never replaces one the server already has).
-        server.Route("GET", "home", r => new JObject { ["home"] = new JObject
-        {
-            ["unopen_presents"] = 0, ["friend_call"] = 0, ["solo_new_stories"] = new JArray(), ["partner_new_stories"] = new JArray(),
-            ["new_mission"] = new JArray(), ["reward_mission"] = new JArray(), ["banner"] = new JArray(),
-        } });
         NewPlayer("カナデ", log);
         var player = server.Players[PlayerPrefs.GetString("prefix_playerprefs_uuid")];
-        player.Tutorial = 4;
-        EngineHost.LoadScene("Title");
-        Download(log);
-        player.Tutorial = 10;
-        EngineHost.LoadScene("Title");
-        Player.Tap(Player.Wait<TitlePage>(), "_panel");
-        Player.Wait<HomePage>();
-        log("Home page shown");
+        HomeAtStep10(server, log, false);
+        CloseNewsPopup();
         return player;
     }
 

@@ -13,16 +13,6 @@ public static partial class Scenes
 {
     static readonly List<Component> cardDetailUsers = new List<Component>(); // pages that hold the scene's CardDetailDialog
 
-    /// <summary>The footer that opens the card menu; the Home page's badge numbers, each inside its badge (unless the Home
-    /// hub's own wiring has set these).</summary>
-    static void Wire(CardTopPage page)
-    {
-        if (UnityEngine.Object.FindObjectOfType<FooterParts>() == null) Add<FooterParts>();
-        var home = page.transform.parent.Find("HomePage").GetComponent<HomePage>();
-        foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" })
-            if (Get(home, badge) == null) Set(home, badge, CardParts.Part<Text>(CardParts.Part<Image>(home, badge + "Badge"), "Num"));
-    }
-
     static void Wire(CardListPage page)
     {
         Set(page, "_scroll", CardParts.Scroll<CardItemGroupCardListPage>(page, row => CardParts.Cells<CardItemScrollable>(row, 5)));
@@ -98,7 +88,6 @@ public static partial class Scenes
 
     static void Wire(CardPowerupDialog dialog) => Set(dialog, "_cardItem", CardParts.Own(CardParts.Part<CardItemScrollable>(dialog, "Card")));
 
-    static void Wire(CardTradePage page) => CardParts.Live2D();
 
     static void Wire(DeckTopPage page) => Set(page, "_scroll", CardParts.Scroll<DeckItem>(page, row => { }));
 
@@ -135,7 +124,6 @@ public static partial class Scenes
 
     static void Wire(SoloPartnerPage page)
     {
-        CardParts.Live2D();
         Set(page, "_scroll", CardParts.Scroll<PartnerOrCostumeItem>(page, row => { }));
         Set(page, "_tab", CardParts.Tabs(page, "_tab", 2));
         Set(page, "_fullScreenComponents", new UI_FullScreenHelperBase[] { CardParts.Part<UI_FullScreenUIHelper>(page, "Panel") });
@@ -226,22 +214,5 @@ static class CardParts
         Scenes.Set(card, "_parent", page.gameObject);
         Scenes.Set(card, "_droppableItemProto", lifted);
         return Own(card);
-    }
-
-    /// <summary>The Live2D character objects of the Home scene, unless the scene has them already; the shop's three
-    /// lines (two greetings, then leaving).</summary>
-    public static void Live2D()
-    {
-        if (UnityEngine.Object.FindObjectOfType<L2DCrossFade>() == null)
-        {
-            var fade = Scenes.Add<L2DCrossFade>();
-            fade.uGUIRawMaster = Part<RawImage>(fade, "RawMaster").gameObject;
-            fade.uGUIRawShadow = Part<RawImage>(fade, "RawShadow").gameObject;
-            Scenes.Set(fade, "resMasterMat", new[] { new Material((Shader)null) });
-            Scenes.Add<L2DCameraCtrl>();
-        }
-        if (UnityEngine.Object.FindObjectOfType<L2DDraw>() == null) Scenes.Add<L2DDraw>();
-        var draw = UnityEngine.Object.FindObjectOfType<L2DDraw>();
-        if (Scenes.Get(draw, "shopVoices") == null) Scenes.Set(draw, "shopVoices", new[] { "Shop_Hello", "Shop_Welcome", "Shop_Bye" });
     }
 }

@@ -123,7 +123,12 @@ public static partial class Scenes
     }
 
     /// <summary>The click catcher laid over the Live2D character.</summary>
-    static void Wire(L2DDraw draw) => Set(draw, "clickSender", HomeParts.Part<uGUIClickSender>(draw, "ClickSender"));
+    /// <summary>The Live2D drawer's click sender, and the shop's three lines (two greetings, then leaving).</summary>
+    static void Wire(L2DDraw draw)
+    {
+        Set(draw, "clickSender", HomeParts.Part<uGUIClickSender>(draw, "ClickSender"));
+        Set(draw, "shopVoices", new[] { "Shop_Hello", "Shop_Welcome", "Shop_Bye" });
+    }
 
     /// <summary>The titles list: rows of two title buttons; the before/after tabs and the sort tabs.</summary>
     static void Wire(TitleDialog dialog)

@@ -40,20 +40,20 @@ public class TitleMenuTests
     public void SerialCodeGrantsItsCardsOnce()
     {
         using var server = StartTests.Boot();
-        server.SerialCodes["GIFT12345"] = new[] { 3, 4 };
+        server.SerialCodes["GIFT12345"] = new[] { 2, 5 };
         Journey.NewPlayer("アオイ", _ => { });
         var player = server.Players.Values.Single();
         EngineHost.LoadScene("Title");
         var title = Journey.SendCode("GIFT12345", _ => { });
         Journey.CloseResult(_ => { });
         Journey.BackToTitle(title, _ => { });
-        Assert.Equal(new[] { 3, 4 }, player.Cards.Keys.OrderBy(x => x));
+        Assert.Equal((1, 1), (player.Collection[2], player.Collection[5]));
 
         Journey.SendCode("GIFT12345", _ => { });
         Assert.Contains("already been used", Journey.CloseResult(_ => { }));
         Journey.SendCode("NOSUCH999", _ => { });
         Assert.Contains("not valid", Journey.CloseResult(_ => { }));
-        Assert.Equal(2, player.Cards.Values.Sum());
+        Assert.Equal((1, 1), (player.Collection[2], player.Collection[5]));
     }
 
     [Fact]

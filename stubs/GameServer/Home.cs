@@ -91,7 +91,7 @@ namespace GameServerStandIn
             if (embeds.Contains("commons")) reply["commons"] = p.Commons();
             if (embeds.Contains("titles")) reply["titles"] = new JArray(OwnedTitles(p).Select(t => new JObject { ["title_id"] = t["id"], ["created_at"] = 0 }));
             if (embeds.Contains("story/number")) reply["story"] = p.QuestStates.Values.Count(s => s == 2);
-            if (embeds.Contains("cards/number")) reply["cards"] = p.Cards.Keys.Append(p.LeaderCardId).Distinct().Count();
+            if (embeds.Contains("cards/number")) reply["cards"] = (p.Collection?.Keys ?? Enumerable.Empty<int>()).Append(p.LeaderCardId).Distinct().Count();
             if (embeds.Contains("partners/number"))
                 reply["partners"] = Masters["master_partner_costumes"].Where(c => p.Costumes.Contains((int)c["id"])).Select(c => (int)c["partner_id"]).Distinct().Count();
             return reply;

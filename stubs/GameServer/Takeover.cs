@@ -9,8 +9,7 @@ namespace GameServerStandIn
 {
     public partial class Player
     {
-        public string TakeoverCode;                                      // issued on request, good for one takeover
-        public Dictionary<int, int> Cards = new Dictionary<int, int>(); // card id -> number owned
+        public string TakeoverCode; // issued on request, good for one takeover
     }
 
     public sealed partial class GameServer
@@ -43,15 +42,15 @@ namespace GameServerStandIn
             });
             Route("GET", "serialcode/{kind}/{code}", r =>
             {
-                var p = r.Player;
+                var p = Collector(r);
                 var code = r.Params["code"];
                 if (UsedSerialCodes.Contains(code)) throw new ApiError(409, "This serial code has already been used.");
                 if (!SerialCodes.TryGetValue(code, out var cards)) throw new ApiError(404, "The serial code is not valid.");
                 UsedSerialCodes.Add(code);
                 return new JObject { ["serialcode"] = new JArray(cards.Select(id =>
                 {
-                    var owned = p.Cards.GetValueOrDefault(id);
-                    p.Cards[id] = owned + 1;
+                    var owned = p.Collection.GetValueOrDefault(id);
+                    p.Collection[id] = owned + 1;
                     return new JObject { ["card_id"] = id, ["new"] = owned == 0 ? 1 : 0 };
                 })) };
             });
