@@ -386,9 +386,10 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static bool enabled { get; set; } = true;
         public static GUISkin skin { get; } = new GUISkin();
-        public static bool Button(Rect position, string text) => false;
-        public static bool Button(Rect position, string text, GUIStyle style) => false;
-        public static bool Button(Rect position, GUIContent content) => false;
+        internal static string pressed;
+        public static bool Button(Rect position, string text) => text != null && text == pressed;
+        public static bool Button(Rect position, string text, GUIStyle style) => Button(position, text);
+        public static bool Button(Rect position, GUIContent content) => Button(position, content?.text);
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, string text) { }

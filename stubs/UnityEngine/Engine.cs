@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop, which is not available here: EngineHost steps frames by hand
-// (Start, Update, coroutines, LateUpdate, end-of-frame, destroys, scene loads) and Engine holds the shared state.
+// (Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame, destroys, scene loads) and Engine holds the shared state.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +21,10 @@ namespace UnityEngine
         public static bool LogToConsole { get; set; } = true;
         public static Vector3 MousePosition { get; set; }
         public static bool MouseButtonDown { get; set; }
+        // A tap on the screen: on the next frame Input reports one touch, in its Ended phase.
+        public static bool Tap { get; set; }
+        // The label of an OnGUI button pressed on the next frame (GUI.Button returns true for it in that frame's OnGUI calls).
+        public static string GuiClick { get; set; }
         public static bool QuitRequested { get; set; }
 
         public static void Step(float deltaTime = 1f / 60) => Engine.Step(deltaTime);
@@ -390,6 +394,10 @@ namespace UnityEngine
                 if (!inv.target.destroyed && inv.target.isActiveAndEnabled) { var m = inv.target.GetType().GetMethod(inv.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null); if (m != null) Call(inv.target, m); }
             }
             foreach (var mb in live) if (mb.started && mb.onEnabled && !mb.destroyed) { var m = FindMethod(mb.GetType(), "LateUpdate"); if (m != null) Call(mb, m); }
+            GUI.pressed = EngineHost.GuiClick;
+            EngineHost.GuiClick = null;
+            foreach (var mb in live) if (mb.started && mb.onEnabled && !mb.destroyed) { var m = FindMethod(mb.GetType(), "OnGUI"); if (m != null) Call(mb, m); }
+            GUI.pressed = null;
             RunCoroutines(true);
             coroutines.RemoveAll(c => c.done);
             var due = destroyQueue.Where(d => d.time <= Time.time).ToList();
@@ -436,7 +444,7 @@ namespace UnityEngine
             sceneObjects.Clear(); behaviours.Clear(); startQueue.Clear(); coroutines.Clear(); destroyQueue.Clear(); invokes.Clear(); scenes.Clear();
             activeScene = "";
             EngineHost.OpenedUrls.Clear(); EngineHost.LoadedScenes.Clear(); EngineHost.Exceptions.Clear(); EngineHost.Logs.Clear();
-            EngineHost.MousePosition = Vector3.zero; EngineHost.MouseButtonDown = false;
+            EngineHost.MousePosition = Vector3.zero; EngineHost.MouseButtonDown = false; EngineHost.Tap = false; EngineHost.GuiClick = null;
             Time.ResetClock();
             PlayerPrefs.ClearCache();
             SceneManagement.SceneManager.ClearHandlers();

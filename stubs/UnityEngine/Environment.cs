@@ -164,15 +164,15 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool prevDown, curDown;
-        internal static void BeginFrame() { prevDown = curDown; curDown = EngineHost.MouseButtonDown; }
+        static bool prevDown, curDown, tapped;
+        internal static void BeginFrame() { prevDown = curDown; curDown = EngineHost.MouseButtonDown; tapped = EngineHost.Tap; EngineHost.Tap = false; }
         public static Vector3 mousePosition => EngineHost.MousePosition;
         public static bool GetMouseButton(int button) => button == 0 && curDown;
         public static bool GetMouseButtonDown(int button) => button == 0 && curDown && !prevDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && !curDown && prevDown;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static Touch[] touches => new Touch[0];
+        public static int touchCount => tapped ? 1 : 0;
+        public static Touch GetTouch(int index) => index < touchCount ? touches[index] : throw new ArgumentException("Index out of bounds.");
+        public static Touch[] touches => tapped ? new[] { new Touch { phase = TouchPhase.Ended, tapCount = 1 } } : new Touch[0];
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchSupported => false;
         public static bool mousePresent => true;
