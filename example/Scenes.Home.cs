@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,16 +18,59 @@ public static partial class Scenes
     /// <summary>The badges, each a text inside the badge it shows or hides.</summary>
     private static void Wire(HomePage page)
     {
-        foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" }) Set(page, badge, Part<Text>(Part<Image>(page, badge + "Badge", false), "Text", false));
+        foreach (var badge in new[] { "_presentNum", "_newsNum", "_missionNum" })
+            Set(page, badge, Part<Text>(Part<Image>(page, badge + "Badge", false), "Text", false));
     }
 
-    /// <summary>A child object of the owner carrying a T, set into the owner's field of that name.</summary>
+    /// <summary>A child object of the owner carrying a T, set into the owner's field of that name unless set is false.</summary>
     public static T Part<T>(Component owner, string field, bool set = true) where T : Component
     {
-        var go = new GameObject(field.TrimStart('_'));
-        go.transform.SetParent(owner.transform);
+        var go = Obj(owner.transform, field.TrimStart('_'));
         var part = go.GetComponent<T>() ?? go.AddComponent<T>();
         if (set) Set(owner, field, part);
         return part;
+    }
+
+    public static GameObject Obj(Transform parent, string name, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        go.SetActive(active);
+        return go;
+    }
+
+    /// <summary>A list as the pages hold one: a ScrollRect holding the InfiniteScrollEx, whose item template carries a T.</summary>
+    public static T Scroll<T>(Component owner, string field) where T : Component
+    {
+        var scroll = Part<InfiniteScrollEx>(Part<ScrollRect>(owner, field + "View", false), field, false);
+        Set(owner, field, scroll);
+        var item = Part<T>(scroll, "Item", false);
+        scroll.itemBase = (RectTransform)item.transform;
+        return item;
+    }
+
+    /// <summary>A tab group with its tabs, each tapped through its button.</summary>
+    public static UI_TabGroup Tabs(Component owner, string field, int count)
+    {
+        var group = Part<UI_TabGroup>(owner, field);
+        var tabs = new List<UI_Tab>();
+        for (var i = 0; i < count; i++)
+        {
+            var tab = Part<UI_Tab>(group, "Tab" + i, false);
+            var button = Part<Button>(tab, "button");
+            button.image = button.gameObject.AddComponent<Image>();
+            tabs.Add(tab);
+        }
+        Set(group, "_list", tabs);
+        return group;
+    }
+
+    /// <summary>Banner paging: the page indicators' parent and their (inactive) toggle template.</summary>
+    public static void Paging(Component owner)
+    {
+        Set(owner, "_pageParent", Obj(owner.transform, "PageParent"));
+        var toggle = Part<Toggle>(owner, "PageToggle", false).gameObject;
+        toggle.SetActive(false);
+        Set(owner, "_pageToggle", toggle);
     }
 }

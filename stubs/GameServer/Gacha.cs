@@ -29,7 +29,7 @@ namespace GameServerStandIn
             });
             Route("GET", "gachas/details/{id}", r =>
             {
-                var g = GachaRow(r.Int("id"));
+                var g = GachaRow(Param(r, "id"));
                 return new JObject { ["gachas"] = new JObject { ["cards"] = g["cards"], ["rate"] = g["rate"] } };
             });
             Route("GET", "gachas/exec/{id}/{count}", Draw);
@@ -59,7 +59,7 @@ namespace GameServerStandIn
         JObject Draw(Request r)
         {
             var p = r.Player;
-            int id = r.Int("id"), count = r.Int("count");
+            int id = Param(r, "id"), count = Param(r, "count");
             var gacha = Masters["gachas"].FirstOrDefault(g => (int)g["type"] == 1 && g["details"].Any(d => (int)d["id"] == id)) ?? throw new ApiError(404, "Unknown gacha.");
             var detail = gacha["details"].First(d => (int)d["id"] == id);
             if (count < 1 || count > (int)detail["max_draw_number"]) throw new ApiError(400, "Invalid draw count.");
@@ -92,7 +92,7 @@ namespace GameServerStandIn
         JObject BuyDeck(Request r)
         {
             var p = r.Player;
-            var gacha = GachaRow(r.Int("id"));
+            var gacha = GachaRow(Param(r, "id"));
             if ((int)gacha["type"] != 2) throw new ApiError(400, "Not a deck.");
             if (p.BoughtDecks.Contains((int)gacha["product_id"])) throw new ApiError(400, "The deck is already bought.");
             var detail = gacha["details"][0];
@@ -124,6 +124,10 @@ namespace GameServerStandIn
                 p.Currencies[10] -= cost - free;
             }
         }
+
+        // A {name} segment of the route as an integer.
+        static int Param(Request r, string name) =>
+            int.TryParse(r.Params[name], out var v) ? v : throw new ApiError(400, $"Invalid {name}: '{r.Params[name]}'.");
 
         JArray ItemList(Player p) => new JArray(p.Items.Select(i => new JObject { ["item_id"] = i.Key, ["num"] = i.Value }));
     }

@@ -33,7 +33,7 @@ namespace GameServerStandIn
             });
             Route("POST", "presentboxes/{id}", r =>
             {
-                var present = PresentsOf(r.Player).FirstOrDefault(x => (int)x["id"] == r.Int("id")) ?? throw new ApiError(404, "Unknown present.");
+                var present = PresentsOf(r.Player).FirstOrDefault(x => (int)x["id"] == Param(r, "id")) ?? throw new ApiError(404, "Unknown present.");
                 if ((int)present["state"] != 1 || (long)present["receipt_dt"] <= Now) throw new ApiError(400, "The present can't be received.");
                 Receive(r.Player, present);
                 return PresentBox(r.Player);
@@ -41,7 +41,7 @@ namespace GameServerStandIn
             Route("GET", "missions", r => new JObject { ["missions"] = Missions(r.Player), ["currencies"] = r.Player.CurrencyList() });
             Route("GET", "missions/receive/{id}", r =>
             {
-                var mission = Missions(r.Player).FirstOrDefault(x => (int)x["mission_id"] == r.Int("id")) ?? throw new ApiError(404, "Unknown mission.");
+                var mission = Missions(r.Player).FirstOrDefault(x => (int)x["mission_id"] == Param(r, "id")) ?? throw new ApiError(404, "Unknown mission.");
                 if ((int)mission["state"] != 3) throw new ApiError(400, "The mission is not complete.");
                 r.Player.MissionsReceived.Add((string)mission["key"]);
                 Grant(r.Player, (int)mission["item_type"], (int)mission["item_id"], (int)mission["num"]);

@@ -34,7 +34,7 @@ namespace GameServerStandIn
             });
             Route("GET", "shops/buy/{id}/{platform}", r =>
             {
-                var shop = Masters["shops"].FirstOrDefault(s => (int)s["id"] == r.Int("id")) ?? throw new ApiError(404, "Unknown shop item.");
+                var shop = Masters["shops"].FirstOrDefault(s => (int)s["id"] == Param(r, "id")) ?? throw new ApiError(404, "Unknown shop item.");
                 if (!CanBuy(r.Player, shop)) throw new ApiError(400, "Over the monthly purchase limit.");
                 return new JObject { ["shops"] = shop["product_id"] };
             });
