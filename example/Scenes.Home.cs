@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,6 +48,20 @@ public static partial class Scenes
         var item = Part<T>(scroll, "Item", false);
         scroll.itemBase = (RectTransform)item.transform;
         return item;
+    }
+
+    /// <summary>Gives each empty engine-typed field of a list item (texts, images, buttons, objects) a child of its own, so
+    /// that the item's copies each hold their own parts.</summary>
+    public static void OwnParts(Component item)
+    {
+        for (var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(item) != null || t.IsAbstract || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Namespace?.StartsWith("UnityEngine") == true)) continue;
+                var go = Obj(item.transform, f.Name.TrimStart('_'));
+                f.SetValue(item, t == typeof(GameObject) ? go : (object)(go.GetComponent(t) ?? go.AddComponent(t)));
+            }
     }
 
     /// <summary>A tab group with its tabs, each tapped through its button.</summary>
