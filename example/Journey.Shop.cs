@@ -39,7 +39,7 @@ public static partial class Journey
         var items = UnityEngine.Object.FindObjectsOfType<ShopContentItem>().Where(x => x.gameObject.activeInHierarchy).ToArray();
         foreach (var item in items)
             log("Shop item: " + ((Text)Scenes.Get(item, "_title")).text + " " + ((Text)Scenes.Get(item, "_price")).text
-                + (((GameObject)Scenes.Get(item, "_disable")).activeSelf ? " (over the limit)" : ""));
+                + (Visible(item, "_disable") ? " (over the limit)" : ""));
         return items;
     }
 
