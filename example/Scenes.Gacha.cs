@@ -79,8 +79,9 @@ public static partial class Scenes
         var effect = Add<GachaEffectController>();
         effect.gameObject.SetActive(false);
         Set(page, "gachaEffectController", effect);
-        Set(page, "_mask", new GameObject("GachaMask"));
-        ((GameObject)Get(page, "_mask")).SetActive(false);
+        var mask = new GameObject("GachaMask");
+        mask.SetActive(false);
+        Set(page, "_mask", mask);
     }
 
     private static void DetailGroup(Transform parent, int index)

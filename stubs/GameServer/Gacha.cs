@@ -3,6 +3,7 @@
 // effect plays them), paid in the detail's currency; the cards drawn or bought join the player's cards.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -12,7 +13,7 @@ namespace GameServerStandIn
     {
         public Dictionary<int, int> Items = new Dictionary<int, int>();   // item id -> count
         public List<int> GrantedCards = new List<int>();                  // card ids granted here, one entry a copy
-        public Dictionary<int, int> Draws = new Dictionary<int, int>();   // gacha detail id -> cards drawn
+        public Dictionary<int, int> Draws = new Dictionary<int, int>();   // gacha detail id -> times drawn
         public HashSet<int> BoughtDecks = new HashSet<int>();             // product ids of decks bought
     }
 
@@ -68,7 +69,7 @@ namespace GameServerStandIn
             var rate = gacha["rate"].First(x => (int)x["is_rare"] == rare);
             var cards = gacha["cards"].Select(c => (int)c).ToList();
             var drawn = Enumerable.Range(0, count * (rare == 1 ? 1 : 3)).Select(_ => DrawCard(cards, rate)).ToList();
-            p.Draws[id] = p.Draws.GetValueOrDefault(id) + drawn.Count;
+            p.Draws[id] = p.Draws.GetValueOrDefault(id) + count;
             Count(p, "draw", drawn.Count);
             return new JObject { ["gachas"] = GrantCards(p, drawn), ["currencies"] = p.CurrencyList() };
         }
@@ -76,14 +77,11 @@ namespace GameServerStandIn
         // A rarity by the rates ("1".."4", percent) among the rarities the gacha holds, then one of its cards of that rarity.
         int DrawCard(List<int> cards, JToken rate)
         {
-            var byRarity = cards.GroupBy(Rarity).Where(x => double.Parse((string)rate[x.Key.ToString()] ?? "0") > 0).ToList();
-            var roll = Random.NextDouble() * byRarity.Sum(x => double.Parse((string)rate[x.Key.ToString()]));
-            foreach (var group in byRarity)
-            {
-                roll -= double.Parse((string)rate[group.Key.ToString()]);
-                if (roll < 0) return group.ElementAt(Random.Next(group.Count()));
-            }
-            return byRarity.Last().Last();
+            double Rate(int rarity) => double.Parse((string)rate[rarity.ToString()] ?? "0", CultureInfo.InvariantCulture);
+            var byRarity = cards.GroupBy(Rarity).Where(g => Rate(g.Key) > 0).ToList();
+            var roll = Random.NextDouble() * byRarity.Sum(g => Rate(g.Key));
+            var group = byRarity.FirstOrDefault(g => (roll -= Rate(g.Key)) < 0) ?? byRarity.Last();
+            return group.ElementAt(Random.Next(group.Count()));
         }
 
         int Rarity(int cardId) => (int)Masters["master_cards"].First(c => (int)c["1"] == cardId)["11"];

@@ -3,6 +3,7 @@
 // counted from the player's draws, received presents and purchases (daily missions count the day's only).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -43,7 +44,7 @@ namespace GameServerStandIn
             {
                 var mission = Missions(r.Player).FirstOrDefault(x => (int)x["mission_id"] == Param(r, "id")) ?? throw new ApiError(404, "Unknown mission.");
                 if ((int)mission["state"] != 3) throw new ApiError(400, "The mission is not complete.");
-                r.Player.MissionsReceived.Add((string)mission["key"]);
+                r.Player.MissionsReceived.Add(MissionKey(Masters["missions"].First(m => (int)m["id"] == Param(r, "id"))));
                 Grant(r.Player, (int)mission["item_type"], (int)mission["item_id"], (int)mission["num"]);
                 return new JObject { ["missions"] = Missions(r.Player), ["currencies"] = r.Player.CurrencyList() };
             });
@@ -88,18 +89,19 @@ namespace GameServerStandIn
         JArray Missions(Player p) => new JArray(Masters["missions"].Select(m =>
         {
             var daily = (int)m["type"] == 2;
-            var key = daily ? m["id"] + ":" + Today : m["id"].ToString();
             var done = Math.Min(p.Counts.GetValueOrDefault((daily ? Today + ":" : "") + m["count"]), (int)m["clear_number"]);
-            var state = p.MissionsReceived.Contains(key) ? 4
+            var state = p.MissionsReceived.Contains(MissionKey(m)) ? 4
                 : m["after"] != null && !p.MissionsReceived.Contains(m["after"].ToString()) ? 0
                 : done >= (int)m["clear_number"] ? 3 : done > 0 ? 2 : 1;
             return new JObject
             {
                 ["type"] = m["type"], ["mission_id"] = m["id"], ["name"] = m["name"], ["img_path"] = m["img_path"], ["content"] = m["content"],
                 ["clear_number"] = m["clear_number"], ["exec_number"] = done, ["state"] = state, ["item_type"] = m["item_type"],
-                ["item_id"] = m["item_id"], ["num"] = m["num"], ["item_img_path"] = m["item_img_path"], ["key"] = key,
-                ["end_datetime"] = daily ? DateTime.Today.AddDays(1).ToString("yyyy/MM/dd HH:mm:ss") : (string)m["end_datetime"],
+                ["item_id"] = m["item_id"], ["num"] = m["num"], ["item_img_path"] = m["item_img_path"],
+                ["end_datetime"] = daily ? DateTime.Today.AddDays(1).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) : (string)m["end_datetime"],
             };
         }));
+
+        static string MissionKey(JToken m) => (int)m["type"] == 2 ? m["id"] + ":" + Today : m["id"].ToString();
     }
 }
