@@ -15,6 +15,14 @@ public static partial class Journey
         return TitleToHome(log);
     }
 
+    /// <summary>A new player past the tutorial (step 10) on the Home page, the news closed.</summary>
+    public static HomePage ReachHome(GameServerStandIn.GameServer server, Action<string> log)
+    {
+        var home = HomeAtStep10(server, log);
+        CloseNewsPopup();
+        return home;
+    }
+
     /// <summary>The Title scene again (as after a return to title), a tap, loading, then the Home page.</summary>
     public static HomePage TitleToHome(Action<string> log)
     {

@@ -16,7 +16,7 @@ public static class Player
     {
         if (!EngineHost.RunUntil(condition, MaxFrames))
             throw new TimeoutException("Never reached: " + what + " (scene " + EngineHost.ActiveScene + ", shown: " + Shown() + ")"
-                + string.Concat(EngineHost.Exceptions.Select(e => "\n" + e.GetType().Name + ": " + e.Message)));
+                + string.Concat(EngineHost.Exceptions.Select(e => "\n" + e)));
     }
 
     /// <summary>The page or dialog of that class, once it is fully shown and its Start has run.</summary>

@@ -147,21 +147,4 @@ public static partial class Scenes
         Set(card.GetComponent<CardItemDeformed>(), "_frames", cardSprites);
         Set(owner, field, card.GetComponent<CardItemDeformed>());
     }
-
-    /// <summary>A scroll view as the list pages hold it: ScrollRect, its content (the scroll and its item controller) and the item template.</summary>
-    private static T Scroll<T>(Component page, string field) where T : Component
-    {
-        var view = new GameObject(field, typeof(ScrollRect));
-        view.transform.SetParent(page.transform);
-        var content = new GameObject("Content", typeof(ItemControllerLimitedEx), typeof(InfiniteScrollEx));
-        content.transform.SetParent(view.transform);
-        content.GetComponent<ItemControllerLimitedEx>().max = 0;
-        var item = new GameObject("Item", typeof(T));
-        item.transform.SetParent(content.transform);
-        ((RectTransform)item.transform).sizeDelta = new Vector2(600, 100);
-        var scroll = content.GetComponent<InfiniteScrollEx>();
-        scroll.itemBase = (RectTransform)item.transform;
-        Set(page, field, scroll);
-        return item.GetComponent<T>();
-    }
 }

@@ -32,11 +32,12 @@ public class HomeTests
 
         // Home again reads a new summary: the badges, and the notices of a new mission and of a friend's call.
         var player = server.Players.Values.Single();
-        (player.UnopenPresents, player.NewMissions, player.RewardMissions) = (2, new() { 7 }, new() { 8, 9 });
         player.FriendCalls.Add("100000099");
+        server.Masters["missions"].Add(new Newtonsoft.Json.Linq.JObject { ["id"] = 5, ["type"] = 3, ["name"] = "イベント", ["content"] = "カードを1枚引こう",
+            ["img_path"] = "", ["count"] = "draw", ["clear_number"] = 1, ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["item_img_path"] = "", ["end_datetime"] = "2099/12/31 23:59:59" });
         Player.Tap(footer, "_home");
         Player.Wait<HomePage>();
-        Assert.Equal(("2", "3"), (Text(home, "_presentNum"), Text(home, "_missionNum")));
+        Assert.Equal(("3", "4"), (Text(home, "_presentNum"), Text(home, "_missionNum")));
         var notices = (GameObject)Scenes.Get(home, "_notifyParent");
         Text call = null;
         Player.Until(() => (call = notices.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text == LangaugeManager.Instance.LocalizeText("Home_NotifyButtleText"))) != null, "the friend call's notice");

@@ -55,9 +55,10 @@ namespace GameServerStandIn
 
         // A new collector gets 4 copies of each library card's first level, every sleeve, and three decks: the first
         // built by the power rule and in use, the others empty.
-        Player Collector(Request r)
+        Player Collector(Request r) => Collector(r.Player);
+
+        Player Collector(Player p)
         {
-            var p = r.Player;
             if (p.Collection != null) return p;
             p.Collection = Masters["master_cards"].Where(c => (int)c["16"] == 1)
                 .GroupBy(c => (int)c["2"]).ToDictionary(g => (int)g.OrderBy(c => (int)c["6"]).First()["1"], g => 4);

@@ -1,5 +1,5 @@
 // Stand-in for the game's server API (part of the server stand-in): the home summary (banners, badges, the friend
-// call), the profile details and the currencies, computed from the player's state; and the news host's article list,
+// call), the profile details, computed from the player's state (presents and missions as Rewards.cs keeps them); and the news host's article list,
 // answered for the host NewsHost (reached over plain http, see the BestHTTP stand-in's PlainHttpHosts).
 using System;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace GameServerStandIn
 {
     public partial class Player
     {
-        public int UnopenPresents;                                                 // presents not yet opened
-        public List<int> NewMissions = new List<int>(), RewardMissions = new List<int>(); // missions new, or with a reward waiting
         public HashSet<int> Titles = new HashSet<int>();                            // titles won; those of reward group 0 every player holds
         public SortedSet<DateTime> LoginDays = new SortedSet<DateTime>();           // days with a login
         public Dictionary<string, int> BattleStats = new Dictionary<string, int>(); // the details' battle counts, by their names
@@ -56,14 +54,15 @@ namespace GameServerStandIn
         {
             Route("GET", "home", r => new JObject { ["home"] = Home(r.Player) });
             Route("GET", "details", r => Details(r.Player, r.Embeds));
-            Route("GET", "currencies", r => new JObject { ["currencies"] = r.Player.CurrencyList() });
         }
+
+        JArray MissionIds(Player p, int state) => new JArray(Missions(p).Where(m => (int)m["state"] == state).Select(m => m["mission_id"]));
 
         JObject Home(Player p) => new JObject
         {
-            ["unopen_presents"] = p.UnopenPresents, ["friend_call"] = p.FriendCalls.Count,
+            ["unopen_presents"] = PresentsOf(p).Count(x => (int)x["state"] == 1), ["friend_call"] = p.FriendCalls.Count,
             ["solo_new_stories"] = new JArray(OpenQuests(p)), ["partner_new_stories"] = new JArray(OpenPartnerQuests(p)),
-            ["new_mission"] = new JArray(p.NewMissions), ["reward_mission"] = new JArray(p.RewardMissions), ["banner"] = Banners,
+            ["new_mission"] = MissionIds(p, 1), ["reward_mission"] = MissionIds(p, 3), ["banner"] = Banners,
         };
 
         // Main quests released (no condition, or the quest it names cleared) and not yet cleared.

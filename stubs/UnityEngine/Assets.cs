@@ -389,14 +389,14 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) => Pressed(position, text);
         public static bool Button(Rect position, string text, GUIStyle style) => Pressed(position, text);
         public static bool Button(Rect position, GUIContent content) => Pressed(position, content?.text);
-        // The buttons drawn in the last OnGUI pass, and a tap the host put at a point for the next pass.
-        internal static readonly List<(string text, Rect rect)> drawn = new List<(string, Rect)>();
-        internal static Vector2? tap;
+        // A tap the host put on the nth button of a label for the next pass, and how many of that label this pass has drawn.
+        internal static (string text, int nth)? tap;
+        internal static int seen;
         static bool Pressed(Rect position, string text)
         {
-            drawn.Add((text, position));
-            if (tap is Vector2 p && position.Contains(p)) { tap = null; return true; }
-            return false;
+            if (tap is not (string label, int nth) || text != label || seen++ != nth) return false;
+            tap = null;
+            return true;
         }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
