@@ -20,6 +20,7 @@ namespace GameServerStandIn
     public class ApiError : Exception
     {
         public int Code { get; }
+        public JObject Extra; // more fields of the errors object (e.g. select_id and candidates of 90000)
         public ApiError(int code, string message) : base(message) { Code = code; }
     }
 
@@ -217,7 +218,7 @@ namespace GameServerStandIn
                 if (!ok) continue;
                 req.Params = ps;
                 try { lock (gate) return handler(req); }
-                catch (ApiError e) { return Error(e.Code, e.Message); }
+                catch (ApiError e) { var reply = Error(e.Code, e.Message); if (e.Extra != null) ((JObject)reply["errors"]).Merge(e.Extra); return reply; }
                 catch (Exception e) { return Error(500, e.GetType().Name + ": " + e.Message); }
             }
             return Error(404, $"No endpoint {req.Method} {req.Path}.");

@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Journey
+{
+    /// <summary>A new player past the tutorial (step 10): named, then started again, download, loading, the Home page.</summary>
+    public static HomePage AtHome(GameServerStandIn.GameServer server, Action<string> log)
+    {
+        NewPlayer("ハルカ", log);
+        server.Players[PlayerPrefs.GetString("prefix_playerprefs_uuid")].Tutorial = 10;
+        EngineHost.LoadScene("Title");
+        Player.Tap(Player.Wait<TitlePage>(), "_panel");
+        Player.Tap(Player.Wait<ConfirmDialog>(), "_submit");
+        var home = Player.Wait<HomePage>();
+        log("Home page shown");
+        return home;
+    }
+
+    /// <summary>Home → Solo → the main story's chapter → its quest list, which lists the chapter's quests.</summary>
+    public static SoloStoryListPage MainStoryList(Action<string> log)
+    {
+        Player.Tap(Player.Wait<HomePage>(), "_solo");
+        Player.Tap((UI_ButtonWithHelp)Scenes.Get(Player.Wait<SoloTopPage>(), "_storyMain"), "_button");
+        Player.Wait<SoloMainStoryPage>();
+        Player.Tap(Player.Find<ChapterItem>(), "_button");
+        var list = Player.Wait<SoloStoryListPage>();
+        log("Quests: " + string.Join(", ", UserDataRepository.Instance.displayingStoryQuests.Select(q => q.GetQuestMaster().Name + " (state " + q.State + ")")));
+        return list;
+    }
+
+    /// <summary>The item of the scroll showing that index (as laid out, one item per index).</summary>
+    public static T Item<T>(Component page, int index) where T : Component =>
+        ((InfiniteScroll)Scenes.Get(page, "_scroll")).itemList.Select(x => x.GetComponent<T>())
+            .First(x => x.gameObject.activeSelf && (int)Scenes.Get(x, "_indexCache") == index);
+
+    /// <summary>Reads the scenario line by line, a tap a line, until the Adventure scene moves on.</summary>
+    public static void ReadScenario(Action<string> log)
+    {
+        Player.Until(() => EngineHost.ActiveScene == "Adventure", "the Adventure scene");
+        var lines = 0;
+        Player.Until(() =>
+        {
+            var engine = Player.Find<Utage.AdvEngine>();
+            if (engine == null) return true;
+            if (!engine.UiManager.IsInputTrig) { engine.UiManager.IsInputTrig = true; lines++; }
+            return false;
+        }, "the scenario's end");
+        log("Scenario read (" + lines + " taps), next scene " + EngineHost.ActiveScene);
+    }
+}
