@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>The solo pages' scrolls and items and the Adventure scene's parts, as the scene files hold them.</summary>
 public static partial class Scenes
 {
-    /// <summary>The Home page's character objects (the Home hub's own wiring may replace these).</summary>
+    /// <summary>The Home scene's battle starter, and its character objects (the Home hub's own wiring may replace these).</summary>
     static void Wire(HomeScene scene)
     {
         var fade = Add<L2DCrossFade>();
@@ -15,6 +15,7 @@ public static partial class Scenes
         Set(fade, "disablePanels", new GameObject[0]);
         Add<L2DDraw>();
         Add<L2DCameraCtrl>();
+        Add<Battle.BattleStarter>();
     }
 
     /// <summary>The Home page's badge counts, each under its badge.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the game's battle server (part of the server stand-in): a plain battle state that each command
 // changes as its name says, answered as {"battle":{"current","snapshot"}} with the logs the client replays.
-// Rules: each side has 5 hp and a deck of the master cards twice; a turn start gives the turn player one energy
+// Rules: each side has 3 hp and a deck of the master cards twice; a turn start gives the turn player one energy
 // from the deck and a draw; a unit placed on slots 1-3 pays its cost (the paid energy goes back under the deck);
 // a trigger (slots 4-6, one a turn) is placed free and pays on use; one hand card a turn may become energy
 // (slot 7); a unit attacks once a turn from the turn after it came, lowering a unit's power by its own (0 destroys
@@ -35,14 +35,14 @@ namespace GameServerStandIn
         public long UserId;
         public bool Cpu, PlacedTrigger, PlacedEnergy;
         public string Name = "", Title = "", Partner = "";
-        public int Hp = 5, MaxHp = 5, Bonus, Base; // Base: 100 (first) or 200 (after), the side's field numbers
+        public int Hp = 3, MaxHp = 3, Bonus, Base; // Base: 100 (first) or 200 (after), the side's field numbers
         public List<BattleCard> Stock = new List<BattleCard>(), Hands = new List<BattleCard>(), Energies = new List<BattleCard>();
         public int Energy => Energies.Count + Bonus;
     }
 
     public class BattleState
     {
-        public int Id, Type, Turn, Victory;
+        public int Id, Type, Turn, Victory, Level; // Level: the CPU's, the AI battle's difficulty (0 for stories and lessons)
         public long TurnUser, Winner;
         public bool Started, Closed;
         public BattleSide First, After;
@@ -86,6 +86,7 @@ namespace GameServerStandIn
             var rival = type >= 20 ? null : Players.Values.FirstOrDefault(p => p.PlayerId == target) ?? throw new ApiError(404, "Unknown opponent.");
             var name = type == 23 ? "レッスン講師" : type == 20 || type == 30 ? "CPU Lv." + target : "CPU";
             var b = CreateBattle(player, type, target, name, rival);
+            if (type == 20 || type == 30) b.Level = int.Parse(target);
             if (debug)
             {
                 if (r.Query.ContainsKey("btl_dbg_shuffle"))
@@ -180,7 +181,7 @@ namespace GameServerStandIn
                     fields[(s.Base + n).ToString()] = b.Fields.TryGetValue(s.Base + n, out var c) ? c.Json() : null;
             JObject User(BattleSide s) => new JObject
             {
-                ["cpu"] = s.Cpu ? 1 : 0, ["rank"] = 1, ["user_name"] = s.Name, ["user_title"] = s.Title, ["name_path"] = "", ["partner_path"] = s.Partner,
+                ["cpu"] = s.Cpu ? 1 : 0, ["rank"] = 1, ["user_name"] = s.Name, ["user_title"] = s.Title, ["name_path"] = "name/name_001.png", ["partner_path"] = s.Partner,
                 ["voice_path"] = "", ["sleeve_id"] = 1, ["max_hp"] = s.MaxHp, ["hp"] = s.Hp,
                 ["can_place_trigger"] = s.PlacedTrigger ? 0 : 1, ["can_place_energy"] = s.PlacedEnergy ? 0 : 1,
                 ["stock"] = new JArray(s.Stock.Select(x => x.Json())),
@@ -341,9 +342,10 @@ namespace GameServerStandIn
         }
 
         // The CPU places the first hand card it can pay for on a free unit slot, attacks with each ready unit (the
-        // weakest unit of the other side, else the player), then ends its turn.
+        // weakest unit of the other side, else the player), then ends its turn; at level 0 it only ends its turn.
         static void CpuTurn(BattleState b, BattleSide cpu)
         {
+            if (b.Level == 0) { TurnEnd(b, cpu); return; }
             var slot = Enumerable.Range(cpu.Base + 1, 3).FirstOrDefault(p => !b.Fields.ContainsKey(p));
             var card = cpu.Hands.FirstOrDefault(c => c.Cost <= cpu.Energy);
             if (slot != 0 && card != null) Place(b, cpu, slot, card.Select);

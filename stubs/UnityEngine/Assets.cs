@@ -123,6 +123,8 @@ namespace UnityEngine
         static readonly string[] exts = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".yaml" };
         static Object Find(string path, Type type)
         {
+            if (EngineHost.Prefabs.TryGetValue(path, out var prefab))
+                return type == typeof(Object) || type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
             var root = EngineHost.ResourcesPath;
             if (root != null && (type == typeof(Object) || typeof(TextAsset).IsAssignableFrom(type)))
                 foreach (var e in exts)

@@ -16,6 +16,9 @@ namespace UnityEngine
         public static string ActiveScene => Engine.activeScene;
         public static readonly List<string> OpenedUrls = new List<string>();
         public static readonly List<string> LoadedScenes = new List<string>();
+        // The Resources folder's prefabs, which are not available here: what the host sets for a path (an asset made
+        // by Resources.Load and completed) is what Resources.Load returns for it.
+        public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
         public static readonly List<Exception> Exceptions = new List<Exception>();
         public static readonly List<string> Logs = new List<string>();
         public static bool LogToConsole { get; set; } = true;
@@ -305,7 +308,10 @@ namespace UnityEngine
                 catch (Exception e) { co.done = true; Debug.LogException(e); return; }
                 if (co.done) return;
                 if (!moved) { co.stack.Pop(); continue; }
-                if (SetWait(co, top.Current)) return;
+                bool waits;
+                try { waits = SetWait(co, top.Current); }
+                catch (Exception e) { co.done = true; Debug.LogException(e); return; } // a failing wait condition ends its coroutine
+                if (waits) return;
             }
         }
         // waitKind: 1 next frame, 2 seconds, 3 end of frame, 4 condition object
@@ -351,7 +357,10 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (co.owner.destroyed || (!co.owner.go.isAsset && !co.owner.go.activeInHierarchy)) { co.done = true; continue; }
-                if (endOfFrame ? co.waitKind == 3 : co.waitKind != 3 && Ready(co)) Advance(co);
+                bool ready;
+                try { ready = endOfFrame ? co.waitKind == 3 : co.waitKind != 3 && Ready(co); }
+                catch (Exception e) { co.done = true; Debug.LogException(e); continue; }
+                if (ready) Advance(co);
             }
         }
 

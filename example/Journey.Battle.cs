@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using Battle;
+using Battle.Input;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// Battles, played as taps. A tap on the board is what the engine's pointer and hit test hand to ObservableInput:
+/// a click on the object under the finger. The movies' animators are played to their last state, as the clips would.
+/// </summary>
+public static partial class Journey
+{
+    /// <summary>Home → Solo → AI battle at normal difficulty, until the player's first turn can be played.</summary>
+    public static void StartAiBattle(Action<string> log)
+    {
+        Player.Tap(Player.Wait<HomePage>(), "_solo");
+        Player.Tap((UI_ButtonWithHelp)Scenes.Get(Player.Wait<SoloTopPage>(), "_aiBattle"), "_button");
+        Player.Tap(Player.Wait<SoloAiBattlePage>(), "_normal");
+        MyTurn(log);
+    }
+
+    /// <summary>Runs frames, playing the movies through, until the player can act on the board.</summary>
+    public static void MyTurn(Action<string> log)
+    {
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        BattleUntil(() => Player.Find<InputController>()?.CanOperate == true, "the player's turn");
+        var m = BattleManager.Instance;
+        log($"Turn {Current.common.turnNumber}: hp {m.GetHP(true).Value}-{m.GetHP(false).Value}, energy {m.GetEnergy(true).Count}, "
+            + $"hand {CardManager.Instance.GetHandCardsCount(true)}, deck {m.GetDeck(true).Count}");
+    }
+
+    public static BattleModel Current => (BattleModel)Scenes.Get(BattleManager.Instance, "current");
+
+    public static void BattleUntil(Func<bool> condition, string what) => Player.Until(() =>
+    {
+        foreach (var movie in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.name.Contains("Movie")))
+            if (!movie.GetCurrentAnimatorStateInfo(0).IsName("AnimationEnd")) movie.Play("AnimationEnd");
+        return condition();
+    }, what);
+
+    /// <summary>A tap on a card or a field of the board.</summary>
+    public static void TapBoard(Component target)
+    {
+        var click = (Subject<InputInfo>)Scenes.Get(Player.Find<ObservableInput>(), "clickSubject");
+        click.OnNext(new InputInfo(Vector3.zero, new[] { target.gameObject }));
+        EngineHost.Step();
+    }
+
+    public static FieldController Field(int number) => FieldManager.Instance.GetField(number);
+
+    /// <summary>Picks the hand card (the first tap opens the hand), then the field to place it on.</summary>
+    public static void Place(long selectId, int field)
+    {
+        var card = CardManager.Instance.GetPlayerCard(selectId);
+        TapBoard(card);
+        TapBoard(card);
+        TapBoard(Field(field));
+        Settle();
+    }
+
+    public static void Attack(int from, int to)
+    {
+        TapBoard(Field(from));
+        TapBoard(Field(to));
+        Settle();
+    }
+
+    public static void TapButton(string name)
+    {
+        TapBoard(UnityEngine.Object.FindObjectsOfType<BattleButton>().First(b => b.name == name));
+    }
+
+    /// <summary>Waits for the command's reply and its logs to play.</summary>
+    public static void Settle()
+    {
+        var api = Player.Find<BattleApiProvider>();
+        var logs = Player.Find<BattleLogController>();
+        BattleUntil(() => !api.Connecting && !logs.IsPlaying, "the battle logs played");
+    }
+
+    /// <summary>Menu → give up → yes; the battle ends and the result chain begins.</summary>
+    public static void GiveUp()
+    {
+        TapButton("btn_menu");
+        Player.Tap(Player.Wait<BattleMenuDialog>(), "_giveup");
+        Player.Tap(Player.Wait<BattleDoubleDialog>(), "_positive");
+    }
+}
