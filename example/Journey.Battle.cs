@@ -79,6 +79,25 @@ public static partial class Journey
         BattleUntil(() => !api.Connecting && !logs.IsPlaying, "the battle logs played");
     }
 
+    /// <summary>
+    /// Wins against a CPU that only ends its turns (3 hp): a unit, then two direct attacks and a second unit, then
+    /// two direct attacks.
+    /// </summary>
+    public static void WinAgainstPassiveCpu(Action<string> log)
+    {
+        MyTurn(log);
+        Place(1001, 101);
+        TapButton("btn_turnend");
+        MyTurn(log);
+        Attack(101, 299);
+        Place(1002, 102);
+        TapButton("btn_turnend");
+        MyTurn(log);
+        Attack(101, 299);
+        Attack(102, 299);
+        log("Won, hp " + BattleManager.Instance.GetHP(false).Value);
+    }
+
     /// <summary>Menu → give up → yes; the battle ends and the result chain begins.</summary>
     public static void GiveUp()
     {

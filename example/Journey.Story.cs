@@ -30,6 +30,18 @@ public static partial class Journey
         return list;
     }
 
+    /// <summary>Home → Solo → the partner stories → the partner's quest list.</summary>
+    public static SoloStoryListPage PartnerStoryList(Action<string> log)
+    {
+        Player.Tap(Player.Wait<HomePage>(), "_solo");
+        Player.Tap((UI_ButtonWithHelp)Scenes.Get(Player.Wait<SoloTopPage>(), "_storyPartner"), "_button");
+        Player.Wait<SoloPartnerStoryPage>();
+        Player.Tap(Player.Find<PartnerStoryItem>(), "_button");
+        var list = Player.Wait<SoloStoryListPage>();
+        log("Partner quests: " + string.Join(", ", UserDataRepository.Instance.displayingPartnerQuests.Select(q => q.GetQuestMaster().Name)));
+        return list;
+    }
+
     /// <summary>The item of the scroll showing that index (as laid out, one item per index).</summary>
     public static T Item<T>(Component page, int index) where T : Component =>
         ((InfiniteScroll)Scenes.Get(page, "_scroll")).itemList.Select(x => x.GetComponent<T>())

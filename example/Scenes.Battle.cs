@@ -24,6 +24,12 @@ public static partial class Scenes
         var dialog = Add<BattleDialog>();
         var timer = Add<BattleTimer>();
         var effect = Add<Effect>();
+        foreach (var field in new[] { "damageNumber", "healNumber" })
+        {
+            var number = Part<DamageNumber>(effect.transform, field);
+            number.gameObject.AddComponent<Animator>();
+            Set(effect, field, number);
+        }
         var fields = Add<FieldManager>();
         Add<BattleResources>();
         foreach (var (path, type) in new[] { ("SummonCost", typeof(StatusSummonCost)), ("SummonPower", typeof(StatusSummonPower)) })

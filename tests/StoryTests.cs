@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,17 +11,44 @@ public class StoryTests
     public void AStoryWithNoBattleIsReadAndClearedThenOnlyWatched()
     {
         using var server = StartTests.Boot();
-        try {
         Journey.AtHome(server, _ => { });
-        var list = Journey.MainStoryList(System.Console.WriteLine);
+        var list = Journey.MainStoryList(_ => { });
         Player.Tap(Journey.Item<StoryItem>(list, 0), "_button");
         Player.Tap(Player.Wait<DoubleDialog>(), "_submit");
         Player.Tap(Player.Wait<SingleDialog>(), "_cancel");
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(EngineHost.PersistentDataPath, "Sound", "ADV_01.acb")));
-        Journey.ReadScenario(System.Console.WriteLine);
+        Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Sound", "ADV_01.acb")));
+        Journey.ReadScenario(_ => { });
         Player.Wait<HomePage>();
         var player = server.Players.Values.Single();
         Assert.Equal((2, 10), (player.QuestStates[4], player.Exp));
-        } finally { foreach (var e in EngineHost.Exceptions) System.Console.WriteLine("EXC " + e); foreach (var l in EngineHost.Logs.TakeLast(25)) System.Console.WriteLine("LOG " + l.Substring(0, System.Math.Min(300, l.Length))); }
+
+        list = Journey.MainStoryList(_ => { });
+        Assert.Equal(2, UserDataRepository.Instance.displayingStoryQuests[0].State);
+        Player.Tap(Journey.Item<StoryItem>(list, 0), "_advOnly");
+        Journey.ReadScenario(_ => { });
+        Player.Wait<HomePage>();
+        Assert.Equal(10, player.Exp);
+        Assert.Single(EngineHost.Logs, l => l.Contains("story/progress/"));
+    }
+
+    [Fact]
+    public void APartnerStorysBattleIsWonThenItsEndIsRead()
+    {
+        using var server = StartTests.Boot();
+        Journey.AtHome(server, _ => { });
+        var list = Journey.PartnerStoryList(_ => { });
+        Player.Tap(Journey.Item<StoryItem>(list, 0), "_button");
+        Player.Tap(Player.Wait<StoryDialog>(), "_battleStart");
+        Journey.ReadScenario(_ => { });
+        var battle = server.Battles.Values.Single();
+        Assert.Equal((22, "Battle"), (battle.Type, EngineHost.ActiveScene));
+
+        Journey.WinAgainstPassiveCpu(System.Console.WriteLine);
+        Journey.BattleUntil(() => Player.Find<BattleResultStoryPage>() != null, "the story's result");
+        Player.Tap(Player.Wait<BattleResultStoryPage>(), "_next");
+        Journey.ReadScenario(_ => { });
+        Player.Wait<HomePage>();
+        var player = server.Players.Values.Single();
+        Assert.Equal((2, 20, 1), (player.PartnerQuestStates[1], player.Exp, battle.Victory));
     }
 }

@@ -14,6 +14,7 @@ namespace GameServerStandIn
         public Dictionary<int, int> StoryTokens = new Dictionary<int, int>(); // token -> quest id
         public Dictionary<int, int> PartnerQuestStates = new Dictionary<int, int>();
         public Dictionary<int, int> PartnerStoryTokens = new Dictionary<int, int>();
+        public HashSet<int> FinishedTokens = new HashSet<int>(); // a story is cleared once a token (a win, then its end scenario)
     }
 
     public sealed partial class GameServer
@@ -66,7 +67,7 @@ namespace GameServerStandIn
             }
             if (p < 2 || p > 4) throw new ApiError(400, "Invalid progress.");
             var battleId = player.StoryBattles.GetValueOrDefault(token);
-            var result = ExpResult(player, p == 2 ? 0 : (int)quest["exp"]);
+            var result = ExpResult(player, p == 2 || !player.FinishedTokens.Add(token) ? 0 : (int)quest["exp"]);
             if (p != 2) (partner ? player.PartnerQuestStates : player.QuestStates)[id] = 2;
             result["clear_reward"] = new JArray();
             return new JObject { ["story"] = new JObject { ["battle_id"] = battleId, ["result"] = result } };
