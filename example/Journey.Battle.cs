@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Battles, played as taps. A tap on the board is what the engine's pointer and hit test hand to ObservableInput:
-/// a click on the object under the finger. The movies' animators are played to their last state, as the clips would.
+/// a click on the object under the finger. The movies' animators are played to their last state, as their clips would.
 /// </summary>
 public static partial class Journey
 {
@@ -18,6 +18,24 @@ public static partial class Journey
         Player.Tap((UI_ButtonWithHelp)Scenes.Get(Player.Wait<SoloTopPage>(), "_aiBattle"), "_button");
         Player.Tap(Player.Wait<SoloAiBattlePage>(), "_normal");
         MyTurn(log);
+    }
+
+    /// <summary>Home → Solo → Lessons: the first lesson's rules, then its battle, past the lesson's tutorial window.</summary>
+    public static void StartLesson(Action<string> log)
+    {
+        Player.Tap(Player.Wait<HomePage>(), "_solo");
+        Player.Tap((UI_ButtonWithHelp)Scenes.Get(Player.Wait<SoloTopPage>(), "_lesson"), "_button");
+        var page = Player.Wait<SoloLessonPage>();
+        var item = Item<LessonItem>(page, 0);
+        Player.Tap(item, "_info");
+        log("Lesson: " + ((UnityEngine.UI.Text)Scenes.Get(Player.Wait<LessonDialog>(), "_content")).text);
+        Player.Tap(Player.Find<LessonDialog>(), "_cancel");
+        Player.Tap(item, "_go");
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        var window = Player.Wait<TutorialWindowPage>();
+        Player.Tap(window, "lessonTitleButton");
+        for (var left = (int)Scenes.Get(window, "maxPage"); left > 0; left--) Player.Tap(window, "okButton");
+        log("Lesson window read: " + Scenes.Get(window, "key"));
     }
 
     /// <summary>Runs frames, playing the movies through, until the player can act on the board.</summary>
@@ -32,10 +50,16 @@ public static partial class Journey
 
     public static BattleModel Current => (BattleModel)Scenes.Get(BattleManager.Instance, "current");
 
+    static readonly System.Collections.Generic.Dictionary<Animator, int> moviesSeen = new System.Collections.Generic.Dictionary<Animator, int>();
+
+    /// <summary>Runs frames until the condition holds; each movie reaches its last state a second after it starts.</summary>
     public static void BattleUntil(Func<bool> condition, string what) => Player.Until(() =>
     {
         foreach (var movie in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.name.Contains("Movie")))
-            if (!movie.GetCurrentAnimatorStateInfo(0).IsName("AnimationEnd")) movie.Play("AnimationEnd");
+        {
+            if (!moviesSeen.TryGetValue(movie, out var start)) moviesSeen[movie] = start = EngineHost.FrameCount;
+            if (EngineHost.FrameCount - start >= 60 && !movie.GetCurrentAnimatorStateInfo(0).IsName("AnimationEnd")) movie.Play("AnimationEnd");
+        }
         return condition();
     }, what);
 

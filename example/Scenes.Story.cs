@@ -33,6 +33,8 @@ public static partial class Scenes
 
     static void Wire(SoloStoryListPage page) => Set(Scroll<StoryItem>(page, "_scroll", "_button", "_advOnly"), "_parent", page);
 
+    static void Wire(SoloLessonPage page) => Set(Scroll<LessonItem>(page, "_scroll", "_info", "_go"), "_parent", page);
+
     static void Wire(SoloPartnerStoryPage page)
     {
         var content = new GameObject("Content").transform;

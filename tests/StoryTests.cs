@@ -43,7 +43,7 @@ public class StoryTests
         var battle = server.Battles.Values.Single();
         Assert.Equal((22, "Battle"), (battle.Type, EngineHost.ActiveScene));
 
-        Journey.WinAgainstPassiveCpu(System.Console.WriteLine);
+        Journey.WinAgainstPassiveCpu(_ => { });
         Journey.BattleUntil(() => Player.Find<BattleResultStoryPage>() != null, "the story's result");
         Player.Tap(Player.Wait<BattleResultStoryPage>(), "_next");
         Journey.ReadScenario(_ => { });

@@ -42,6 +42,7 @@ namespace GameServerStandIn
 
     public class BattleState
     {
+        public string Target;
         public int Id, Type, Turn, Victory, Level; // Level: the CPU's, the AI battle's difficulty (0 for stories and lessons)
         public long TurnUser, Winner;
         public bool Started, Closed;
@@ -103,7 +104,7 @@ namespace GameServerStandIn
         // The player moves first; the opponent is the CPU unless another player is named.
         BattleState CreateBattle(Player player, int type, string target, string rivalName, Player rival = null)
         {
-            var b = new BattleState { Id = Battles.Count + 1, Type = type };
+            var b = new BattleState { Id = Battles.Count + 1, Type = type, Target = target };
             b.First = Side(b, Uid(player), player.Name, false, 100);
             b.After = Side(b, rival != null ? Uid(rival) : 900000000 + b.Id, rival?.Name ?? rivalName, rival == null, 200);
             Battles[b.Id] = b;
