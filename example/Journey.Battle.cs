@@ -95,12 +95,19 @@ public static partial class Journey
         TapBoard(UnityEngine.Object.FindObjectsOfType<BattleButton>().First(b => b.name == name));
     }
 
-    /// <summary>Waits for the command's reply and its logs to play.</summary>
+    /// <summary>Waits for the command's reply and its logs to play, and for the dialogs to close.</summary>
     public static void Settle()
     {
-        var api = Player.Find<BattleApiProvider>();
+        var input = Player.Find<InputController>();
         var logs = Player.Find<BattleLogController>();
-        BattleUntil(() => !api.Connecting && !logs.IsPlaying, "the battle logs played");
+        BattleUntil(() => !logs.IsPlaying && (input.CanInput || (bool)Scenes.Get(BattleManager.Instance, "isBattleEnd")), "the battle logs played");
+    }
+
+    /// <summary>Yes in the battle's confirm dialog.</summary>
+    public static void Confirm()
+    {
+        Player.Tap(Player.Wait<BattleDoubleDialog>(), "_positive");
+        Settle();
     }
 
     /// <summary>
@@ -120,6 +127,16 @@ public static partial class Journey
         Attack(101, 299);
         Attack(102, 299);
         log("Won, hp " + BattleManager.Instance.GetHP(false).Value);
+    }
+
+    /// <summary>The battle's message dialog: its text, then closed.</summary>
+    public static string BattleMessage()
+    {
+        var dialog = Player.Wait<BattleSingleDialog>();
+        var text = ((UnityEngine.UI.Text)Scenes.Get(dialog, "_message")).text;
+        Player.Tap(dialog, "_cancel");
+        Settle();
+        return text;
     }
 
     /// <summary>Menu → give up → yes; the battle ends and the result chain begins.</summary>

@@ -127,6 +127,7 @@ public static partial class Scenes
         var summon = Part<EffectSummon>(field.transform, "EffectSummon");
         summon.gameObject.AddComponent<Animator>();
         Set(field, "_effectSummon", summon);
+        Set(field, "summonSickLock", Part<SummonSickLock>(field.transform, "SummonSickLock"));
         return field;
     }
 }

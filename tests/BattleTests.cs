@@ -32,4 +32,30 @@ public class BattleTests
         Player.Wait<HomePage>();
         Assert.Equal((3, battle.After.UserId, true), (battle.Victory, battle.Winner, battle.Closed));
     }
+
+    [Fact]
+    public void ErrorsShowTheirMessagesAndATriggerAsksForItsTarget()
+    {
+        using var server = StartTests.Boot();
+        Journey.AtHome(server, _ => { });
+        Journey.StartAiBattle(_ => { });
+        var battle = server.Battles.Values.Single();
+        Journey.Place(1003, 101);
+        Assert.Equal("エナジーが不足しています。", Journey.BattleMessage());
+        Journey.Place(1003, 104);
+        Journey.Place(1001, 101);
+        Journey.Place(1005, 105);
+        Assert.Equal("このターンはもうトリガーを置けません。", Journey.BattleMessage());
+        Journey.TapButton("btn_turnend");
+        Journey.MyTurn(_ => { });
+
+        Journey.TapBoard(Journey.Field(104));
+        Journey.Confirm();
+        Assert.True(Battle.CardManager.Instance.GetPlayerCard(1001).isSelect);
+        Journey.TapBoard(Journey.Field(101));
+        Journey.Settle();
+        Assert.Equal((1500, 1500), (battle.Fields[101].Power, Battle.CardManager.Instance.GetPlayerCard(1001).GetPower()));
+        Assert.False(battle.Fields.ContainsKey(104));
+        Assert.Contains(EngineHost.Logs, l => l.Contains("command=trigger&btl_place=104&select_for_1003=1001"));
+    }
 }

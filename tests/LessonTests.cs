@@ -21,5 +21,6 @@ public class LessonTests
         var player = server.Players.Values.Single();
         Assert.Equal(10, player.Currencies[11]);
         Assert.Equal(new[] { 1 }, player.ClearedLessons);
+        Assert.Equal(new[] { 2 }, UserDataRepository.Instance.lessonResult.News);
     }
 }

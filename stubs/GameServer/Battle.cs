@@ -2,9 +2,10 @@
 // changes as its name says, answered as {"battle":{"current","snapshot"}} with the logs the client replays.
 // Rules: each side has 3 hp and a deck of the master cards twice; a turn start gives the turn player one energy
 // from the deck and a draw; a unit placed on slots 1-3 pays its cost (the paid energy goes back under the deck);
-// a trigger (slots 4-6, one a turn) is placed free and pays on use; one hand card a turn may become energy
-// (slot 7); a unit attacks once a turn from the turn after it came, lowering a unit's power by its own (0 destroys
-// it) or, when the other side has no unit, the player's hp by power/1000 (at least 1). Hp 0 or a give-up ends it.
+// a trigger (slots 4-6, one a turn) is placed free and used free from the next turn, raising the power of one of its
+// owner's units by 500 (the unit is asked for: error 90000); one hand card a turn may become energy (slot 7); a
+// unit attacks once a turn from the turn after it came, lowering a unit's power by its own (0 destroys it) or, when
+// the other side has no unit, the player's hp by power/1000 (at least 1). Hp 0 or a give-up ends it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -324,7 +325,6 @@ namespace GameServerStandIn
             Log(b, StatusLog, new JObject { ["user_id"] = c.User, ["select_id"] = c.Select, ["parameter"] = "power", ["before"] = before, ["after"] = c.Power });
         }
 
-        // A trigger's skill raises the power of one of its owner's units by 500; the unit is asked for (90000).
         static void Trigger(BattleState b, BattleSide s, int place, Dictionary<string, string> query)
         {
             var card = b.Fields.GetValueOrDefault(place);
@@ -335,7 +335,6 @@ namespace GameServerStandIn
             if (!query.TryGetValue("select_for_" + card.Select, out var chosen)) throw new ApiError(90000, "対象を選んでください。")
                 { Extra = new JObject { ["select_id"] = card.Select, ["candidates"] = new JArray(candidates) } };
             var target = b.Units(s).Select(p => b.Fields[p]).FirstOrDefault(c => c.Select.ToString() == chosen) ?? throw new ApiError(90001, "選べない対象です。");
-            Pay(b, s, card.Cost);
             Log(b, TriggerLog, CardText(card, place));
             ChangePower(b, target, 500);
             b.Fields.Remove(place);
