@@ -38,10 +38,32 @@ public static partial class Journey
         log("Lesson window read: " + Scenes.Get(window, "key"));
     }
 
+    /// <summary>
+    /// Home → Solo and back (leaving solo play) → the debug dialog: debug mode on, the lives and the player's energy
+    /// typed in, then the battle started.
+    /// </summary>
+    public static void StartDebugBattle(int myLife, int enemyLife, int myEnergy, Action<string> log)
+    {
+        Player.Tap(Player.Wait<HomePage>(), "_solo");
+        Player.Wait<SoloTopPage>();
+        UIManager.Instance.onBacked();
+        Player.Tap(Player.Wait<HomePage>(), "_debug");
+        var dialog = Player.Wait<DebugDialog>();
+        Player.Tap((UI_ToggleTwoButton)Scenes.Get(dialog, "_toggle"), "_off");
+        foreach (var (index, value) in new[] { (1, myLife), (2, enemyLife), (3, myEnergy) })
+        {
+            var field = (UnityEngine.UI.InputField)Scenes.Get(Item<DebugContentItem>(dialog, index, "_scrollEx"), "_inputField");
+            field.text = value.ToString();
+            field.onEndEdit.Invoke(field.text);
+        }
+        Player.Tap(Item<DebugContentItem>(dialog, 5, "_scrollEx"), "_button");
+        MyTurn(log);
+    }
+
     /// <summary>Runs frames, playing the movies through, until the player can act on the board.</summary>
     public static void MyTurn(Action<string> log)
     {
-        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        Player.Until(() => EngineHost.ActiveScene.StartsWith("Battle"), "the Battle scene");
         BattleUntil(() => Player.Find<InputController>()?.CanOperate == true, "the player's turn");
         var m = BattleManager.Instance;
         log($"Turn {Current.common.turnNumber}: hp {m.GetHP(true).Value}-{m.GetHP(false).Value}, energy {m.GetEnergy(true).Count}, "

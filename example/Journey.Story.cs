@@ -43,8 +43,8 @@ public static partial class Journey
     }
 
     /// <summary>The item of the scroll showing that index (as laid out, one item per index).</summary>
-    public static T Item<T>(Component page, int index) where T : Component =>
-        ((InfiniteScroll)Scenes.Get(page, "_scroll")).itemList.Where(x => x.gameObject.activeSelf).Select(x => x.GetComponent<T>()).ElementAt(index);
+    public static T Item<T>(Component page, int index, string scroll = "_scroll") where T : Component =>
+        ((InfiniteScroll)Scenes.Get(page, scroll)).itemList.Where(x => x.gameObject.activeSelf).Select(x => x.GetComponent<T>()).ElementAt(index);
 
     /// <summary>Reads the scenario line by line, a tap a line, until the Adventure scene moves on.</summary>
     public static void ReadScenario(Action<string> log)

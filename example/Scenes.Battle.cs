@@ -10,7 +10,19 @@ using UnityEngine;
 /// </summary>
 public static partial class Scenes
 {
-    static void RegisterBattleScene() => EngineHost.RegisterScene("Battle", () =>
+    static void RegisterBattleScene()
+    {
+        EngineHost.RegisterScene("Battle", () => BattleScene());
+        // The battle played offline from a battle reply saved as a file: the Battle scene with a BattleResponseInjecter.
+        EngineHost.RegisterScene("BattleLocal", () =>
+        {
+            var injecter = Add<BattleResponseInjecter>();
+            Set(injecter, "battleApiProvider", BattleScene());
+            Set(injecter, "responseAsset", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(Program.Root, "example", "BattleLocal.json"))));
+        });
+    }
+
+    static BattleApiProvider BattleScene()
     {
         Managers(Page.UnSpecified);
         Add<AssetLoader>();
@@ -87,7 +99,31 @@ public static partial class Scenes
         Child(dialogRoot, "BattleCardDetailDialog", typeof(BattleCurrentCardDetailDialog));
         Set(input, "dialogActiveChecker", dialogRoot.gameObject.AddComponent<ObjectsActiveChecker>());
         Set(input, "pageActiveChecker", GameObject.Find("PageUI").AddComponent<ObjectsActiveChecker>());
-    });
+        return api;
+    }
+
+    /// <summary>The debug dialog's settings list: shuffle, both lives and energies, and the battle start.</summary>
+    static void Wire(DebugDialog dialog)
+    {
+        dialog.debug = new[] { ("シャッフル", DebugType.Toggle), ("自分のライフ", DebugType.InputFiled), ("相手のライフ", DebugType.InputFiled),
+            ("自分のエナジー", DebugType.InputFiled), ("相手のエナジー", DebugType.InputFiled), ("バトル開始", DebugType.Button) }
+            .Select((d, i) => new DebugModel { id = i + 1, DisplayText = d.Item1, Type = d.Item2 }).ToArray();
+        Set(dialog, "_toggle", Toggle(dialog.transform));
+        var item = Scroll<DebugContentItem>(dialog, "_scrollEx", "_button");
+        ((InfiniteScroll)Get(dialog, "_scrollEx")).instantateItemCount = 6;
+        Set(item, "_parent", dialog);
+        Set(item, "_toggle", Toggle(item.transform));
+        var input = Part<UnityEngine.UI.InputField>(item.transform, "_inputField");
+        input.onEndEdit.AddListener(item.OnValueChanged);
+        Set(item, "_inputField", input);
+    }
+
+    static UI_ToggleTwoButton Toggle(Transform parent)
+    {
+        var toggle = Part<UI_ToggleTwoButton>(parent, "_toggle");
+        foreach (var b in new[] { "_on", "_off" }) Set(toggle, b, Part<UnityEngine.UI.Button>(toggle.transform, b));
+        return toggle;
+    }
 
     static BattleInEffect InEffect()
     {

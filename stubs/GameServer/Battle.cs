@@ -99,6 +99,7 @@ namespace GameServerStandIn
                     if (r.Query.TryGetValue("btl_user" + key + "_energy", out var en) && int.TryParse(en, out var e)) side.Bonus = e;
                 }
             }
+            b.Opening = b.Before = Model(b, b.First.UserId);
             return Reply(b, Uid(player));
         }
 

@@ -16,6 +16,9 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => Clear();
         internal abstract void Clear();
         public abstract int GetPersistentEventCount();
+        // A copy for a clone: the listeners on objects of the cloned tree (as a prefab's listeners are) follow the
+        // clone; the others stay behind.
+        internal abstract UnityEventBase CloneFor(Func<object, object> map);
     }
     [Serializable]
     public abstract class UnityEventOf<TAction> : UnityEventBase where TAction : Delegate
@@ -26,6 +29,13 @@ namespace UnityEngine.Events
         internal override void Clear() => calls?.Clear();
         public override int GetPersistentEventCount() => 0;
         protected TAction[] Snapshot() => calls == null ? Array.Empty<TAction>() : calls.ToArray();
+        internal override UnityEventBase CloneFor(Func<object, object> map)
+        {
+            var copy = (UnityEventOf<TAction>)Activator.CreateInstance(GetType(), true);
+            foreach (var c in Snapshot())
+                if (map(c.Target) is object target) copy.AddListener((TAction)Delegate.CreateDelegate(typeof(TAction), target, c.Method));
+            return copy;
+        }
     }
     [Serializable] public class UnityEvent : UnityEventOf<UnityAction> { public void Invoke() { foreach (var c in Snapshot()) c(); } }
     [Serializable] public class UnityEvent<T0> : UnityEventOf<UnityAction<T0>> { public void Invoke(T0 a) { foreach (var c in Snapshot()) c(a); } }

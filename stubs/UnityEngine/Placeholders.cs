@@ -52,7 +52,7 @@ namespace UnityEngine
                 case null: return null;
                 case string _: return v;
                 case Object o: return map.TryGetValue(o, out var m) ? m : o;
-                case Events.UnityEventBase _: return Activator.CreateInstance(v.GetType(), true);
+                case Events.UnityEventBase e: return e.CloneFor(o => o is Object x && map.TryGetValue(x, out var m) ? m : null);
                 case Array a:
                     var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) na.SetValue(CloneValue(a.GetValue(i), map, depth + 1), i);
