@@ -32,7 +32,7 @@ public class StoryTests
     }
 
     [Fact]
-    public void APartnerStorysBattleIsWonThenItsEndIsRead()
+    public void APartnerStorysBattleIsWonWithALevelUpThenItsEndIsRead()
     {
         using var server = StartTests.Boot();
         Journey.AtHome(server, _ => { });
@@ -43,12 +43,34 @@ public class StoryTests
         var battle = server.Battles.Values.Single();
         Assert.Equal((22, "Battle"), (battle.Type, EngineHost.ActiveScene));
 
+        var player = server.Players.Values.Single();
+        player.Exp = 90;
         Journey.WinAgainstPassiveCpu(_ => { });
-        Journey.BattleUntil(() => Player.Find<BattleResultStoryPage>() != null, "the story's result");
+        Journey.BattleUntil(() => Player.Find<BattleResultLevelupPage>() != null, "the level-up");
+        Player.Tap(Player.Wait<BattleResultLevelupPage>(), "_next");
         Player.Tap(Player.Wait<BattleResultStoryPage>(), "_next");
         Journey.ReadScenario(_ => { });
         Player.Wait<HomePage>();
+        Assert.Equal((2, 110, 1, 50), (player.PartnerQuestStates[1], player.Exp, battle.Victory, player.Currencies[11]));
+    }
+
+    [Fact]
+    public void AStoryBattleLostGoesHomeAndLeavesTheQuestOpen()
+    {
+        using var server = StartTests.Boot();
+        Journey.AtHome(server, _ => { });
+        var list = Journey.MainStoryList(_ => { });
+        Player.Tap(Journey.Item<StoryItem>(list, 1), "_button");
+        Player.Tap(Player.Wait<StoryDialog>(), "_battleStart");
+        Player.Tap(Player.Wait<DoubleDialog>(), "_cancel");
+        Journey.ReadScenario(_ => { });
+        Journey.MyTurn(_ => { });
+        Assert.Equal(21, server.Battles.Values.Single().Type);
+        Journey.GiveUp();
+        Journey.BattleUntil(() => EngineHost.ActiveScene == "Home", "Home");
+        Player.Wait<HomePage>();
         var player = server.Players.Values.Single();
-        Assert.Equal((2, 20, 1), (player.PartnerQuestStates[1], player.Exp, battle.Victory));
+        Assert.Equal((0, 0), (player.QuestStates.GetValueOrDefault(3), player.Exp));
+        Assert.Contains(EngineHost.Logs, l => l.Contains("story/progress/2/2"));
     }
 }
