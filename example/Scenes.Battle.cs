@@ -27,7 +27,6 @@ public static partial class Scenes
         Managers(Page.UnSpecified);
         Add<AssetLoader>();
         Add<AssetBundleManager>();
-        Add<DebugData>();
         var api = Add<BattleApiProvider>();
         var manager = Add<BattleManager>();
         var logs = Add<BattleLogController>();

@@ -1,6 +1,7 @@
 // Stand-in for the game's server API (part of the server stand-in): the main and partner stories' quests, their
 // start tokens and progress, computed from the master quests and the player's progress. A story with a battle
-// gets its CPU battle at progress 1; a win (3) or a story-only end (4) clears the quest and adds its experience.
+// gets its CPU battle at progress 1; a win (3) or a story-only end (4) clears the quest and adds its experience,
+// once a token. The Home badges and the deck that the solo pages load are answered here too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +61,8 @@ namespace GameServerStandIn
             var p = int.Parse(r.Params["p"]);
             if (p == 1)
             {
-                var battle = CreateBattle(player, partner ? 22 : 21, id.ToString(), (string)quest["enemy_name"]);
+                // type 22 partner story, 24 the tutorial's (before step 4), else 21
+                var battle = CreateBattle(player, partner ? 22 : player.Tutorial < 4 ? 24 : 21, id.ToString(), (string)quest["enemy_name"]);
                 StartBattle(battle);
                 player.StoryBattles[token] = battle.Id;
                 return new JObject { ["story"] = new JObject { ["battle_id"] = battle.Id.ToString() } };
