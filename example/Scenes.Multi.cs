@@ -7,13 +7,6 @@ using UnityEngine.UI;
 /// <summary>The multiplayer and friend pages' scene parts: the Photon RPC prefab, the scroll lists, the reward tabs.</summary>
 public static partial class Scenes
 {
-    /// <summary>The Battle scene, minimal: its managers and the Photon manager, as far as a match goes here.</summary>
-    private static void RegisterBattleScene() => EngineHost.RegisterScene("Battle", () =>
-    {
-        Managers(Page.UnSpecified);
-        Add<PhotonManager>();
-    });
-
     /// <summary>The Photon test screen's scene: the managers, the Photon manager and the test panel.</summary>
     private static void RegisterPhotonTestScene() => EngineHost.RegisterScene("PhotonTest", () =>
     {

@@ -70,9 +70,9 @@ public class MultiTests
         Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
         var battle = server.Battles.Values.Single();
         Assert.Equal("SceneChange_" + battle.Id, scene);
-        Assert.Equal(battle.Id, UserDataRepository.Instance.battleId);
-        Assert.Equal((11, 1), (battle.Type, battle.EventId));
-        Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, battle.PlayerIds);
+        Assert.Equal(battle.Id.ToString(), UserDataRepository.Instance.battleId);
+        Assert.Equal((11, "1"), (battle.Type, UserDataRepository.Instance.multiBattleHomeModel.Schedule[0].EventId.ToString()));
+        Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, new[] { battle.First.UserId.ToString(), battle.After.UserId.ToString() });
         Assert.False(rival.Peer.Room.IsOpen);
     }
 
@@ -137,7 +137,7 @@ public class MultiTests
         var scene = rival.Await("SceneChange");
         Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
         var battle = server.Battles.Values.Single();
-        Assert.Equal(("SceneChange_" + battle.Id, battle.Id, 13), (scene, UserDataRepository.Instance.battleId, battle.Type));
+        Assert.Equal(("SceneChange_" + battle.Id, battle.Id.ToString(), 13), (scene, UserDataRepository.Instance.battleId, battle.Type));
         Assert.Empty(rival.Player.FriendCalls);
     }
 
@@ -165,8 +165,8 @@ public class MultiTests
         var scene = rival.Await("SceneChange");
         Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
         var battle = server.Battles.Values.Single();
-        Assert.Equal(("SceneChange_" + battle.Id, battle.Id, 12), (scene, UserDataRepository.Instance.battleId, battle.Type));
-        Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, battle.PlayerIds);
+        Assert.Equal(("SceneChange_" + battle.Id, battle.Id.ToString(), 12), (scene, UserDataRepository.Instance.battleId, battle.Type));
+        Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, new[] { battle.First.UserId.ToString(), battle.After.UserId.ToString() });
     }
 
     [Fact]
@@ -189,10 +189,10 @@ public class MultiTests
         Player.Until(() => ((GameObject)Scenes.Get(matching, "_enemyInfo")).activeSelf, "the opponent shown");
         Assert.Equal("Start_" + me.PlayerId, rival.Await("Start"));
 
-        var battle = server.CreateBattle(rival.Player, 11, me.PlayerId, 1);
+        var battle = server.CreateBattle(rival.Player, 11, me.PlayerId, me.Name, me);
         rival.Send("SceneChange_" + battle.Id);
         Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
-        Assert.Equal((battle.Id, rival.Player.PlayerId), (UserDataRepository.Instance.battleId, UserDataRepository.Instance.battleEnemyPid));
+        Assert.Equal((battle.Id.ToString(), rival.Player.PlayerId), (UserDataRepository.Instance.battleId, UserDataRepository.Instance.battleEnemyPid));
     }
 
     [Fact]

@@ -21,15 +21,6 @@ namespace GameServerStandIn
         public DateTime Start, End; // UTC
     }
 
-    // A battle between two players by player id; Winner is set when the battle is over.
-    public class MultiBattle
-    {
-        public string Id, Winner;
-        public int Type, EventId;
-        public string[] PlayerIds;
-        public HashSet<string> Settled = new HashSet<string>();
-    }
-
     public partial class Player
     {
         public HashSet<string> Follows = new HashSet<string>();    // player ids this player follows
@@ -46,7 +37,6 @@ namespace GameServerStandIn
         {
             new MultiEvent { Id = 1, Banner = "banner/event_001.png", Start = DateTime.UtcNow.Date.AddDays(-1), End = DateTime.UtcNow.Date.AddDays(7) },
         };
-        public Dictionary<string, MultiBattle> Battles = new Dictionary<string, MultiBattle>();
 
         public Player ByPlayerId(string pid) => Players.Values.FirstOrDefault(p => p.PlayerId == pid);
 
@@ -156,20 +146,21 @@ namespace GameServerStandIn
         };
 
         // The player's battle of that type, once it is over.
-        MultiBattle OverBattle(Request r, int type)
+        BattleState OverBattle(Request r, int type)
         {
-            var b = Battles.GetValueOrDefault(r.Params["battle"]);
-            if (b == null || b.Type != type || !b.PlayerIds.Contains(r.Player.PlayerId)) throw new ApiError(404, "Unknown battle.");
-            if (b.Winner == null) throw new ApiError(400, "The battle is not over.");
+            var uid = Uid(r.Player);
+            if (!int.TryParse(r.Params["battle"], out var id) || !Battles.TryGetValue(id, out var b) || b.Type != type
+                || b.First.UserId != uid && b.After.UserId != uid) throw new ApiError(404, "Unknown battle.");
+            if (!b.Over) throw new ApiError(400, "The battle is not over.");
             return b;
         }
 
         // Counts the battle once for the player: a win adds 30 points, a loss takes 10 (not below 0).
-        bool Settle(Player p, MultiBattle b, string kind)
+        bool Settle(Player p, BattleState b, string kind)
         {
-            if (!b.Settled.Add(p.PlayerId)) return false;
+            if (!b.Settled.Add(Uid(p))) return false;
             var m = p.Record(kind);
-            var won = b.Winner == p.PlayerId;
+            var won = b.Winner == Uid(p);
             if (won) { m.Win++; m.Streak++; m.MaxStreak = Math.Max(m.MaxStreak, m.Streak); m.Point += 30; }
             else { m.Lose++; m.Streak = 0; m.Point = Math.Max(0, m.Point - 10); }
             return true;
@@ -190,7 +181,7 @@ namespace GameServerStandIn
             var gained = new JArray();
             if (Settle(p, b, "rank/" + eventId))
             {
-                p.Exp += b.Winner == p.PlayerId ? 100 : 50;
+                p.Exp += b.Winner == Uid(p) ? 100 : 50;
                 var point = p.Record("rank/" + eventId).Point;
                 foreach (var x in EventRows("master_rankmatch_point_reward", eventId).Where(x => (int)x["point"] > (int)before["point"] && (int)x["point"] <= point))
                     rewards.Add(Reward(p, x));
