@@ -121,7 +121,7 @@ public static partial class Scenes
     static UI_ToggleTwoButton Toggle(Transform parent)
     {
         var toggle = Part<UI_ToggleTwoButton>(parent, "_toggle");
-        foreach (var b in new[] { "_on", "_off" }) Set(toggle, b, Part<UnityEngine.UI.Button>(toggle.transform, b));
+        Parts(toggle, "_on", "_off");
         return toggle;
     }
 

@@ -22,12 +22,12 @@ public static partial class Scenes
 
     static void Wire(SortFilterDialog dialog)
     {
-        Set(dialog, "_ui", CardParts.Tabs(dialog, "_ui", 2));
-        Set(dialog, "_category", CardParts.Tabs(dialog, "_category", Enum.GetValues(typeof(SortCategory)).Length));
-        Set(dialog, "_order", CardParts.Tabs(dialog, "_order", 2));
+        Tabs(dialog, "_ui", 2, "_ui", "Button");
+        Tabs(dialog, "_category", Enum.GetValues(typeof(SortCategory)).Length, "_category", "Button");
+        Tabs(dialog, "_order", 2, "_order", "Button");
         // One toggle per key: elements 1-6 and races 1-8 (keyed from 0), costs 0-9, rarities 1-4, levels 0-4.
         foreach (var (field, count) in new[] { ("_element", 6), ("_race", 8), ("_cost", 10), ("_rare", 4), ("_level", 5) })
-            Set(dialog, field, Enumerable.Range(0, count).Select(i => CardParts.Part<UI_ToggleOneButton>(dialog, field + i)).ToArray());
+            Set(dialog, field, Enumerable.Range(0, count).Select(i => Part<UI_ToggleOneButton>(dialog.transform, field + i)).ToArray());
     }
 
     static void Wire(CardDetailDialog dialog)
@@ -36,24 +36,24 @@ public static partial class Scenes
         cardDetailUsers.Clear();
 
         // A paging view over a one-row recycling grid; each page holds a CardItemDetailElement.
-        var view = CardParts.Part<PagingView>(dialog, "Paging");
-        var scroll = CardParts.Part<ScrollRect>(view, "Scroll");
+        var view = Part<PagingView>(dialog.transform, "Paging");
+        var scroll = Part<ScrollRect>(view.transform, "Scroll");
         ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 800);
         scroll.vertical = false;
-        var grid = CardParts.Part<GridLayoutGroupEx>(scroll, "Content");
+        var grid = Part<GridLayoutGroupEx>(scroll.transform, "Content");
         grid.layoutGroup = grid.GetComponent<GridLayoutGroup>();
         grid.layoutGroup.constraint = GridLayoutGroup.Constraint.FixedRowCount;
         grid.layoutGroup.constraintCount = 1;
         grid.layoutGroup.cellSize = new Vector2(600, 800);
         grid.scrollRect = scroll;
         scroll.content = (RectTransform)grid.transform;
-        var cell = CardParts.Part<LayoutElementEx>(dialog, "Page");
-        cell.panel = CardParts.Part<RectTransform>(cell, "Panel").gameObject;
-        var element = CardParts.Part<CardItemDetailElement>(cell.panel.transform, "Element");
+        var cell = Part<LayoutElementEx>(dialog.transform, "Page");
+        cell.panel = Part<RectTransform>(cell.transform, "Panel").gameObject;
+        var element = Part<CardItemDetailElement>(cell.panel.transform, "Element");
         Set(element, "_parent", dialog);
-        Set(element, "_cardDetail", CardParts.Own(CardParts.Part<CardItemDetail>(element, "Detail")));
+        Set(element, "_cardDetail", CardParts.Own(Part<CardItemDetail>(element.transform, "Detail")));
         foreach (var button in new[] { "_leader", "_voice", "_deckEdit" }) CardParts.Switch(element, button);
-        var levels = CardParts.Part<RectTransform>(element, "Levels");
+        var levels = Part<RectTransform>(element.transform, "Levels");
         // One button per level of a card line: every line in the master data has two.
         Set(element, "_levelButtons", Enumerable.Range(0, 2).Select(i => CardParts.Switch(levels, null, "Level" + i)).ToArray());
         CardParts.Own(element);
@@ -73,20 +73,20 @@ public static partial class Scenes
 
     static void Wire(CardPowerupPage page)
     {
-        Set(page, "_deckArea", CardParts.Part<CardItemDropAreaEditingDeck>(page, "DropArea"));
-        Set(page, "_baseCard", CardParts.Own(CardParts.Part<CardItemScrollable>(page, "BaseCard")));
-        Set(page, "_materialCard", CardParts.Own(CardParts.Part<CardItemScrollable>(page, "MaterialCard")));
-        Set(page, "_parent", CardParts.Part<RectTransform>(page, "Materials").gameObject);
+        Set(page, "_deckArea", Part<CardItemDropAreaEditingDeck>(page.transform, "DropArea"));
+        Set(page, "_baseCard", CardParts.Own(Part<CardItemScrollable>(page.transform, "BaseCard")));
+        Set(page, "_materialCard", CardParts.Own(Part<CardItemScrollable>(page.transform, "MaterialCard")));
+        Set(page, "_parent", Part<RectTransform>(page.transform, "Materials").gameObject);
         var proto = CardParts.Draggable(page, page.transform, CardItemDraggable.OpenDisplayType.Powerup, CardParts.Lifted(page));
         proto.gameObject.SetActive(false);
         Set(page, "_cardItemProto", proto.gameObject);
-        var effect = CardParts.Part<PowerupEffectController>(page, "Effect");
-        foreach (var card in new[] { "_baseCard", "_materialCard", "_resultCard" }) Set(effect, card, CardParts.Own(CardParts.Part<CardItemDetail>(effect, card)));
+        var effect = Part<PowerupEffectController>(page.transform, "Effect");
+        foreach (var card in new[] { "_baseCard", "_materialCard", "_resultCard" }) Set(effect, card, CardParts.Own(Part<CardItemDetail>(effect.transform, card)));
         effect.gameObject.SetActive(false);
         Set(page, "powerupEffectController", effect);
     }
 
-    static void Wire(CardPowerupDialog dialog) => Set(dialog, "_cardItem", CardParts.Own(CardParts.Part<CardItemScrollable>(dialog, "Card")));
+    static void Wire(CardPowerupDialog dialog) => Set(dialog, "_cardItem", CardParts.Own(Part<CardItemScrollable>(dialog.transform, "Card")));
 
 
     static void Wire(DeckTopPage page) => Set(page, "_scroll", CardParts.Scroll<DeckItem>(page, row => { }));
@@ -95,8 +95,8 @@ public static partial class Scenes
 
     static void Wire(DeckDetailPage page)
     {
-        Set(page, "_parent", CardParts.Part<RectTransform>(page, "Cards").gameObject);
-        var proto = CardParts.Own(CardParts.Part<CardItemScrollable>(page, "CardProto"));
+        Set(page, "_parent", Part<RectTransform>(page.transform, "Cards").gameObject);
+        var proto = CardParts.Own(Part<CardItemScrollable>(page.transform, "CardProto"));
         proto.gameObject.SetActive(false);
         Set(page, "_cardItemProto", proto.gameObject);
         CardParts.Switch(page, "_use");
@@ -106,8 +106,8 @@ public static partial class Scenes
     static void Wire(DeckEditPage page)
     {
         // The deck sits above the collection: collection cards are pulled up into the deck, deck cards down out of it.
-        Set(page, "_deckArea", CardParts.Part<CardItemDropAreaEditingDeck>(page, "DeckArea"));
-        Set(page, "_listArea", CardParts.Part<CardItemDropAreaEditingCard>(page, "ListArea"));
+        Set(page, "_deckArea", Part<CardItemDropAreaEditingDeck>(page.transform, "DeckArea"));
+        Set(page, "_listArea", Part<CardItemDropAreaEditingCard>(page.transform, "ListArea"));
         var lifted = CardParts.Lifted(page);
         Set(page, "_deckList", CardParts.Scroll<CardItemGroupEditingDeck>(page, row =>
         {
@@ -125,23 +125,14 @@ public static partial class Scenes
     static void Wire(SoloPartnerPage page)
     {
         Set(page, "_scroll", CardParts.Scroll<PartnerOrCostumeItem>(page, row => { }));
-        Set(page, "_tab", CardParts.Tabs(page, "_tab", 2));
-        Set(page, "_fullScreenComponents", new UI_FullScreenHelperBase[] { CardParts.Part<UI_FullScreenUIHelper>(page, "Panel") });
+        Tabs(page, "_tab", 2, "_tab", "Button");
+        Set(page, "_fullScreenComponents", new UI_FullScreenHelperBase[] { Part<UI_FullScreenUIHelper>(page.transform, "Panel") });
     }
 }
 
 /// <summary>The parts of the card pages' prefabs.</summary>
 static class CardParts
 {
-    public static T Part<T>(Component owner, string name) where T : Component => (T)Part(owner, name, typeof(T));
-
-    static Component Part(Component owner, string name, Type type)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(owner.transform, false);
-        return go.GetComponent(type) ?? go.AddComponent(type);
-    }
-
     /// <summary>Fills a part's empty object, button, image and text references with its own children (a text inside
     /// its own badge), so that each copy of it carries its own.</summary>
     public static T Own<T>(T part) where T : Component
@@ -150,9 +141,9 @@ static class CardParts
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (f.GetValue(part) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
-                if (f.FieldType == typeof(GameObject)) f.SetValue(part, Part<RectTransform>(part, f.Name).gameObject);
-                else if (f.FieldType == typeof(Text)) f.SetValue(part, Part<Text>(Part<Image>(part, f.Name + "Badge"), f.Name));
-                else if (f.FieldType == typeof(Button) || f.FieldType == typeof(Image) || f.FieldType == typeof(RawImage)) f.SetValue(part, Part(part, f.Name, f.FieldType));
+                if (f.FieldType == typeof(GameObject)) f.SetValue(part, Scenes.Obj(part.transform, f.Name));
+                else if (f.FieldType == typeof(Text)) f.SetValue(part, Scenes.Part<Text>(Scenes.Part<Image>(part.transform, f.Name + "Badge").transform, f.Name));
+                else if (f.FieldType == typeof(Button) || f.FieldType == typeof(Image) || f.FieldType == typeof(RawImage)) f.SetValue(part, Scenes.Part(part.transform, f.Name, f.FieldType));
             }
         return part;
     }
@@ -160,56 +151,37 @@ static class CardParts
     /// <summary>A button that switches its sprite, set into the owner's field (or only made when field is null).</summary>
     public static Button Switch(Component owner, string field, string name = null)
     {
-        var button = Part<Button>(owner, name ?? field);
+        var button = Scenes.Part<Button>(owner.transform, name ?? field);
         button.gameObject.AddComponent<UI_SpriteSwitch>();
         if (field != null) Scenes.Set(owner, field, button);
         return button;
     }
 
-    /// <summary>A ScrollRect whose content is an InfiniteScrollEx cloning a row template.</summary>
+    /// <summary>A ScrollRect whose content is an InfiniteScrollEx cloning a row template, filled and then given its own parts.</summary>
     public static InfiniteScrollEx Scroll<TRow>(Component owner, Action<TRow> fill) where TRow : Component
     {
-        var view = Part<ScrollRect>(owner, "Scroll");
-        var content = Part<InfiniteScrollEx>(view, "Content");
-        content.GetComponent<ItemControllerLimitedEx>().max = 0;
-        var row = Part<TRow>(content, "Row");
+        var content = Scenes.List(owner, "Scroll", "Content", "Row", out TRow row);
         fill(row);
         Own(row);
-        content.itemBase = (RectTransform)row.transform;
         return content;
     }
 
     public static void Cells<T>(Component row, int count) where T : CardItemBase
     {
-        for (int i = 0; i < count; i++) Own(Part<T>(row, "Card" + i));
-    }
-
-    public static UI_TabGroup Tabs(Component owner, string name, int count)
-    {
-        var group = Part<UI_TabGroup>(owner, name);
-        Scenes.Set(group, "_list", Enumerable.Range(0, count).Select(i =>
-        {
-            var tab = Part<UI_Tab>(group, "Tab" + i);
-            tab.button = Part<Button>(tab, "Button");
-            tab.button.image = tab.button.gameObject.AddComponent<Image>();
-            return tab;
-        }).ToList());
-        return group;
+        for (int i = 0; i < count; i++) Own(Scenes.Part<T>(row.transform, "Card" + i));
     }
 
     /// <summary>The lifted copy's template, shown while a card is dragged.</summary>
     public static GameObject Lifted(Component page)
     {
-        var lifted = Own(Part<CardItemDroppable>(page, "Lifted")).gameObject;
+        var lifted = Own(Scenes.Part<CardItemDroppable>(page.transform, "Lifted")).gameObject;
         lifted.SetActive(false);
         return lifted;
     }
 
     public static CardItemDraggable Draggable(Component page, Transform parent, CardItemDraggable.OpenDisplayType type, GameObject lifted)
     {
-        var go = new GameObject("Card");
-        go.transform.SetParent(parent, false);
-        var card = go.AddComponent<CardItemDraggable>();
+        var card = Scenes.Part<CardItemDraggable>(parent, "Card");
         Scenes.Set(card, "_openDisplayType", type);
         Scenes.Set(card, "_parent", page.gameObject);
         Scenes.Set(card, "_droppableItemProto", lifted);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Battle.Network;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,19 +53,7 @@ public static partial class Scenes
     private static void Wire(MultiRankMatchRewardPage page)
     {
         Parts(Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward"), "_pointText", "_itemName", "_getIcon");
-        var tabs = Child(page.transform, "Tab", typeof(UI_TabGroup));
-        var list = new List<UI_Tab>();
-        for (var i = 0; i < 2; i++)
-        {
-            var tab = (UI_Tab)Child(tabs.transform, "Tab" + i, typeof(UI_Tab));
-            tab.gameObject.SetActive(true);
-            tab.button = tab.gameObject.AddComponent<Button>();
-            tab.button.image = tab.gameObject.AddComponent<Image>();
-            list.Add(tab);
-        }
-        tabs.gameObject.SetActive(true);
-        Set(tabs, "_list", list);
-        Set(page, "_tab", tabs);
+        Tabs(page, "_tab", 2, "Tab", null);
         var proto = (RankMatchRankRewardItem)Child(page.transform, "RewardProto", typeof(RankMatchRankRewardItem));
         var rewards = new List<GameObject>();
         for (var i = 0; i < 3; i++)
@@ -79,38 +66,12 @@ public static partial class Scenes
         Set(proto, "rewardList", rewards);
         foreach (var place in new[] { "_rankTop", "_rankBottom" })
         {
-            var digits = new GameObject(place);
-            digits.transform.SetParent(proto.transform);
+            var digits = Obj(proto.transform, place);
             for (var i = 0; i < 3; i++) new GameObject("Digit" + i, typeof(Image)).transform.SetParent(digits.transform);
             Set(proto, place, digits);
         }
         Set(page, "_rewardProto", proto.gameObject);
-        var parent = new GameObject("Rewards");
-        parent.transform.SetParent(page.transform);
-        Set(page, "_rewardParent", parent);
-    }
-
-    /// <summary>
-    /// The item's own parts for the named fields, as children, so that each copy of a list item shows its own:
-    /// a Text, a GameObject, or a sprite switch with sprites named by their keys 0 to 3.
-    /// </summary>
-    private static void Parts(Component item, params string[] fields)
-    {
-        foreach (var field in fields)
-        {
-            var type = item.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
-            var part = new GameObject(field);
-            part.transform.SetParent(item.transform);
-            if (type == typeof(GameObject)) { Set(item, field, part); continue; }
-            if (type == typeof(UI_SpriteSwitch))
-            {
-                part.AddComponent<Image>();
-                var sprites = new IntSpriteDictionary();
-                for (var i = 0; i < 4; i++) { sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); sprites[i].name = i.ToString(); }
-                Set(part.AddComponent<UI_SpriteSwitch>(), "_imageList", sprites);
-            }
-            Set(item, field, part.GetComponent(type) ?? part.AddComponent(type));
-        }
+        Set(page, "_rewardParent", Obj(page.transform, "Rewards"));
     }
 
     /// <summary>The player's profile panel with its leader card.</summary>
