@@ -12,6 +12,18 @@ public class MultiTests
 {
     static readonly Action<string> Log = _ => { };
 
+    /// <summary>The rival, in my room, asks me to prepare and starts the battle: its Ready answer, the scene change it is
+    /// sent and the battle on the server, once the Battle scene is on.</summary>
+    static (string ready, string scene, GameServerStandIn.BattleState battle) RivalStartsTheBattle(GameServerStandIn.GameServer server, Rival rival)
+    {
+        rival.Send("Prepare");
+        var ready = rival.Await("Ready");
+        rival.Send("Start_" + rival.Player.PlayerId);
+        var scene = rival.Await("SceneChange");
+        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
+        return (ready, scene, server.Battles.Values.Single());
+    }
+
     [Fact]
     public void TheHubOpensFromLevelFiveAndShowsTheEventPeriod()
     {
@@ -62,13 +74,9 @@ public class MultiTests
         var room = rival.Peer.GetRoomList().Single();
         Assert.Equal(("ranked", 1), ((string)room.CustomProperties["match_type"], (int)room.CustomProperties["tier"]));
         Assert.True(rival.Peer.JoinRoom(room.Name));
-        rival.Send("Prepare");
-        Assert.Equal($"Ready_{me.PlayerId}_{me.PartnerId}_{me.LeaderCardId}", rival.Await("Ready"));
-        rival.Send("Start_" + rival.Player.PlayerId);
 
-        var scene = rival.Await("SceneChange");
-        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
-        var battle = server.Battles.Values.Single();
+        var (ready, scene, battle) = RivalStartsTheBattle(server, rival);
+        Assert.Equal($"Ready_{me.PlayerId}_{me.PartnerId}_{me.LeaderCardId}", ready);
         Assert.Equal("SceneChange_" + battle.Id, scene);
         Assert.Equal(battle.Id.ToString(), UserDataRepository.Instance.battleId);
         Assert.Equal((11, "1"), (battle.Type, UserDataRepository.Instance.multiBattleHomeModel.Schedule[0].EventId.ToString()));
@@ -130,13 +138,8 @@ public class MultiTests
         var key = $"friend_{me.PlayerId}_{rival.Player.PlayerId}";
         Player.Until(() => rival.Peer.GetRoomList().Any(r => r.Name == key), "the friend room " + key);
         Assert.True(rival.Peer.JoinRoom(key));
-        rival.Send("Prepare");
-        rival.Await("Ready");
-        rival.Send("Start_" + rival.Player.PlayerId);
 
-        var scene = rival.Await("SceneChange");
-        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
-        var battle = server.Battles.Values.Single();
+        var (_, scene, battle) = RivalStartsTheBattle(server, rival);
         Assert.Equal(("SceneChange_" + battle.Id, battle.Id.ToString(), 13), (scene, UserDataRepository.Instance.battleId, battle.Type));
         Assert.Empty(rival.Player.FriendCalls);
     }
@@ -158,13 +161,8 @@ public class MultiTests
         Player.Wait<MultiMatchingDialog>();
         var rival = new Rival(server, "ライバル");
         Player.Until(() => rival.Peer.JoinRoom("4321"), "the room 4321");
-        rival.Send("Prepare");
-        rival.Await("Ready");
-        rival.Send("Start_" + rival.Player.PlayerId);
 
-        var scene = rival.Await("SceneChange");
-        Player.Until(() => EngineHost.ActiveScene == "Battle", "the Battle scene");
-        var battle = server.Battles.Values.Single();
+        var (_, scene, battle) = RivalStartsTheBattle(server, rival);
         Assert.Equal(("SceneChange_" + battle.Id, battle.Id.ToString(), 12), (scene, UserDataRepository.Instance.battleId, battle.Type));
         Assert.Equal(new[] { me.PlayerId, rival.Player.PlayerId }, new[] { battle.First.UserId.ToString(), battle.After.UserId.ToString() });
     }
