@@ -50,6 +50,28 @@ public class Rival
         Peer.Connect();
     }
 
+    /// <summary>From now on, as the peer's PhotonManager does in a battle: every ping is answered with its pong.</summary>
+    public void AnswerPings() => Peer.RpcReceived += m =>
+    {
+        var text = (string)m.Args[0];
+        if (text.EndsWith("Ping")) Send(text.Replace("Ping", "Pong"));
+    };
+
+    /// <summary>A request of the rival's own client to the game server, as that player (logged in first).</summary>
+    public Newtonsoft.Json.Linq.JObject Call(string path)
+    {
+        if (Player.SessionId == null) Get("auth/" + Player.Uuid);
+        return Get(path);
+    }
+
+    Newtonsoft.Json.Linq.JObject Get(string path)
+    {
+        using var http = new System.Net.Http.HttpClient();
+        var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, Configs.URI + "/" + path);
+        if (Player.SessionId != null) request.Headers.Add("X-Session-Id", Player.SessionId);
+        return Newtonsoft.Json.Linq.JObject.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
+    }
+
     public void Send(string text) => Peer.RPC("MessageRPC", PhotonTargets.Others, text);
 
     public IEnumerable<string> Messages => Peer.Received.Select(m => (string)m.Args[0]);

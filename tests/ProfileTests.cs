@@ -67,6 +67,6 @@ public class ProfileTests
         Player.Tap(level, "_reward");
         Player.Wait<LevelRewardPage>();
         var rows = Object.FindObjectsOfType<LevelRewardItem>().OrderBy(r => Text(r, "_title"));
-        Assert.Equal(new[] { "Lv.3 到達報酬 ジェムx50", "Lv.4 到達報酬 ジェムx50", "Lv.5 到達報酬 ジェムx100" }, rows.Select(r => Text(r, "_title") + " " + Text(r, "_reward")));
+        Assert.Equal(new[] { "Lv.3 到達報酬 ジェムx50", "Lv.4 到達報酬 ジェムx50", "Lv.5 到達報酬 ジェムx100", "Lv.6 到達報酬 ジェムx150" }, rows.Select(r => Text(r, "_title") + " " + Text(r, "_reward")));
     }
 }

@@ -36,6 +36,12 @@ namespace DG.Tweening
             => DOTween.Sequence().AppendInterval(delay).OnComplete(callback);
     }
 
+    // As DOTween's: a null tween is ignored.
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false) => t?.KillTween(complete);
+    }
+
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }

@@ -90,7 +90,7 @@ namespace DG.Tweening
             }
         }
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete = false)
         {
             if (killed) return;
             if (complete && loops >= 0 && !this.complete) Goto(FullDuration);
@@ -279,7 +279,7 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 if (t.sequenced) continue;
-                if (t.target is UnityEngine.Object o && o == null) t.Kill();
+                if (t.target is UnityEngine.Object o && o == null) t.KillTween();
                 else t.Update(dt);
             }
             tweens.RemoveAll(t => t.killed || t.sequenced);
@@ -291,7 +291,7 @@ namespace DG.Tweening
             foreach (var t in tweens.ToArray())
             {
                 if (t.sequenced || t.killed || !ReferenceEquals(t.target, target)) continue;
-                t.Kill(complete);
+                t.KillTween(complete);
                 count++;
             }
             return count;

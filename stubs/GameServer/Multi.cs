@@ -17,6 +17,7 @@ namespace GameServerStandIn
     public class MultiEvent
     {
         public int Id, Type = 1;
+        public int StartRewards; // a campaign: each player's first rank matches of the event that give a start reward (10 gems)
         public string Banner = "";
         public DateTime Start, End; // UTC
     }
@@ -167,11 +168,12 @@ namespace GameServerStandIn
         }
 
         // The rank-match result: status before and after, the point rewards reached, and experience (100 a win,
-        // 50 a loss) with the rewards of the levels gained. Rewards in a currency are credited.
+        // 50 a loss) with the rewards of the levels gained, and the event's start reward. Rewards in a currency are credited.
         JObject RankMatchResult(Request r)
         {
             var p = r.Player;
-            var eventId = Event(r).Id;
+            var ev = Event(r);
+            var eventId = ev.Id;
             var b = OverBattle(r, 11);
             var before = RankStatus(p, eventId);
             var levels = Masters["master_user_levels"];
@@ -179,10 +181,14 @@ namespace GameServerStandIn
             var beforeExp = p.Exp;
             var rewards = new JArray();
             var gained = new JArray();
+            var start = new JArray();
+            var rec = p.Record("rank/" + eventId);
             if (Settle(p, b, "rank/" + eventId))
             {
                 p.Exp += b.Winner == Uid(p) ? 100 : 50;
-                var point = p.Record("rank/" + eventId).Point;
+                if (rec.Win + rec.Lose <= ev.StartRewards)
+                    start.Add(Reward(p, new JObject { ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["text"] = "ジェム" }));
+                var point = rec.Point;
                 foreach (var x in EventRows("master_rankmatch_point_reward", eventId).Where(x => (int)x["point"] > (int)before["point"] && (int)x["point"] <= point))
                     rewards.Add(Reward(p, x));
                 foreach (var l in levels.Where(l => (int)l["level"] > Level(beforeExp) && (int)l["level"] <= Level(p.Exp)))
@@ -194,7 +200,7 @@ namespace GameServerStandIn
             {
                 ["before_level"] = Level(beforeExp), ["before_exp"] = beforeExp, ["after_level"] = Level(p.Exp), ["after_exp"] = p.Exp,
                 ["level_up_reward"] = gained, ["before"] = before, ["after"] = after, ["point_reward"] = rewards,
-                ["next_point_reward"] = next == null ? null : Item(next), ["multi_start_reward"] = new JArray(), ["multi_start_reward_rest"] = 0,
+                ["next_point_reward"] = next == null ? null : Item(next), ["multi_start_reward"] = start, ["multi_start_reward_rest"] = Math.Max(0, ev.StartRewards - rec.Win - rec.Lose),
                 ["multi_play_reward"] = new JArray(), ["multi_play_reward_rest"] = 0, ["before_god_rank"] = 0, ["after_god_rank"] = 0,
                 ["banner"] = after["banner"], ["prev_rank_point"] = before["point"],
             } };

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The results of an online battle: the rank-match result chain, from the battle's end to Home.
+[Collection("engine")]
+public class ResultTests
+{
+    static readonly Action<string> Log = _ => { };
+
+    [Fact]
+    public void ARankMatchWonOnTheRivalsGiveUpShowsTheResultsThenFollowsTheRivalAndGoesHome()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        me.Record("rank/1").Point = 80;
+        server.Events[0].StartRewards = 3;
+        var rival = Journey.RankMatch(server, Log);
+        var battle = server.Battles.Values.Single();
+        Journey.MyTurn(Log);
+
+        Assert.Null(rival.Call($"battle/{battle.Id}?command=give_up")["errors"]);
+        rival.Send("TurnEndPing"); // as the rival's client does after each command
+        Assert.Equal("対戦相手がギブアップしました。", Journey.BattleMessage());
+        Journey.BattleUntil(() => Player.Find<BattleResultRankmatchPage>() != null, "the rank-match result");
+        var ui = (BattleResultRankmatchUI)Scenes.Get(Player.Wait<BattleResultRankmatchPage>(), "resultUI");
+        Assert.Equal(("30pt", "水の精霊　×1"), (ui.rankmatchPt.text, ui.rewardName.text));
+        Journey.Next<BattleResultRankmatchPage>();
+        Journey.Next<BattleResultRankupPage>();
+        Journey.Next<BattleResultRankmatchPage>();
+        Journey.BattleUntil(() => Player.Find<BattleResultLevelupPage>() != null, "the level-up");
+        Assert.Equal("ジェム　×150", ((Text)Scenes.Get(Player.Wait<BattleResultLevelupPage>(), "rewardText")).text);
+        Journey.Next<BattleResultLevelupPage>();
+        Journey.Next<BattleResultMustiPage>();
+        var campaign = (BattleResultCampaignUI)Scenes.Get(Player.Wait<BattleResultCampaignPage>(), "resultUI");
+        Assert.Equal("残り　<color=#FFFF00>2回</color>", campaign.receiveNum.text);
+        Journey.Next<BattleResultCampaignPage>();
+        var follow = Player.Wait<BattleResultFollowFriendPage>();
+        Assert.Equal("ライバル", ((Text)Scenes.Get(Player.Find<FriendItem>(), "_name")).text);
+        Player.Tap(follow, "_follow");
+        Player.Until(() => EngineHost.ActiveScene == "Home", "Home");
+        Player.Wait<HomePage>();
+
+        var rec = me.Record("rank/1");
+        Assert.Equal((1, 0, 110, 1100, 160), (rec.Win, rec.Lose, rec.Point, me.Exp, me.Currencies[11]));
+        Assert.Equal((3, me.PlayerId, true), (battle.Victory, battle.Winner.ToString(), battle.Closed));
+        Assert.Contains(rival.Player.PlayerId, me.Follows);
+    }
+}
