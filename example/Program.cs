@@ -39,11 +39,7 @@ public static class Program
         {
             Console.WriteLine("== A new player");
             Journey.NewPlayer("ミナト", Console.WriteLine);
-            // The tutorial's story and battle would move the player to step 4; the stand-in's state stands in for them.
-            server.Players[PlayerPrefs.GetString("prefix_playerprefs_uuid")].Tutorial = 4;
-            Console.WriteLine("== Started again at tutorial step 4: login by the stored uuid " + PlayerPrefs.GetString("prefix_playerprefs_uuid"));
-            EngineHost.LoadScene("Title");
-            Journey.Download(Console.WriteLine);
+            Journey.Tutorial(Console.WriteLine);
         }
         return 0;
     }

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The start: Title, terms, login, name entry, master data, then the routes by tutorial step.
+// The start: Title, terms, login, name entry, master data, the tutorial's story and battle, then the routes by tutorial step.
 [Collection("engine")]
 public class StartTests
 {
@@ -11,7 +11,7 @@ public class StartTests
         Program.Boot(Path.Combine(Path.GetTempPath(), "card-battle-tests-" + System.Environment.ProcessId));
 
     [Fact]
-    public void NewPlayerIsNamedAndLaterLogsInByTheStoredUuid()
+    public void NewPlayerIsNamedThenPlaysTheTutorialsStoryAndBattle()
     {
         using var server = Boot();
         Journey.NewPlayer("アオイ", _ => { });
@@ -20,9 +20,8 @@ public class StartTests
         Assert.Equal(1, PlayerPrefs.GetInt("prefix_playerprefs_agreement", 0));
         Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Master", "Versions")));
 
-        player.Tutorial = 4;
-        EngineHost.LoadScene("Title");
-        Journey.Download(_ => { });
+        Journey.Tutorial(_ => { });
+        Assert.Equal((24, 1, 2), (server.Battles.Values.Single().Type, server.Battles.Values.Single().Victory, player.QuestStates[1]));
         Assert.Single(server.Players);
         Assert.Equal(player.Uuid, UserDataRepository.Instance.auth.Uuid);
         Assert.Equal(5, player.Tutorial);

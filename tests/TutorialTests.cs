@@ -14,7 +14,7 @@ public class TutorialTests
         var player = server.Players.Values.Single();
         var repository = UserDataRepository.Instance;
 
-        // Below 4 (the Adventure scene returns Home when its story can't go on): quest 1 starts again.
+        // Below 4 (Home reached before the tutorial story ends): quest 1 starts again.
         EngineHost.LoadScene("Home");
         Player.Until(() => EngineHost.ActiveScene == "Adventure" && player.StoryTokens.Count == 2, "quest 1 started again");
         Assert.Equal(new[] { 1, 1 }, player.StoryTokens.Values);
