@@ -39,4 +39,15 @@ public static partial class Journey
         log("HomeInit routed to the tutorial window " + Scenes.Get(window, "key"));
     }
 
+    /// <summary>The game started again: the stored uuid logs in on the title, then a tap routes by the tutorial step.</summary>
+    public static void Restart(Action<string> log)
+    {
+        EngineHost.LoadScene("Title");
+        var title = Player.Wait<TitlePage>();
+        log("Started again: logged in by the stored uuid as " + UserDataRepository.Instance.common.Name);
+        Player.Tap(title, "_panel");
+        Player.Until(() => EngineHost.ActiveScene == "Home", "the Home scene");
+        var window = Player.Wait<TutorialWindowPage>();
+        log("HomeInit routed to the tutorial window " + Scenes.Get(window, "key") + ", tutorial step " + UserDataRepository.Instance.common.Tutorial);
+    }
 }

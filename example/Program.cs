@@ -40,6 +40,7 @@ public static class Program
             Console.WriteLine("== A new player");
             Journey.NewPlayer("ミナト", Console.WriteLine);
             Journey.Tutorial(Console.WriteLine);
+            Journey.Restart(Console.WriteLine);
         }
         return 0;
     }

@@ -11,7 +11,7 @@ public class StartTests
         Program.Boot(Path.Combine(Path.GetTempPath(), "card-battle-tests-" + System.Environment.ProcessId));
 
     [Fact]
-    public void NewPlayerIsNamedThenPlaysTheTutorialsStoryAndBattle()
+    public void NewPlayerIsNamedPlaysTheTutorialAndLaterLogsInByTheStoredUuid()
     {
         using var server = Boot();
         Journey.NewPlayer("アオイ", _ => { });
@@ -26,6 +26,12 @@ public class StartTests
         Assert.Equal(player.Uuid, UserDataRepository.Instance.auth.Uuid);
         Assert.Equal(5, player.Tutorial);
         Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Sound", "BGM.acb")));
+
+        var session = player.SessionId;
+        Journey.Restart(_ => { });
+        Assert.Single(server.Players);
+        Assert.NotEqual(session, player.SessionId);
+        Assert.Equal(player.SessionId, ObservableClient.headers["X-Session-Id"]);
     }
 
     [Fact]
