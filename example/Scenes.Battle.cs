@@ -159,6 +159,7 @@ public static partial class Scenes
         var lockIcon = new GameObject("UserTriggerLock").AddComponent<UserTriggerLock>();
         lockIcon.transform.SetParent(field.transform);
         Set(lockIcon, "inputCommand", command);
+        ((UnityEngine.Events.UnityEvent)Get(lockIcon.gameObject.AddComponent<BattleButton>(), "onClick")).AddListener(lockIcon.Toggle);
         Set(field, "userTriggerLock", lockIcon);
         var summon = Part<EffectSummon>(field.transform, "EffectSummon");
         summon.gameObject.AddComponent<Animator>();

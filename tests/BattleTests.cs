@@ -49,6 +49,14 @@ public class BattleTests
         Journey.TapButton("btn_turnend");
         Journey.MyTurn(_ => { });
 
+        var lockIcon = Journey.Field(104).GetComponentInChildren<Battle.UserTriggerLock>();
+        Journey.TapBoard(lockIcon);
+        Journey.Settle();
+        Assert.Equal((1, true, Battle.UserTriggerLock.LockStatus.Lock), (battle.Fields[104].Locked, Journey.Field(104).IsUserTriggerLocked, lockIcon.Status));
+        Assert.False(Journey.Field(104).CanUseTrigger);
+        Journey.TapBoard(lockIcon);
+        Journey.Settle();
+        Assert.Equal((0, true), (battle.Fields[104].Locked, Journey.Field(104).CanUseTrigger));
         Journey.TapBoard(Journey.Field(104));
         Journey.Confirm();
         Assert.True(Battle.CardManager.Instance.GetPlayerCard(1001).isSelect);

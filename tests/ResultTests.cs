@@ -21,6 +21,15 @@ public class ResultTests
         var battle = server.Battles.Values.Single();
         Journey.MyTurn(Log);
 
+        // The rival lets its turn's time run out: my client asks the server to end the rival's turn.
+        Journey.TapButton("btn_turnend");
+        var timer = Player.Find<Battle.BattleTimer>();
+        Journey.BattleUntil(() => timer.InCount && !timer.IsSelfTurn, "the rival's timer");
+        Journey.BattleUntil(() => timer.RemainingTime < 20, "the rival's time running down");
+        Journey.MyTurn(Log);
+        Assert.Equal((3, me.PlayerId), (battle.Turn, battle.TurnUser.ToString()));
+        Assert.Contains(EngineHost.Logs, l => l.Contains("command=try_timeout"));
+
         Assert.Null(rival.Call($"battle/{battle.Id}?command=give_up")["errors"]);
         rival.Send("TurnEndPing"); // as the rival's client does after each command
         Assert.Equal("対戦相手がギブアップしました。", Journey.BattleMessage());
