@@ -203,6 +203,15 @@ public class MultiTests
 
         Tap("Connect");
         Player.Until(() => PhotonManager.Instance.IsReady(), "Photon ready");
+        Tap("Join Test Room"); // hogehoge does not exist yet
+        Player.Until(() => Logged("OnPhotonJoinRoomFailed"), "the join to fail");
+        Assert.Null(PhotonNetwork.room);
+        Tap("Create Ranked Room");
+        Player.Until(() => PhotonNetwork.room != null, "the ranked room");
+        Assert.Equal(("ranked", 1), ((string)PhotonNetwork.room.CustomProperties["match_type"], (int)PhotonNetwork.room.CustomProperties["tier"]));
+        Assert.Contains(PhotonNetwork.room, PhotonCloud.Rooms);
+        PhotonNetwork.LeaveRoom();
+        Player.Until(() => PhotonNetwork.room == null && PhotonManager.Instance.IsReady(), "back in the lobby");
         Tap("Create Friend Room");
         var rival = new Rival(server, "ライバル");
         Player.Until(() => rival.Peer.JoinRoom("hogehoge"), "the friend room hogehoge");
