@@ -39,14 +39,10 @@ public static partial class Journey
     }
 
     /// <summary>
-    /// Home → Solo and back (leaving solo play) → the debug dialog: debug mode on, the lives and the player's energy
-    /// typed in, then the battle started.
+    /// Home → the debug dialog: debug mode on, the lives and the player's energy typed in, then the battle started.
     /// </summary>
     public static void StartDebugBattle(int myLife, int enemyLife, int myEnergy, Action<string> log)
     {
-        Player.Tap(Player.Wait<HomePage>(), "_solo");
-        Player.Wait<SoloTopPage>();
-        UIManager.Instance.onBacked();
         Player.Tap(Player.Wait<HomePage>(), "_debug");
         var dialog = Player.Wait<DebugDialog>();
         Player.Tap((UI_ToggleTwoButton)Scenes.Get(dialog, "_toggle"), "_off");

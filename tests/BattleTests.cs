@@ -22,6 +22,7 @@ public class BattleTests
         Journey.TapButton("btn_turnend");
         Journey.MyTurn(_ => { });
         Assert.Equal((3, 2001L), (Journey.Current.common.turnNumber, Journey.Field(201).card.selectId));
+        Assert.Null(Object.FindObjectOfType<Battle.BattleInEffect>()); // its end particle played out and it destroyed itself
 
         Journey.Attack(101, 201);
         Assert.False(battle.Fields.ContainsKey(201));

@@ -45,7 +45,10 @@ public class CardsTests
     {
         using var server = StartTests.Boot();
         var player = Journey.CardsHome(server, _ => { });
-        Journey.CardMenu("_powerUp");
+        Journey.CardMenu("_cardList");
+        Player.Wait<CardListPage>();
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        Player.Tap((Component)Scenes.Get(Player.Wait<CardTopPage>(), "_powerUp"), "_button");
         var list = Player.Wait<CardListPage>();
         // Card 1: three copies in the first deck (marked used), one free.
         var used = list.GetComponentsInChildren<CardItemScrollable>().Single(c => c.evolutionsModel.CardId == 1 && c.evolutionsModel.UsedNum == 3);
@@ -72,8 +75,8 @@ public class CardsTests
         Player.Tap(Player.Find<FooterParts>(), "_back");
         Player.Tap((Component)Scenes.Get(Player.Wait<CardTopPage>(), "_cardList"), "_button");
         list = Player.Wait<CardListPage>();
-        var raised = list.GetComponentsInChildren<CardItemScrollable>().Single(c => c.masterModel.CardId == 2);
-        Assert.Equal("x1", ((Text)Scenes.Get(raised, "_num")).text);
+        string Count(int id) => ((Text)Scenes.Get(list.GetComponentsInChildren<CardItemScrollable>().Single(c => c.masterModel.CardId == id), "_num")).text;
+        Assert.Equal(("x2", "x1"), (Count(1), Count(2)));
     }
 
     // Nothing links to the trade page and its buttons do nothing: it is opened as UIManager would be asked to.

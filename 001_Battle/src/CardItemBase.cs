@@ -183,6 +183,9 @@ public abstract class CardItemBase : MonoBehaviour
 
         if (displayOptional)
         {
+            // Only the master is given, so the owned card is looked up afresh: a card bound on an
+            // earlier refresh may hold an old count.
+            userModel = null;
             DisplayOptionalData(displayType);
         }
     }

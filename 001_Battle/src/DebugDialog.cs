@@ -58,6 +58,7 @@ public class DebugDialog : DialogPresenter,IBackButton
             SceneManager.LoadScene(Scene.Battle.ToString());
         };
 
+        SingletonMonoBehaviour<UserDataRepository>.Instance.isBattleResult = false;
         StartCoroutine(BattleStarter.Instance.StartAiBattle(AiBattleDifficulty.Normal, action, BattleType.CPU_DEBUG));
         return;
     }

@@ -13,6 +13,7 @@ using Utage;
 /// </summary>
 public class TutorialWindowPageData : ReceivableDataBase
 {
+    public string key;
     public string tutorialKey;
     public AdvEngine advEngine;
     public Action callback;

@@ -40,11 +40,10 @@ namespace Battle
 
         public IEnumerator OnPlay()
         {
-            // The end object's ParticleSystem is looked up before activation;
-            // GetComponentInChildren skips inactive children by default, so an inactive child
-            // system would give null and fail IsAlive.
-            var endParticle = GetParticle(endObject);
+            // The end object's ParticleSystem is looked up once it is active, as
+            // GetComponentInChildren skips inactive children by default.
             endObject.SetActive(true);
+            var endParticle = GetParticle(endObject);
 
             // Both objects are active together for inParticleWaitSeconds, with the end effect
             // overlapping the in effect before the in effect is hidden.

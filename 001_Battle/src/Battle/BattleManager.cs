@@ -823,7 +823,7 @@ namespace Battle
 			}
 
 			// The last two digits of fieldId pick the slot kind: 1 to 3 attack, 4 to 6 trigger, 7
-			// landform and 99 deletion. For example, 105 gives 5, which is a trigger slot. Other
+			// energy and 99 player. For example, 105 gives 5, which is a trigger slot. Other
 			// values are skipped.
 			int field_place = fieldId % 100;
 			CardLocate checkLocate =	(field_place >= 1 && field_place <= 3)	? CardLocate.Attack :
