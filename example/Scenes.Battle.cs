@@ -113,9 +113,7 @@ public static partial class Scenes
         ((InfiniteScroll)Get(dialog, "_scrollEx")).instantateItemCount = 6;
         Set(item, "_parent", dialog);
         Set(item, "_toggle", Toggle(item.transform));
-        var input = Part<UnityEngine.UI.InputField>(item.transform, "_inputField");
-        input.onEndEdit.AddPersistentListener(item.OnValueChanged);
-        Set(item, "_inputField", input);
+        ((UnityEngine.UI.InputField)Get(item, "_inputField")).onEndEdit.AddPersistentListener(item.OnValueChanged);
     }
 
     static UI_ToggleTwoButton Toggle(Transform parent)

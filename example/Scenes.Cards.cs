@@ -56,7 +56,7 @@ public static partial class Scenes
         var levels = Part<RectTransform>(element.transform, "Levels");
         // One button per level of a card line: every line in the master data has two.
         Set(element, "_levelButtons", Enumerable.Range(0, 2).Select(i => CardParts.Switch(levels, null, "Level" + i)).ToArray());
-        CardParts.Own(element);
+        OwnParts(element);
         cell.gameObject.SetActive(false);
         grid.container = cell;
         var paging = scroll.gameObject.AddComponent<ScrollRectPaging>();

@@ -56,7 +56,7 @@ public static partial class Scenes
     private static void Wire(GachaTopPage page)
     {
         Tabs(page, "_tabGroup", 2);
-        Part<Button>(Scroll<GachaTopPageBannerItem>(page, "_scroll"), "_submit");
+        OwnParts(Scroll<GachaTopPageBannerItem>(page, "_scroll"));
         Paging(page);
     }
 
@@ -111,12 +111,6 @@ public static partial class Scenes
             Set(dialog, rates, Enumerable.Range(1, 4).Select(i => Part<Text>(dialog, rates + i, false)).ToArray());
     }
 
-    /// <summary>A card cell with its count badge (and its button, for cells that open the card).</summary>
-    public static T Card<T>(Transform parent, string name) where T : CardItemBase
-    {
-        var card = Obj(parent, name).AddComponent<T>();
-        Set(card, "_num", Part<Text>(Part<Image>(card, "NumBadge", false), "Num", false));
-        if (card is CardItemScrollable) Part<Button>(card, "_button");
-        return card;
-    }
+    /// <summary>A card cell with its own parts: its texts each in a badge, its images, objects and button.</summary>
+    public static T Card<T>(Transform parent, string name) where T : CardItemBase => CardParts.Own(Obj(parent, name).AddComponent<T>());
 }

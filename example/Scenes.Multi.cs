@@ -33,6 +33,7 @@ public static partial class Scenes
         Set(item, "_parent", page);
         Card(item, "_defCard");
         Parts(item, "_name", "_submit", "_btnSwitch");
+        OwnParts(item);
     }
 
     private static void Wire(MultiMatchingDialog dialog)
@@ -47,12 +48,13 @@ public static partial class Scenes
         Set(item, "_friendListPage", page);
         Card(item, "_defCard");
         Parts(item, "_name", "_playerId", "_level", "_submit", "_statusImageList");
+        OwnParts(item);
     }
 
     /// <summary>Two tabs (rank rewards, point rewards), the point list and the rank rows' prototype.</summary>
     private static void Wire(MultiRankMatchRewardPage page)
     {
-        Parts(Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward"), "_pointText", "_itemName", "_getIcon");
+        OwnParts(Scroll<RankMatchPointRewardItem>(page, "_scrollPointReward"));
         Tabs(page, "_tab", 2, "Tab", null);
         var proto = (RankMatchRankRewardItem)Child(page.transform, "RewardProto", typeof(RankMatchRankRewardItem));
         var rewards = new List<GameObject>();
@@ -70,6 +72,7 @@ public static partial class Scenes
             for (var i = 0; i < 3; i++) new GameObject("Digit" + i, typeof(Image)).transform.SetParent(digits.transform);
             Set(proto, place, digits);
         }
+        OwnParts(proto);
         Set(page, "_rewardProto", proto.gameObject);
         Set(page, "_rewardParent", Obj(page.transform, "Rewards"));
     }
@@ -99,6 +102,7 @@ public static partial class Scenes
         card.transform.SetParent(owner.transform);
         Set(card.GetComponent<CardItemDeformed>(), "_elements", cardSprites);
         Set(card.GetComponent<CardItemDeformed>(), "_frames", cardSprites);
+        Parts(card.GetComponent<CardItemDeformed>(), "_illust", "_element", "_frame");
         Set(owner, field, card.GetComponent<CardItemDeformed>());
     }
 }

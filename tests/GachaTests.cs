@@ -30,6 +30,8 @@ public class GachaTests
         Player.Tap(Player.Wait<GachaContentPage>(), "_list");
         var list = Player.Wait<GachaContentDialog>();
         Assert.Equal(new[] { "0%", "60%", "35%", "5%" }, ((UnityEngine.UI.Text[])Scenes.Get(list, "_rare")).Select(t => t.text));
+        var cards = list.GetComponentsInChildren<CardItemScrollable>();
+        Assert.Equal(cards.Select(c => c.masterModel.Power.ToString()), cards.Select(c => ((UnityEngine.UI.Text)Scenes.Get(c, "_power")).text));
     }
 
     [Fact]

@@ -97,6 +97,8 @@ public class MultiTests
         var rows = ((GameObject)Scenes.Get(page, "_rewardParent")).GetComponentsInChildren<RankMatchRankRewardItem>();
         Assert.Equal(new[] { "ジェム x1000", "ジェム x500", "ジェム x50", "ジェム x300" },
             rows.Select(r => ((List<GameObject>)Scenes.Get(r, "rewardList"))[0].GetComponentInChildren<Text>().text));
+        // Ranking 1 alone shows one rank; the band from 2 shows its range.
+        Assert.Equal(new[] { false, true }, rows.Take(2).Select(r => ((GameObject)Scenes.Get(r, "_rankObject")).activeSelf));
 
         var tabs = (List<UI_Tab>)Scenes.Get(Scenes.Get(page, "_tab"), "_list");
         tabs[1].button.onClick.Invoke();

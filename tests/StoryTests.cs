@@ -13,6 +13,9 @@ public class StoryTests
         using var server = StartTests.Boot();
         Journey.ReachHome(server, _ => { });
         var list = Journey.MainStoryList(_ => { });
+        var quests = UserDataRepository.Instance.displayingStoryQuests;
+        Assert.Equal(quests.Select(q => q.GetQuestMaster().Name),
+            quests.Select((q, i) => ((UnityEngine.UI.Text)Scenes.Get(Journey.Item<StoryItem>(list, i), "_titleText")).text));
         Player.Tap(Journey.Item<StoryItem>(list, 0), "_button");
         Player.Tap(Player.Wait<DoubleDialog>(), "_submit");
         Player.Tap(Player.Wait<SingleDialog>(), "_cancel");
