@@ -38,9 +38,13 @@ public static class Player
         EngineHost.Step();
     }
 
+    /// <summary>Types into the input field held in that field, then leaves it, which ends the edit.</summary>
     public static void Type(Component owner, string inputField, string text)
     {
-        ((InputField)Scenes.Get(owner, inputField)).text = text;
+        var field = (InputField)Scenes.Get(owner, inputField);
+        field.ActivateInputField();
+        field.text = text;
+        field.DeactivateInputField();
     }
 
     /// <summary>The pages and dialogs now on screen, by class name.</summary>

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The start: Title, terms, login, name entry, master data, the tutorial's story and battle, then the routes by tutorial step.
@@ -35,7 +36,7 @@ public class StartTests
     }
 
     [Fact]
-    public void AnEmptyNameIsRefused()
+    public void TheNameEntryRefusesAnEmptyNameDropsCharactersOutsideItsRuleAndCutsALongOne()
     {
         using var server = Boot();
         Player.Tap(Player.Wait<TitlePage>(), "_panel");
@@ -46,5 +47,12 @@ public class StartTests
         EngineHost.RunFrames(60);
         Assert.Same(input, Player.Find<InputDialog>());
         Assert.Equal(0, server.Players.Values.Single().Tutorial);
+
+        Player.Type(input, "_input", "ハルカ😀");
+        Assert.Equal("ハルカ", ((InputField)Scenes.Get(input, "_input")).text);
+        Player.Type(input, "_input", "アイウエオカキクケコ");
+        Player.Tap(input, "_submit");
+        Player.Until(() => EngineHost.ActiveScene == "Adventure", "the Adventure scene");
+        Assert.Equal("アイウエオカキク", server.Players.Values.Single().Name);
     }
 }
