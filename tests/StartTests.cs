@@ -22,6 +22,7 @@ public class StartTests
         Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Master", "Versions")));
 
         Journey.Tutorial(_ => { });
+        Assert.DoesNotContain(EngineHost.Exceptions, e => e.StackTrace.Contains(nameof(AssetBundleManager)));
         Assert.Equal((24, 1, 2), (server.Battles.Values.Single().Type, server.Battles.Values.Single().Victory, player.QuestStates[1]));
         Assert.Single(server.Players);
         Assert.Equal(player.Uuid, UserDataRepository.Instance.auth.Uuid);

@@ -132,7 +132,9 @@ namespace UnityEngine
                     var f = Path.Combine(root, path + e);
                     if (File.Exists(f)) return new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileName(path) };
                 }
-            return Placeholders.Make(type == typeof(Object) ? typeof(GameObject) : type, Path.GetFileName(path), 0);
+            // Missing art is blank: an untyped load under Texture/ (where the game keeps its textures) gives a texture.
+            if (type == typeof(Object)) type = path.StartsWith("Texture/") ? typeof(Texture2D) : typeof(GameObject);
+            return Placeholders.Make(type, Path.GetFileName(path), 0);
         }
         public static Object Load(string path) => Find(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance) => Find(path, systemTypeInstance);
