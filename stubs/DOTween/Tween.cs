@@ -54,7 +54,15 @@ namespace DG.Tweening
             Goto(position + dt);
         }
 
+        // As DOTween's safe mode: a tween whose getter, setter or callback throws is killed (a sequence goes on without
+        // it) and the error logged as a warning.
         internal void Goto(float pos)
+        {
+            try { Step(pos); }
+            catch (Exception e) { Debug.LogWarning("DOTween safe mode killed a tween: " + e); KillTween(); }
+        }
+
+        void Step(float pos)
         {
             if (!started)
             {
