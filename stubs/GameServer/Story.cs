@@ -1,7 +1,7 @@
 // Stand-in for the game's server API (part of the server stand-in): the main and partner stories' quests, their
 // start tokens and progress, computed from the master quests and the player's progress. A story with a battle
 // gets its CPU battle at progress 1; a win (3) or a story-only end (4) clears the quest and adds its experience,
-// once a token. The Home badges and the deck that the solo pages load are answered here too.
+// once a token.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,22 +91,6 @@ namespace GameServerStandIn
                 ["level_up_reward"] = new JArray(levels.Where(l => (int)l["level"] > before && (int)l["level"] <= after && (int)l["item_type"] != 0)
                     .Select(l => new JObject { ["item_type"] = l["item_type"], ["item_id"] = l["item_id"], ["num"] = l["num"], ["text"] = l["item_name"] })),
             };
-        }
-
-        // The Home page's badges (E11) and the player's deck (E17), as far as the solo pages need them.
-        void AddHomeBadgeRoutes()
-        {
-            Route("GET", "decks", r => new JObject { ["decks"] = new JArray(new JObject
-            {
-                ["deck_id"] = r.Player.DeckId, ["name"] = "デッキ1", ["sleeve_id"] = 1, ["leader_card_id"] = r.Player.LeaderCardId,
-                ["cards"] = string.Join(",", Masters["master_cards"].Select(c => (int)c["1"])),
-            }) });
-            Route("GET", "home", r => new JObject { ["home"] = new JObject
-            {
-                ["unopen_presents"] = 0, ["friend_call"] = 0, ["new_mission"] = new JArray(), ["reward_mission"] = new JArray(), ["banner"] = new JArray(),
-                ["solo_new_stories"] = new JArray(Masters["master_quests"].Select(q => (int)q["id"]).Where(id => r.Player.QuestStates.GetValueOrDefault(id) == 0)),
-                ["partner_new_stories"] = new JArray(),
-            } });
         }
     }
 }
