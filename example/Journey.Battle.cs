@@ -39,10 +39,10 @@ public static partial class Journey
     }
 
     /// <summary>
-    /// Home → Solo and back (leaving solo play) → the debug dialog: debug mode on, the lives and the player's energy
-    /// typed in, then the battle started.
+    /// Home → Solo and back (leaving solo play) → the debug dialog: debug mode on, the shuffle on if asked, the lives and
+    /// the player's energy typed in, then the battle started.
     /// </summary>
-    public static void StartDebugBattle(int myLife, int enemyLife, int myEnergy, Action<string> log)
+    public static void StartDebugBattle(int myLife, int enemyLife, int myEnergy, Action<string> log, bool shuffle = false)
     {
         Player.Tap(Player.Wait<HomePage>(), "_solo");
         Player.Wait<SoloTopPage>();
@@ -50,6 +50,7 @@ public static partial class Journey
         Player.Tap(Player.Wait<HomePage>(), "_debug");
         var dialog = Player.Wait<DebugDialog>();
         Player.Tap((UI_ToggleTwoButton)Scenes.Get(dialog, "_toggle"), "_off");
+        if (shuffle) Player.Tap((UI_ToggleTwoButton)Scenes.Get(Item<DebugContentItem>(dialog, 0, "_scrollEx"), "_toggle"), "_off");
         foreach (var (index, value) in new[] { (1, myLife), (2, enemyLife), (3, myEnergy) })
         {
             var field = (UnityEngine.UI.InputField)Scenes.Get(Item<DebugContentItem>(dialog, index, "_scrollEx"), "_inputField");

@@ -23,6 +23,10 @@ public class BattleTests
         Journey.MyTurn(_ => { });
         Assert.Equal((3, 2001L), (Journey.Current.common.turnNumber, Journey.Field(201).card.selectId));
 
+        // A direct attack is refused while a rival unit stands; the unit keeps its attack.
+        Journey.Attack(101, 299);
+        Assert.Equal("ユニットがいるため直接攻撃できません。", Journey.BattleMessage());
+        Assert.Equal(1, battle.Fields[101].Attack);
         Journey.Attack(101, 201);
         Assert.False(battle.Fields.ContainsKey(201));
         Assert.Null(Journey.Field(201).card);

@@ -36,9 +36,9 @@ namespace GameServerStandIn
         public long UserId;
         public bool Cpu, PlacedTrigger, PlacedEnergy;
         public string Name = "", Title = "", Partner = "";
-        public int Hp = 3, MaxHp = 3, Bonus, Base; // Base: 100 (first) or 200 (after), the side's field numbers
+        public int Hp = 3, MaxHp = 3, Base; // Base: 100 (first) or 200 (after), the side's field numbers
         public List<BattleCard> Stock = new List<BattleCard>(), Hands = new List<BattleCard>(), Energies = new List<BattleCard>();
-        public int Energy => Energies.Count + Bonus;
+        public int Energy => Energies.Count;
     }
 
     public class BattleState
@@ -93,12 +93,15 @@ namespace GameServerStandIn
             if (type == 20 || type == 30) b.Level = int.Parse(target);
             if (debug)
             {
+                var random = new Random(b.Id);
                 if (r.Query.ContainsKey("btl_dbg_shuffle"))
-                    foreach (var s in new[] { b.First, b.After }) s.Stock = s.Stock.OrderBy(_ => new Random(b.Id).Next()).ToList();
+                    foreach (var s in new[] { b.First, b.After }) s.Stock = s.Stock.OrderBy(_ => random.Next()).ToList();
+                // The energy asked for is dealt from the top of the deck as energy cards, part of the opening state.
                 foreach (var (key, side) in new[] { ("1", b.First), ("2", b.After) })
                 {
                     if (r.Query.TryGetValue("btl_user" + key + "_hp", out var hp) && int.TryParse(hp, out var h)) side.Hp = side.MaxHp = h;
-                    if (r.Query.TryGetValue("btl_user" + key + "_energy", out var en) && int.TryParse(en, out var e)) side.Bonus = e;
+                    if (r.Query.TryGetValue("btl_user" + key + "_energy", out var en) && int.TryParse(en, out var e))
+                        for (; e > 0 && side.Stock.Count > 0; e--) { side.Energies.Add(side.Stock[0]); side.Stock.RemoveAt(0); }
                 }
             }
             b.Opening = b.Before = Model(b, b.First.UserId);
@@ -191,7 +194,7 @@ namespace GameServerStandIn
                 ["can_place_trigger"] = s.PlacedTrigger ? 0 : 1, ["can_place_energy"] = s.PlacedEnergy ? 0 : 1,
                 ["stock"] = new JArray(s.Stock.Select(x => x.Json())),
                 ["hands"] = new JArray(s.Hands.Select(x => x.Json(b.TurnUser == s.UserId && x.Cost <= s.Energy))),
-                ["energies"] = new JArray(s.Energies.Select(x => x.Json())), ["bonus_energy"] = s.Bonus,
+                ["energies"] = new JArray(s.Energies.Select(x => x.Json())),
             };
             return new JObject
             {
@@ -253,13 +256,11 @@ namespace GameServerStandIn
             TurnStart(b, b.Other(s));
         }
 
-        // Bonus energy is spent first, then energy cards, which go back under the deck.
+        // Energy cards pay, each going back under the deck with its log.
         static void Pay(BattleState b, BattleSide s, int cost)
         {
             if (cost > s.Energy) throw new ApiError(90002, "エナジーが不足しています。");
-            var fromBonus = Math.Min(cost, s.Bonus);
-            s.Bonus -= fromBonus;
-            for (int i = fromBonus; i < cost; i++)
+            for (int i = 0; i < cost; i++)
             {
                 var c = s.Energies[0];
                 s.Energies.RemoveAt(0);
@@ -300,10 +301,10 @@ namespace GameServerStandIn
             var attacker = b.Fields.GetValueOrDefault(from);
             if (attacker == null || attacker.User != s.UserId || from % 100 > 3 || attacker.Attack <= 0) throw new ApiError(90001, "攻撃できません。");
             var foe = b.Other(s);
-            attacker.Attack--;
             if (to == foe.Base + 99)
             {
                 if (b.Units(foe).Any()) throw new ApiError(90001, "ユニットがいるため直接攻撃できません。");
+                attacker.Attack--;
                 var damage = Math.Max(1, attacker.Power / 1000);
                 foe.Hp = Math.Max(0, foe.Hp - damage);
                 Log(b, DamageLog, new JObject { ["user_id"] = foe.UserId, ["attacker_place"] = from, ["defender_place"] = to, ["damage"] = damage });
@@ -312,6 +313,7 @@ namespace GameServerStandIn
             }
             var defender = b.Fields.GetValueOrDefault(to);
             if (defender == null || defender.User != foe.UserId || to % 100 > 3) throw new ApiError(90001, "攻撃対象がいません。");
+            attacker.Attack--;
             Log(b, DamageLog, new JObject { ["user_id"] = foe.UserId, ["attacker_place"] = from, ["defender_place"] = to, ["damage"] = attacker.Power });
             ChangePower(b, defender, -attacker.Power);
             if (defender.Power <= 0)
