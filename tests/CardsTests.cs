@@ -56,8 +56,7 @@ public class CardsTests
         Journey.Drag(material, (Component)Scenes.Get(page, "_deckArea"), new Vector2(0, 80));
         Assert.True(((Button)Scenes.Get(page, "_powerup")).enabled);
 
-        Player.Tap(page, "_powerup");
-        Player.Tap(Player.Wait<DoubleDialog>(), "_submit"); // the material is Lv2 or more
+        Player.Tap(page, "_powerup"); // a first-level material: no warning of a Lv2 material
         Player.Until(() => Player.Find<PowerupEffectController>() != null, "the power-up effect");
         Journey.TapScreen();
         var result = Player.Wait<CardPowerupDialog>();

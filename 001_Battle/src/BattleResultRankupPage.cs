@@ -204,7 +204,7 @@ public class BattleResultRankupPage : PagePresenter, IDataReceiver
 	}
 
 	/// <summary>
-	/// マスターの何番目のarrayに属すかを返す。マスターの順番は階級が高い順の昇順になっている。
+	/// マスターの何番目のarrayに属すかを返す。マスターの順番は階級が低い順になっている（次に高い帯は次の要素）。
 	/// </summary>
 	private int CheckHierarchyRewardIndex(int hierarchy)
 	{
