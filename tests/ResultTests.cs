@@ -15,7 +15,7 @@ public class ResultTests
     {
         using var server = StartTests.Boot();
         var me = Journey.ToHome(server, 1000, Log);
-        me.Record("rank/1").Point = 80;
+        me.Record("rank/1").Point = 280;
         server.Events[0].StartRewards = 3;
         var rival = Journey.RankMatch(server, Log);
         var battle = server.Battles.Values.Single();
@@ -35,8 +35,11 @@ public class ResultTests
         Assert.Equal("対戦相手がギブアップしました。", Journey.BattleMessage());
         Journey.BattleUntil(() => Player.Find<BattleResultRankmatchPage>() != null, "the rank-match result");
         var ui = (BattleResultRankmatchUI)Scenes.Get(Player.Wait<BattleResultRankmatchPage>(), "resultUI");
-        Assert.Equal(("30pt", "水の精霊　×1"), (ui.rankmatchPt.text, ui.rewardName.text));
+        Assert.Equal(("30pt", "ジェム　×100"), (ui.rankmatchPt.text, ui.rewardName.text));
         Journey.Next<BattleResultRankmatchPage>();
+        // Silver 1 now: the next reward band above is named.
+        var rankup = (BattleResultRankupUI)Scenes.Get(Player.Wait<BattleResultRankupPage>(), "resultUI");
+        Assert.Equal("<color=#FF2DE8>GOD 到達</color>で\n報酬がさらにアップします！", rankup.rewardupText.text);
         Journey.Next<BattleResultRankupPage>();
         Journey.Next<BattleResultRankmatchPage>();
         Journey.BattleUntil(() => Player.Find<BattleResultLevelupPage>() != null, "the level-up");
@@ -53,8 +56,13 @@ public class ResultTests
         Player.Wait<HomePage>();
 
         var rec = me.Record("rank/1");
-        Assert.Equal((1, 0, 110, 1100, 160), (rec.Win, rec.Lose, rec.Point, me.Exp, me.Currencies[11]));
+        Assert.Equal((1, 0, 310, 1100, 260), (rec.Win, rec.Lose, rec.Point, me.Exp, me.Currencies[11]));
         Assert.Equal((3, me.PlayerId, true), (battle.Victory, battle.Winner.ToString(), battle.Closed));
         Assert.Contains(rival.Player.PlayerId, me.Follows);
+
+        // The profile counts the match: one battle, won, in 3 turns.
+        Player.Tap(Player.Find<HeaderParts>(), "_profile");
+        var profile = Player.Wait<ProfilePage>();
+        Assert.Equal(new[] { "1", "1", "1", "3" }, new[] { "_totalBattles", "_totalVictories", "_maxContests", "_minTurn" }.Select(f => ((Text)Scenes.Get(profile, f)).text));
     }
 }

@@ -170,6 +170,7 @@ namespace GameServerStandIn
                     default: throw new ApiError(400, "Unknown command " + command + ".");
                 }
             }
+            if (b.Over) CountBattle(b); // once: no command reaches a battle that is over
             return Reply(b, uid);
         }
 

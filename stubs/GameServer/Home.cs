@@ -14,7 +14,7 @@ namespace GameServerStandIn
     {
         public HashSet<int> Titles = new HashSet<int>();                            // titles won; those of reward group 0 every player holds
         public SortedSet<DateTime> LoginDays = new SortedSet<DateTime>();           // days with a login
-        public Dictionary<string, int> BattleStats = new Dictionary<string, int>(); // the details' battle counts, by their names
+        public Dictionary<string, int> BattleStats = new Dictionary<string, int>(); // the details' battle counts, by their names (and the win streaks)
 
         public void CountLogin(DateTime now) => LoginDays.Add(now.Date);
     }
@@ -94,6 +94,40 @@ namespace GameServerStandIn
             if (embeds.Contains("partners/number"))
                 reply["partners"] = Masters["master_partner_costumes"].Where(c => p.Costumes.Contains((int)c["id"])).Select(c => (int)c["partner_id"]).Distinct().Count();
             return reply;
+        }
+
+        // Counts a finished battle into its players' statistics: every battle into the totals (battles, wins, the longest
+        // win streak, rival units destroyed), an online match (types 11-13) also into the interpersonal ones, with the
+        // fewest turns of a win and the most damage dealt to the rival in one turn.
+        void CountBattle(BattleState b)
+        {
+            foreach (var side in new[] { b.First, b.After })
+            {
+                var stats = Players.Values.FirstOrDefault(p => Uid(p) == side.UserId)?.BattleStats;
+                if (stats == null) continue;
+                var (won, foe) = (b.Winner == side.UserId, b.Other(side).UserId);
+                int turn = 0, destroyed = 0;
+                var damage = new Dictionary<int, int>();
+                foreach (var log in b.History)
+                {
+                    var (action, text) = ((int)log["action"], log["text"]);
+                    if (action == TurnStartLog) turn++;
+                    if (action == DestroyLog && (long)text["user_id"] == foe && (int)text["place"] % 100 <= 3) destroyed++;
+                    if (action == DamageLog && (long)text["user_id"] == foe && (int)text["defender_place"] % 100 == 99) damage[turn] = damage.GetValueOrDefault(turn) + (int)text["damage"];
+                }
+                foreach (var prefix in b.Type < 20 ? new[] { "", "interpersonal_" } : new[] { "" })
+                {
+                    stats[prefix + "total_number_of_battles"] = stats.GetValueOrDefault(prefix + "total_number_of_battles") + 1;
+                    stats[prefix + "total_number_of_victories"] = stats.GetValueOrDefault(prefix + "total_number_of_victories") + (won ? 1 : 0);
+                    stats[prefix + "winning_streak"] = won ? stats.GetValueOrDefault(prefix + "winning_streak") + 1 : 0;
+                    stats[prefix + "maximum_number_of_contests"] = Math.Max(stats.GetValueOrDefault(prefix + "maximum_number_of_contests"), stats[prefix + "winning_streak"]);
+                }
+                stats["total_anima_destruction_number"] = stats.GetValueOrDefault("total_anima_destruction_number") + destroyed;
+                if (b.Type >= 20) continue;
+                var fewest = stats.GetValueOrDefault("interpersonal_minimum_number_of_turn");
+                if (won) stats["interpersonal_minimum_number_of_turn"] = fewest == 0 ? b.Turn : Math.Min(fewest, b.Turn);
+                stats["interpersonal_maximum_number_of_damage_in_turn"] = Math.Max(stats.GetValueOrDefault("interpersonal_maximum_number_of_damage_in_turn"), damage.Values.DefaultIfEmpty().Max());
+            }
         }
 
         // The news host's list: the articles of the asked category, platform and status, within their dates when
