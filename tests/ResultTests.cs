@@ -65,4 +65,31 @@ public class ResultTests
         var profile = Player.Wait<ProfilePage>();
         Assert.Equal(new[] { "1", "1", "1", "3" }, new[] { "_totalBattles", "_totalVictories", "_maxContests", "_minTurn" }.Select(f => ((Text)Scenes.Get(profile, f)).text));
     }
+
+    [Fact]
+    public void AWinIntoGodShowsThePlaceToKeepAndTheDaysPlayReward()
+    {
+        using var server = StartTests.Boot();
+        var me = Journey.ToHome(server, 1000, Log);
+        me.Record("rank/1").Point = 990;
+        server.AddPlayer("トップ", 1000).Record("rank/1").Point = 1100;
+        server.Events[0].PlayRewards = 3;
+        var rival = Journey.RankMatch(server, Log);
+        Journey.MyTurn(Log);
+        Assert.Null(rival.Call($"battle/{server.Battles.Values.Single().Id}?command=give_up")["errors"]);
+        rival.Send("TurnEndPing");
+        Journey.BattleMessage();
+        Journey.BattleUntil(() => Player.Find<BattleResultRankmatchPage>() != null, "the rank-match result");
+        Journey.Next<BattleResultRankmatchPage>();
+        // GOD in second place: the first place is the band above.
+        var rankup = (BattleResultRankupUI)Scenes.Get(Player.Wait<BattleResultRankupPage>(), "resultUI");
+        Assert.Equal("<color=#FF2DE8>1位キープ</color>で\n報酬がさらにアップします！", rankup.rewardupText.text);
+        Journey.Next<BattleResultRankupPage>();
+        Journey.Next<BattleResultRankmatchPage>();
+        Journey.BattleUntil(() => Player.Find<BattleResultLevelupPage>() != null, "the level-up");
+        Journey.Next<BattleResultLevelupPage>();
+        Journey.Next<BattleResultMustiPage>();
+        var campaign = (BattleResultCampaignUI)Scenes.Get(Player.Wait<BattleResultCampaignPage>(), "resultUI");
+        Assert.Equal(("ジェム　×10", "残り　<color=#FFFF00>2回</color>"), (campaign.rewardText.text, campaign.receiveNum.text));
+    }
 }

@@ -18,6 +18,7 @@ namespace GameServerStandIn
     {
         public int Id, Type = 1;
         public int StartRewards; // a campaign: each player's first rank matches of the event that give a start reward (10 gems)
+        public int PlayRewards;  // a daily campaign: each player's first rank matches of the event each day that give a play reward (10 gems)
         public string Banner = "";
         public DateTime Start, End; // UTC
     }
@@ -167,8 +168,9 @@ namespace GameServerStandIn
             return true;
         }
 
-        // The rank-match result: status before and after, the point rewards reached, and experience (100 a win,
-        // 50 a loss) with the rewards of the levels gained, and the event's start reward. Rewards in a currency are credited.
+        // The rank-match result: status before and after (with the GOD ranks), the point rewards reached, and experience
+        // (100 a win, 50 a loss) with the rewards of the levels gained, and the event's start and play rewards. Rewards in
+        // a currency are credited.
         JObject RankMatchResult(Request r)
         {
             var p = r.Player;
@@ -182,12 +184,15 @@ namespace GameServerStandIn
             var rewards = new JArray();
             var gained = new JArray();
             var start = new JArray();
+            var play = new JArray();
             var rec = p.Record("rank/" + eventId);
             if (Settle(p, b, "rank/" + eventId))
             {
                 p.Exp += b.Winner == Uid(p) ? 100 : 50;
-                if (rec.Win + rec.Lose <= ev.StartRewards)
-                    start.Add(Reward(p, new JObject { ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["text"] = "ジェム" }));
+                Count(p, "rank/" + eventId, 1);
+                var gems = new JObject { ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["text"] = "ジェム" };
+                if (rec.Win + rec.Lose <= ev.StartRewards) start.Add(Reward(p, gems));
+                if (p.Counts[Today + ":rank/" + eventId] <= ev.PlayRewards) play.Add(Reward(p, gems));
                 var point = rec.Point;
                 foreach (var x in EventRows("master_rankmatch_point_reward", eventId).Where(x => (int)x["point"] > (int)before["point"] && (int)x["point"] <= point))
                     rewards.Add(Reward(p, x));
@@ -201,10 +206,14 @@ namespace GameServerStandIn
                 ["before_level"] = Level(beforeExp), ["before_exp"] = beforeExp, ["after_level"] = Level(p.Exp), ["after_exp"] = p.Exp,
                 ["level_up_reward"] = gained, ["before"] = before, ["after"] = after, ["point_reward"] = rewards,
                 ["next_point_reward"] = next == null ? null : Item(next), ["multi_start_reward"] = start, ["multi_start_reward_rest"] = Math.Max(0, ev.StartRewards - rec.Win - rec.Lose),
-                ["multi_play_reward"] = new JArray(), ["multi_play_reward_rest"] = 0, ["before_god_rank"] = 0, ["after_god_rank"] = 0,
+                ["multi_play_reward"] = play, ["multi_play_reward_rest"] = Math.Max(0, ev.PlayRewards - p.Counts.GetValueOrDefault(Today + ":rank/" + eventId)),
+                ["before_god_rank"] = GodRank(before), ["after_god_rank"] = GodRank(after),
                 ["banner"] = after["banner"], ["prev_rank_point"] = before["point"],
             } };
         }
+
+        // The place by points among the players at GOD, the highest hierarchy (so all who have more points are there too); 0 below it.
+        static int GodRank(JObject status) => (string)status["title"] == "GOD" ? (int)status["ranking"] : 0;
 
         JObject Reward(Player p, JToken row)
         {
