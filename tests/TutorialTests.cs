@@ -32,9 +32,27 @@ public class TutorialTests
         Player.Tap(window, "nextStoryButton");
         Player.Until(() => EngineHost.ActiveScene == "Adventure", "quest 2 in the Adventure scene");
         Assert.Equal((2, 10), (repository.playingQuest.QuestId, player.Tutorial));
+        string read = null;
+        Journey.ReadScenario(text => read = text);
+        Assert.Equal("Scenario read (4 taps), next scene Battle", read);
 
         EngineHost.LoadScene("Title");
         Journey.Enter(_ => { });
         Player.Wait<HomePage>();
+    }
+
+    [Fact]
+    public void TheWindowsBattleRulesOpenTheLessonsWithTheirTeacher()
+    {
+        using var server = StartTests.Boot();
+        Journey.NewPlayer("アオイ", _ => { });
+        UserDataRepository.Instance.common.Tutorial = 4;
+        EngineHost.LoadScene("Home");
+        Player.Tap(Player.Wait<ConfirmDialog>(), "_submit");
+        var window = Player.Wait<TutorialWindowPage>();
+        Player.Tap(window, "okButton");
+        Player.Tap(window, "battleRuleButton");
+        Player.Wait<SoloLessonPage>();
+        Assert.Equal(("Jun_1", 10), ((string)Scenes.Get(L2DDraw.Instance, "loadedName"), server.Players.Values.Single().Tutorial));
     }
 }
