@@ -77,5 +77,11 @@ public class GachaTests
         Journey.TapThrough(() => EngineHost.ActiveScene == "Home");
         Assert.Equal(11, single.masterModel.CardId);
         Player.Wait<HomePage>();
+
+        // The normal draw's screen plays the first 33 master cards.
+        EngineHost.TapGuiButton("ノーマルガチャシーンへ");
+        Player.Until(() => EngineHost.ActiveScene == "Gacha", "the Gacha scene");
+        Journey.TapThrough(() => EngineHost.ActiveScene == "Home");
+        Player.Wait<HomePage>();
     }
 }
