@@ -122,6 +122,7 @@ namespace GameServerStandIn
                 TcpClient client;
                 try { client = await listener.AcceptTcpClientAsync(token); }
                 catch (Exception) { return; }
+                client.NoDelay = true; // a reply's head and body go out as written, not held back until an ACK
                 lock (clients) clients.Add(client);
                 _ = Task.Run(() => Serve(client, token));
             }
