@@ -24,6 +24,10 @@ public class BattleTests
         Assert.Equal((3, 2001L), (Journey.Current.common.turnNumber, Journey.Field(201).card.selectId));
         Assert.Null(Object.FindObjectOfType<Battle.BattleInEffect>()); // its end particle played out and it destroyed itself
 
+        // A direct attack is refused while a rival unit stands; the unit keeps its attack.
+        Journey.Attack(101, 299);
+        Assert.Equal("ユニットがいるため直接攻撃できません。", Journey.BattleMessage());
+        Assert.Equal(1, battle.Fields[101].Attack);
         Journey.Attack(101, 201);
         Assert.False(battle.Fields.ContainsKey(201));
         Assert.Null(Journey.Field(201).card);
