@@ -53,6 +53,7 @@ public class HomeTests
         Journey.HomeAtStep10(server, _ => { });
         Journey.CloseNewsPopup();
         HomeBannerItem Banner(string link) => UnityEngine.Object.FindObjectsOfType<HomeBannerItem>().Single(b => ((UserBannerModel)Scenes.Get(b, "bannerModel")).Link == link);
+        Assert.DoesNotContain(EngineHost.Logs, l => l.Contains("Load Error")); // the banners' images come out of their bundles
 
         Player.Tap(Banner("http://game.example/webview/event/"), "_submit");
         Assert.Contains("http://game.example/webview/event/", EngineHost.OpenedUrls);

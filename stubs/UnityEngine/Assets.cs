@@ -155,7 +155,8 @@ namespace UnityEngine
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle(Path.GetFileName(path), File.ReadAllBytes(path)) : null;
         public static AssetBundle LoadFromMemory(byte[] binary) => new AssetBundle("", binary);
         public static AssetBundle[] GetAllLoadedAssetBundles() => loaded.ToArray();
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(GameObject));
+        // The game loads untyped only from its texture bundles: a blank texture, as missing art.
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Texture2D));
         public Object LoadAsset(string name, Type type) => Placeholders.Make(type, Path.GetFileNameWithoutExtension(name), 0);
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => new AssetBundleRequest { result = LoadAsset<T>(name) };
