@@ -20,8 +20,8 @@ public static partial class Journey
         log("Home scene loaded, tutorial step " + UserDataRepository.Instance.common.Tutorial);
         Player.Tap(Player.Wait<ConfirmDialog>(), "_submit");
         log("Download confirm accepted");
-        Player.Wait<LoadingPage>();
-        log("Loading page shown");
+        var loading = Player.Wait<LoadingPage>();
+        log("Loading page shown, tip: " + ((UnityEngine.UI.Image)Scenes.Get(loading.GetComponentInChildren<TipsItem>(), "tipsImg")).sprite.name);
         var window = Player.Wait<TutorialWindowPage>();
         log("HomeInit routed to the tutorial window " + Scenes.Get(window, "key") + ", tutorial step " + UserDataRepository.Instance.common.Tutorial);
     }

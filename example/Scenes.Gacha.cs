@@ -58,6 +58,8 @@ public static partial class Scenes
         Tabs(page, "_tabGroup", 2);
         OwnParts(Scroll<GachaTopPageBannerItem>(page, "_scroll"));
         Paging(page);
+        var banner = PagingView<GachaBannerElement>(page, "Banners", new Vector2(600, 240), page.OnValueChanged);
+        Set(banner, "img", banner.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
     }
 
     /// <summary>The draw panel (normal and rare) and the deck panel, the pickup cards, and the effect with its mask beside the page.</summary>
@@ -76,6 +78,8 @@ public static partial class Scenes
         proto.SetActive(false);
         Set(page, "_cardListItemPoroto", proto);
         Paging(page);
+        var banner = PagingView<GachaContentBannerElement>(page, "Banners", new Vector2(600, 240), page.OnValueChanged, ScrollRectPaging.Mode.Edge);
+        Set(banner, "img", banner.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
         var effect = Add<GachaEffectController>();
         effect.gameObject.SetActive(false);
         Set(page, "gachaEffectController", effect);

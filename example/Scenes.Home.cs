@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,36 +18,23 @@ public static partial class Scenes
         Set(page, "_pageParent", Obj(page.transform, "PageToggles"));
 
         // The banners: a one-row recycling grid of HomeBannerItem cells in a paging scroll view.
-        var view = Part<PagingView>(page.transform, "Banners");
-        var scroll = Part<ScrollRect>(view.transform, "Scroll");
-        ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 240);
-        scroll.horizontal = true;
-        scroll.vertical = false;
-        var grid = Part<GridLayoutGroupEx>(scroll.transform, "Content");
-        var layout = grid.GetComponent<GridLayoutGroup>() ?? grid.gameObject.AddComponent<GridLayoutGroup>();
-        layout.constraint = GridLayoutGroup.Constraint.FixedRowCount;
-        layout.constraintCount = 1;
-        layout.cellSize = new Vector2(600, 240);
-        scroll.content = (RectTransform)grid.transform;
-        grid.layoutGroup = layout;
-        grid.scrollRect = scroll;
-        var cell = Part<LayoutElementEx>(view.transform, "BannerCell");
-        cell.panel = Part<Image>(cell.transform, "Panel").gameObject;
-        var item = cell.gameObject.AddComponent<HomeBannerItem>();
+        var item = PagingView<HomeBannerItem>(page, "Banners", new Vector2(600, 240), page.OnValueChange);
+        var panel = item.GetComponent<LayoutElementEx>().panel;
         Set(item, "_homePage", page);
-        Set(item, "_img", cell.panel.GetComponent<Image>());
-        Set(item, "_submit", Part<Button>(cell.panel.transform, "Button"));
-        cell.onRefresh.AddPersistentListener(item.OnRefreshElement);
-        cell.gameObject.SetActive(false);
-        grid.container = cell;
-        var paging = scroll.gameObject.AddComponent<ScrollRectPaging>();
-        paging.scrollRect = scroll;
-        paging.layoutGroupEx = grid;
-        paging.mode = ScrollRectPaging.Mode.Repeat;
-        paging.onPageChanged.AddPersistentListener(page.OnValueChange);
-        view.layoutGroupPage = grid;
-        view.scrollRectPaging = paging;
-        Set(page, "_pagingView", view);
+        Set(item, "_img", panel.GetComponent<Image>());
+        Set(item, "_submit", Part<Button>(panel.transform, "Button"));
+    }
+
+    /// <summary>The loading page's tips (blank art: one of the tutorial's, two others), paged with their indicators.</summary>
+    static void Wire(LoadingPage page)
+    {
+        Sprite Tip(string name) { var tip = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); tip.name = name; return tip; }
+        Set(page, "_tutorialTips", new List<Sprite> { Tip("tutorial_tip") });
+        Set(page, "_tips", new List<Sprite> { Tip("tip_1"), Tip("tip_2") });
+        Paging(page);
+        var tip = PagingView<TipsItem>(page, "Tips", new Vector2(600, 800), page.OnValueChange);
+        Set(tip, "loadingPage", page);
+        Set(tip, "tipsImg", tip.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
     }
 
     /// <summary>The Live2D character's two renderings (master and shadow), each drawn into a RawImage.</summary>

@@ -16,7 +16,11 @@ public class GachaTests
         var player = server.Players.Values.Single();
         player.Currencies[11] = 1000;
         Player.Tap(Player.Find<FooterParts>(), "_pack");
+        // The list's and the gacha's rotating banners show their pages' images.
+        string Banner<T>(Component page) where T : Component => ((UnityEngine.UI.Image)Scenes.Get(page.GetComponentInChildren<T>(), "img")).sprite?.name;
+        Assert.Equal("main_001", Banner<GachaBannerElement>(Player.Wait<GachaTopPage>()));
         var page = Journey.OpenGacha(_ => { });
+        Assert.Equal("rotate_001", Banner<GachaContentBannerElement>(page));
         Journey.Draw(page, 0, true, _ => { });
 
         var drawn = UserDataRepository.Instance.displayingGachaResults.Select(r => r.CardId).ToArray();

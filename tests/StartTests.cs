@@ -21,7 +21,9 @@ public class StartTests
         Assert.Equal(1, PlayerPrefs.GetInt("prefix_playerprefs_agreement", 0));
         Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Master", "Versions")));
 
-        Journey.Tutorial(_ => { });
+        var said = new System.Collections.Generic.List<string>();
+        Journey.Tutorial(said.Add);
+        Assert.Contains("Loading page shown, tip: tutorial_tip", said); // the tutorial's tip comes first
         Assert.DoesNotContain(EngineHost.Exceptions, e => e.StackTrace.Contains(nameof(AssetBundleManager)));
         Assert.Equal((24, 1, 2), (server.Battles.Values.Single().Type, server.Battles.Values.Single().Victory, player.QuestStates[1]));
         Assert.Single(server.Players);
