@@ -36,20 +36,7 @@ public static partial class Scenes
         cardDetailUsers.Clear();
 
         // A paging view over a one-row recycling grid; each page holds a CardItemDetailElement.
-        var view = Part<PagingView>(dialog.transform, "Paging");
-        var scroll = Part<ScrollRect>(view.transform, "Scroll");
-        ((RectTransform)scroll.transform).sizeDelta = new Vector2(600, 800);
-        scroll.vertical = false;
-        var grid = Part<GridLayoutGroupEx>(scroll.transform, "Content");
-        grid.layoutGroup = grid.GetComponent<GridLayoutGroup>();
-        grid.layoutGroup.constraint = GridLayoutGroup.Constraint.FixedRowCount;
-        grid.layoutGroup.constraintCount = 1;
-        grid.layoutGroup.cellSize = new Vector2(600, 800);
-        grid.scrollRect = scroll;
-        scroll.content = (RectTransform)grid.transform;
-        var cell = Part<LayoutElementEx>(dialog.transform, "Page");
-        cell.panel = Part<RectTransform>(cell.transform, "Panel").gameObject;
-        var element = Part<CardItemDetailElement>(cell.panel.transform, "Element");
+        var element = PagingView<CardItemDetailElement>(dialog, "Paging", new Vector2(600, 800), dialog.OnValueChanged, ScrollRectPaging.Mode.Edge);
         Set(element, "_parent", dialog);
         Set(element, "_cardDetail", CardParts.Own(Part<CardItemDetail>(element.transform, "Detail")));
         foreach (var button in new[] { "_leader", "_voice", "_deckEdit" }) CardParts.Switch(element, button);
@@ -57,18 +44,6 @@ public static partial class Scenes
         // One button per level of a card line: every line in the master data has two.
         Set(element, "_levelButtons", Enumerable.Range(0, 2).Select(i => CardParts.Switch(levels, null, "Level" + i)).ToArray());
         OwnParts(element);
-        cell.gameObject.SetActive(false);
-        grid.container = cell;
-        var paging = scroll.gameObject.AddComponent<ScrollRectPaging>();
-        paging.scrollRect = scroll;
-        paging.layoutGroupEx = grid;
-        paging.onPageChanged.AddListener(dialog.OnValueChanged);
-        view.layoutGroupPage = grid;
-        view.scrollRectPaging = paging;
-        Set(dialog, "_pagingView", view);
-        // The pool of pages, each refreshed by its own element (the prefab's listener).
-        grid.Initialize();
-        foreach (var page in grid.elements) page.onRefresh.AddListener(page.GetComponentInChildren<CardItemDetailElement>(true).OnRefreshElement);
     }
 
     static void Wire(CardPowerupPage page)

@@ -59,7 +59,7 @@ public static partial class Scenes
         OwnParts(Scroll<GachaTopPageBannerItem>(page, "_scroll"));
         Paging(page);
         var banner = PagingView<GachaBannerElement>(page, "Banners", new Vector2(600, 240), page.OnValueChanged);
-        Set(banner, "img", banner.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
+        Set(banner, "img", banner.GetComponent<Image>());
     }
 
     /// <summary>The draw panel (normal and rare) and the deck panel, the pickup cards, and the effect with its mask beside the page.</summary>
@@ -79,7 +79,7 @@ public static partial class Scenes
         Set(page, "_cardListItemPoroto", proto);
         Paging(page);
         var banner = PagingView<GachaContentBannerElement>(page, "Banners", new Vector2(600, 240), page.OnValueChanged, ScrollRectPaging.Mode.Edge);
-        Set(banner, "img", banner.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
+        Set(banner, "img", banner.GetComponent<Image>());
         var effect = Add<GachaEffectController>();
         effect.gameObject.SetActive(false);
         Set(page, "gachaEffectController", effect);

@@ -19,10 +19,9 @@ public static partial class Scenes
 
         // The banners: a one-row recycling grid of HomeBannerItem cells in a paging scroll view.
         var item = PagingView<HomeBannerItem>(page, "Banners", new Vector2(600, 240), page.OnValueChange);
-        var panel = item.GetComponent<LayoutElementEx>().panel;
         Set(item, "_homePage", page);
-        Set(item, "_img", panel.GetComponent<Image>());
-        Set(item, "_submit", Part<Button>(panel.transform, "Button"));
+        Set(item, "_img", item.GetComponent<Image>());
+        Set(item, "_submit", Part<Button>(item.transform, "Button"));
     }
 
     /// <summary>The loading page's tips (blank art: one of the tutorial's, two others), paged with their indicators.</summary>
@@ -34,7 +33,7 @@ public static partial class Scenes
         Paging(page);
         var tip = PagingView<TipsItem>(page, "Tips", new Vector2(600, 800), page.OnValueChange);
         Set(tip, "loadingPage", page);
-        Set(tip, "tipsImg", tip.GetComponent<LayoutElementEx>().panel.GetComponent<Image>());
+        Set(tip, "tipsImg", tip.GetComponent<Image>());
     }
 
     /// <summary>The Live2D character's two renderings (master and shadow), each drawn into a RawImage.</summary>
