@@ -186,13 +186,14 @@ namespace GameServerStandIn
             var start = new JArray();
             var play = new JArray();
             var rec = p.Record("rank/" + eventId);
+            int PlayedToday() => p.Counts.GetValueOrDefault(Today + ":rank/" + eventId);
             if (Settle(p, b, "rank/" + eventId))
             {
                 p.Exp += b.Winner == Uid(p) ? 100 : 50;
                 Count(p, "rank/" + eventId, 1);
                 var gems = new JObject { ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["text"] = "ジェム" };
                 if (rec.Win + rec.Lose <= ev.StartRewards) start.Add(Reward(p, gems));
-                if (p.Counts[Today + ":rank/" + eventId] <= ev.PlayRewards) play.Add(Reward(p, gems));
+                if (PlayedToday() <= ev.PlayRewards) play.Add(Reward(p, gems));
                 var point = rec.Point;
                 foreach (var x in EventRows("master_rankmatch_point_reward", eventId).Where(x => (int)x["point"] > (int)before["point"] && (int)x["point"] <= point))
                     rewards.Add(Reward(p, x));
@@ -206,7 +207,7 @@ namespace GameServerStandIn
                 ["before_level"] = Level(beforeExp), ["before_exp"] = beforeExp, ["after_level"] = Level(p.Exp), ["after_exp"] = p.Exp,
                 ["level_up_reward"] = gained, ["before"] = before, ["after"] = after, ["point_reward"] = rewards,
                 ["next_point_reward"] = next == null ? null : Item(next), ["multi_start_reward"] = start, ["multi_start_reward_rest"] = Math.Max(0, ev.StartRewards - rec.Win - rec.Lose),
-                ["multi_play_reward"] = play, ["multi_play_reward_rest"] = Math.Max(0, ev.PlayRewards - p.Counts.GetValueOrDefault(Today + ":rank/" + eventId)),
+                ["multi_play_reward"] = play, ["multi_play_reward_rest"] = Math.Max(0, ev.PlayRewards - PlayedToday()),
                 ["before_god_rank"] = GodRank(before), ["after_god_rank"] = GodRank(after),
                 ["banner"] = after["banner"], ["prev_rank_point"] = before["point"],
             } };
