@@ -99,6 +99,9 @@ public class MultiTests
             rows.Select(r => ((List<GameObject>)Scenes.Get(r, "rewardList"))[0].GetComponentInChildren<Text>().text));
         // Ranking 1 alone shows one rank; the band from 2 shows its range.
         Assert.Equal(new[] { false, true }, rows.Take(2).Select(r => ((GameObject)Scenes.Get(r, "_rankObject")).activeSelf));
+        // Each title band shows its own low and high rank: hierarchy 1~2, then 3~4.
+        Assert.Equal(new[] { "bronze_1~bronze_2", "silver_1~god" }, rows.Skip(2).Select(r =>
+            ((Image)Scenes.Get(r, "_rankImgBottom")).sprite.texture.name + "~" + ((Image)Scenes.Get(r, "_rankImgTop")).sprite.texture.name));
 
         var tabs = (List<UI_Tab>)Scenes.Get(Scenes.Get(page, "_tab"), "_list");
         tabs[1].button.onClick.Invoke();

@@ -90,7 +90,7 @@ namespace GameServerStandIn
                     ["event_id"] = x["event_id"], ["ranking_max"] = x["ranking_max"], ["ranking_min"] = x["ranking_min"],
                     ["item_type"] = x["item_type"], ["item_id"] = x["item_id"], ["item_name"] = x["text"], ["num"] = x["num"],
                 })),
-                ["hierarchy_list"] = new JArray(EventRows("master_rankmatch_ranks", Event(r).Id).Select(x => new JObject
+                ["hierarchy_list"] = new JArray(EventRows("master_rankmatch_ranks", Event(r).Id).OrderByDescending(x => (int)x["hierarchy"]).Select(x => new JObject
                 {
                     ["hierarchy"] = x["hierarchy"], ["title"] = x["title"], ["rank"] = x["rank"],
                 })),
