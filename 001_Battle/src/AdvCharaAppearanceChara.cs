@@ -161,6 +161,11 @@ public class AdvCharaAppearanceChara
         partsRect.shadow.position = startRect.shadow.position;
 
         //キャラの場所を移動
+        if(charaSequence != null)
+        {
+            charaSequence.Kill();
+            charaSequence = null;
+        }
         charaSequence = DOTween.Sequence();
         // The character tween is created regardless of skip; the kill and SetStartPos below settle
         // the final position either way.
