@@ -111,8 +111,10 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 			}
         }
 
-		// When a load returns null, SetTexture reads its width and throws before OnNext, so the
-		// observer never completes.
+		// When a load returns null, a 1x1 texture is used so the observer still completes.
+		if (cache == null) {
+			cache = new Texture2D(1,1);
+		}
 		SetTexture (image, cache);
 		observer.OnNext (Unit.Default);
         observer.OnCompleted();
@@ -180,8 +182,8 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 				var latestCRC = uint.Parse (patch.value);
 				if (localPatchList.Any (l => l.key == patch.key)) {
 					string localCRC = localPatchList.Where (l => l.key == patch.key).FirstOrDefault ().value;
-					// The saved checksum is updated before the download finishes; if it later
-					// fails, the new checksum is still saved.
+					// The checksum is updated in memory before the download finishes; if the
+					// write later fails, the entry is dropped so it downloads again.
 					if (localCRC != latestCRC.ToString ()) {
 						int lastIndex = localPatchList.IndexOf (localPatchList.FirstOrDefault (l => l.key == patch.key));
 						PatchModel setting = localPatchList.Where (l => l.key == patch.key).Select (data => {
@@ -211,6 +213,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 			var downloadURL = Configs.STRAGE_URI + AssetBundlePath + patch.key;
 			// The timestamp query keeps caches from serving an old bundle.
 			downloadURL += (downloadURL.Contains ("?") ? "&" : "?") + "t=" + DateTime.Now.ToString ("yyyyMMddHHmmss");
+			var written = false;
 			for (var i = 0; i < retryCount; i++) {//エラー起きたら５回リトライ。
 
 				using(WWW www = new WWW(downloadURL + "?time=" + DateTime.Now.GetHashCode())) {
@@ -245,13 +248,19 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 					}
 					try {
 						File.WriteAllBytes (path + "/" + fileName, www.bytes);
+						written = true;
 						break;
-					} catch (Exception) {
+					} catch (Exception e) {
+						Debug.LogError (e.Message);
 						// A failed write retries the download with no delay, and after the last
 						// try moves on without a dialog.
 						continue;
 					}
 				}
+			}
+
+			if (!written) {
+				localPatchList.RemoveAll (l => l.key == patch.key);
 			}
 
 			// The list is saved after each entry, so an interrupted run resumes from the next
