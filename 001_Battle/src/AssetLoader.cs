@@ -54,8 +54,8 @@ public class AssetLoader : SingletonMonoBehaviour<AssetLoader>
 	{
 		if (_textureCache.ContainsKey (fileName)) {
 			if (_textureCache [fileName] == null) {
-				// If that download fails and stores null, this wait never ends.
-				yield return new WaitUntil (() => _textureCache [fileName] != null);
+				// Ends when that download stores a texture, or fails and removes the entry.
+				yield return new WaitUntil (() => !_textureCache.ContainsKey (fileName) || _textureCache [fileName] != null);
 			}
 			yield break;
 		}
@@ -67,8 +67,13 @@ public class AssetLoader : SingletonMonoBehaviour<AssetLoader>
 			yield return request;
 			if (!HTTPUtil.StatusCheck (request, request.Response)) {
 				Debug.LogError ("Error " + HTTPUtil.GetErrorMessage (request.Response) + " url=[" + request.Uri + "]");
+				_textureCache.Remove (fileName);
+				yield break;
 			}
 			_textureCache [fileName] = request.Response.DataAsTexture2D;
+			if (_textureCache [fileName] == null) {
+				_textureCache.Remove (fileName);
+			}
 		}
 	}
 
@@ -84,7 +89,7 @@ public class AssetLoader : SingletonMonoBehaviour<AssetLoader>
 			yield return CoLoadTexture (fileName);
 		}
 		// Apply only if no later request for this component replaced the file name while waiting.
-		if (_waitingImageComponents.ContainsKey (image) && _waitingImageComponents [image] == fileName) {
+		if (_textureCache.ContainsKey (fileName) && _waitingImageComponents.ContainsKey (image) && _waitingImageComponents [image] == fileName) {
 			SetTexture (image, _textureCache [fileName]);
 			SetColor (image, Color.white);
 			_waitingImageComponents.Remove (image);
