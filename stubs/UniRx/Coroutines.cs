@@ -69,9 +69,10 @@ namespace UniRx
     }
 
     // Yieldable in a coroutine (a nested IEnumerator): waits until the source terminates.
-    public class ObservableYieldInstruction<T> : IEnumerator
+    public class ObservableYieldInstruction<T> : IEnumerator, IDisposable
     {
         readonly bool throwOnError;
+        readonly IDisposable subscription;
         bool done, hasValue;
         T result;
         Exception error;
@@ -79,7 +80,7 @@ namespace UniRx
         internal ObservableYieldInstruction(IObservable<T> source, bool throwOnError)
         {
             this.throwOnError = throwOnError;
-            source.Subscribe(new AnonymousObserver<T>(
+            subscription = source.Subscribe(new AnonymousObserver<T>(
                 v => { hasValue = true; result = v; },
                 e => { error = e; done = true; },
                 () => done = true));
@@ -101,6 +102,8 @@ namespace UniRx
         }
 
         void IEnumerator.Reset() { }
+
+        public void Dispose() { subscription.Dispose(); }
     }
 
     public static partial class Observable

@@ -230,6 +230,16 @@ namespace UniRx
             }, o.OnError, o.OnCompleted)));
         }
 
+        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted)
+        {
+            return Create<T>(o => source.Subscribe(Obs<T>(v =>
+            {
+                try { onNext(v); }
+                catch (Exception e) { o.OnError(e); return; }
+                o.OnNext(v);
+            }, e => { onError(e); o.OnError(e); }, () => { onCompleted(); o.OnCompleted(); })));
+        }
+
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source)
         {
             return Create<T>(o =>

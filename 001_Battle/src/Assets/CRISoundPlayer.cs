@@ -643,15 +643,15 @@ namespace Assets
 				Directory.CreateDirectory (LocalSoundDirectory);
 			}
 
-			// The coroutine yields the subscription, not its completion, so the caller can
-			// continue before the sheets are registered.
+			// The coroutine waits for the download to finish, so the sheets are registered
+			// before the caller continues.
 			yield return Observable.FromCoroutine<float> (observer => awsS3.S3Loader.LoadFileList (Configs.STRAGE_URI,
 				jsonPath,
 				Application.persistentDataPath,
 				awsS3.S3Loader.SOUND_NOT_ADVENTURE,
 				observer
 			))
-					.Subscribe (progress => {
+					.Do (progress => {
 						
 						if(inProgress != null){
 							inProgress.Report (progress);
@@ -664,6 +664,7 @@ namespace Assets
 						//終わったらキューシートを登録する
 						SoundDataLoadAllComplate();
 					})
+					.ToYieldInstruction (false)
 					.AddTo (gameObject);
 		}
 
