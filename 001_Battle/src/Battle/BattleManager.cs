@@ -364,10 +364,11 @@ namespace Battle
 
 			}, (Exception error) => {
 				finished.Invoke();
+				UnityEngine.Debug.LogError(error);
 				var exception = error as ApiException;
 				if (exception != null) {
-					// Codes not listed here are ignored and non-ApiException errors are dropped
-					// silently, leaving input in whatever state it was in.
+					// Codes not listed here and non-ApiException errors are logged and shown in a
+					// message dialog.
 					switch (exception.error.Code) {
 					// 90000 means the server needs a target choice; the same cmd and args are kept
 					// in SelectionData so the command can be resent with the selection.
@@ -385,7 +386,13 @@ namespace Battle
 					case 90002:
 						battleDialog.OpenMessageDialog ("エナジーが不足しています。");
 						break;
+
+					default:
+						battleDialog.OpenMessageDialog (exception.error.Message);
+						break;
 					}
+				} else {
+					battleDialog.OpenMessageDialog (error.Message);
 				}
 			});
 		}
