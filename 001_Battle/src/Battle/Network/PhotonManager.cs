@@ -239,12 +239,17 @@ namespace Battle.Network
             {
                 Debug.Log("join room success");
                 Debug.Log("RoomName => " + PhotonNetwork.room.Name);
+                if (onJoinFriendRoomFinished != null)
+                {
+                    onJoinFriendRoomFinished();
+                }
             };
 
             this.onRandomJoinFailed = () =>
             {
                 Debug.Log("join room failed");
-                CreateFriendRoom(keyword);
+                this.onJoinRoomSuccess = null;
+                CreateFriendRoom(keyword, onJoinFriendRoomFinished);
             };
 
             PhotonNetwork.JoinRoom(keyword);
@@ -295,6 +300,7 @@ namespace Battle.Network
                     PhotonNetwork.JoinRoom(room.Name);
                     yield return new WaitForSeconds(1.0f);
                 }
+                this.onJoinRoomSuccess = null;
                 CreateRankedRoom(myRank);
                 yield return new WaitForSeconds((float)interval);
                 PhotonNetwork.LeaveRoom();
