@@ -31,6 +31,7 @@ namespace Battle
 
         private void OnChangeSelectionMode(bool value, float fadeSeconds)
         {
+            canvasGroup.DOKill();
             if (value)
             {
                 canvasGroup.DOFade(1f, fadeSeconds)
