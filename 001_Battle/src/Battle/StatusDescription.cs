@@ -24,6 +24,7 @@ namespace Battle
             this.statusIcon.transform.position = statusIcon.transform.position;
             this.statusIcon.sprite = statusIcon.sprite;
             this.description.text = description;
+            canvasGroup.DOKill();
             canvasGroup.alpha = 0;
 
             canvasGroup.DOFade(1f, FadeSeconds)
