@@ -18,8 +18,8 @@ public class BattleResultRankmatchPage : PagePresenter, IDataReceiver
 
 	private bool winner = false;
 	/// <summary>
-	/// True on the second pass. Display also sets it to true after the first pass when no rank
-	/// change happened, so Next goes straight to the multi result page.
+	/// True on the second pass. On the first pass Next checks for a rank change once the earned
+	/// rewards are shown, and goes straight to the multi result page when none happened.
 	/// </summary>
 	private bool alreadyRankup = false; // 以前にランクアップ画面を表示されていたか
 	private int beforeRankupPt = 0;
@@ -62,7 +62,7 @@ public class BattleResultRankmatchPage : PagePresenter, IDataReceiver
 				return;
 			}
 
-			if (!alreadyRankup)
+			if (!alreadyRankup && IsRankup(UserDataRepository.Instance.rankMatchResultModel))
 			{
 				UIManager.Instance.ShowPage(Page.BattleResultRankup, false, new BattleResultRankupPageData
 				{
@@ -92,9 +92,6 @@ public class BattleResultRankmatchPage : PagePresenter, IDataReceiver
 		if (!alreadyRankup)
 		{
 			StartCoroutine(PageAnimation());
-			// This must run after SetInfo and after the coroutine has started, because SetInfo
-			// reads the old value to choose the before-match or after-match data.
-			alreadyRankup = !IsRankup(rankMatchResultModel);
 		}
 	}
 
