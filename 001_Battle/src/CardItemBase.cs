@@ -68,7 +68,7 @@ public abstract class CardItemBase : MonoBehaviour
             {
                 _triggerCache = gameObject.GetComponent<ObservableEventTrigger>();
             }
-            return _triggerCache ?? (_triggerCache = gameObject.AddComponent<ObservableEventTrigger>());
+            return _triggerCache != null ? _triggerCache : (_triggerCache = gameObject.AddComponent<ObservableEventTrigger>());
         }
     }
 
