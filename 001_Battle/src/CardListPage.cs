@@ -202,7 +202,7 @@ public class CardListPage : PagePresenter, IRightNavigationParts, IHelpParts, IU
 		// Owned cards are fetched only for the card list mode. OnShowStart builds the count cache
 		// from whatever cards are held when the page is shown.
 		if (SingletonMonoBehaviour<UserDataRepository>.Instance.cardListPageDisplayType == CardListPage.DisplayType.CardList) {
-            var api = ObservableClient.Get<CardResponse>( "cards" );
+            var api = ObservableClient.Get<CardResponse>( "cards", true );
             yield return api;
             SingletonMonoBehaviour<UserDataRepository>.Instance.cards = api.Result.Cards;
 		}

@@ -68,10 +68,17 @@ namespace UniRx
         }
     }
 
-    // Yieldable in a coroutine (a nested IEnumerator): waits until the source terminates.
-    public class ObservableYieldInstruction<T> : IEnumerator, IDisposable
+    // A yield instruction whose error the coroutine wrapper that yields it can take over, instead of having it thrown at the yield.
+    internal interface IYieldInstructionError
     {
-        readonly bool throwOnError;
+        Exception Error { get; }
+        bool ThrowOnError { get; set; }
+    }
+
+    // Yieldable in a coroutine (a nested IEnumerator): waits until the source terminates.
+    public class ObservableYieldInstruction<T> : IEnumerator, IDisposable, IYieldInstructionError
+    {
+        bool throwOnError;
         readonly IDisposable subscription;
         bool done, hasValue;
         T result;
@@ -91,6 +98,7 @@ namespace UniRx
         public Exception Error { get { return error; } }
         internal bool IsDone { get { return done; } }
         internal bool HasResult { get { return hasValue; } }
+        bool IYieldInstructionError.ThrowOnError { get { return throwOnError; } set { throwOnError = value; } }
 
         object IEnumerator.Current { get { return null; } }
 

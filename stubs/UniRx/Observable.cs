@@ -114,6 +114,16 @@ namespace UniRx
                 try { more = inner.MoveNext(); }
                 catch (Exception e) { onError(e); yield break; }
                 if (!more) break;
+                // As in UniRx, an instruction yielded here that would throw hands its error to this coroutine's observer.
+                var instruction = inner.Current as IYieldInstructionError;
+                if (instruction != null && instruction.ThrowOnError)
+                {
+                    instruction.ThrowOnError = false;
+                    yield return inner.Current;
+                    instruction.ThrowOnError = true;
+                    if (instruction.Error != null) { onError(instruction.Error); yield break; }
+                    continue;
+                }
                 yield return inner.Current;
             }
             if (onDone != null && !cancel.IsDisposed) onDone();
