@@ -66,8 +66,8 @@ public class CardPowerupPage : PagePresenter, IRightNavigationParts, IHelpParts,
             }
         }
 
-        // The mask stays on through the effect and is only lifted in FinishEffect, so it is left
-        // on if the request fails.
+        // The mask stays on through the effect and is lifted in FinishEffect, or below if the
+        // request fails.
         _mask.SetActive(true);
         
         Dictionary<string, string> Data = new Dictionary<string, string>();
@@ -80,6 +80,7 @@ public class CardPowerupPage : PagePresenter, IRightNavigationParts, IHelpParts,
             }
         }
         if (api.HasError) {
+            _mask.SetActive(false);
             yield return ObservableClient.DialogHandler(api);
             yield break;
         }
