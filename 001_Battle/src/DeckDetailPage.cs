@@ -118,9 +118,9 @@ public class DeckDetailPage : PagePresenter, IRightNavigationParts, IHelpParts, 
                 // One item per copy, so a model with Num 3 adds three items.
                 for (int i = 0; i < model.Num; i++) {
                     GameObject obj = _parent.Add(_cardItemProto, TransformCloneType.KeepOriginal, true);
-                    // Only the very first item gets the leader id, so the leader mark is drawn
-                    // against that single item.
-                    if(!isLeaderCardSet) {
+                    // Only the first item of the leader card gets the leader id, so the leader mark
+                    // is drawn against that single item.
+                    if(!isLeaderCardSet && model.CardId == deck.LeaderCardId) {
                         isLeaderCardSet = true;
                         obj.GetComponent<CardItemScrollable>().SetInformation(model, CardItemBase.DisplayType.DeckDetail, deck.LeaderCardId);
                     } else {
