@@ -367,8 +367,9 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 
 		SingletonMonoBehaviour<UIManager>.Instance.ShowPage(Page.CardList, true, cardlistData);
 
-		// isTask is never cleared here, so further draws wait for OnDisable.
+		// isTask is cleared once the effect finishes, so further draws can start.
 		yield return StartCoroutine(GachaEffect(api.Result.Gachas, model.IsRare));
+		isTask = false;
 	}
 
 	IEnumerator GachaEffect(UserGachaResultModel[] models, int isRare)
