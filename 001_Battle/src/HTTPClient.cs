@@ -28,7 +28,7 @@ public class HTTPClient
     {
         string path = uri.Replace("\\", "/");
         var test = new Uri(path);
-        return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, test, HTTPMethods.Get, null));
+        return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, test, HTTPMethods.Get, null, header));
     }
 
     public static UniRx.IObservable<HTTPResult> Post(string uri, Dictionary<string, string> values,
@@ -47,6 +47,14 @@ public class HTTPClient
             foreach (var pair in values)
             {
                 request.AddField(pair.Key, pair.Value);
+            }
+        }
+
+        if (data != null)
+        {
+            foreach (var pair in data)
+            {
+                request.SetHeader(pair.Key, pair.Value);
             }
         }
 

@@ -49,6 +49,7 @@ namespace BestHTTP
 
         private readonly OnRequestFinishedDelegate callback;
         private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        private readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         private CancellationTokenSource cancel;
         private Task<HTTPResponse> task;
         private bool timedOut, aborted;
@@ -84,6 +85,7 @@ namespace BestHTTP
         }
 
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+        public void SetHeader(string name, string value) => headers[name] = value;
 
         public HTTPRequest Send()
         {
@@ -97,6 +99,7 @@ namespace BestHTTP
             var target = Uri.Scheme == "https" && PlainHttpHosts.Contains(Uri.Host) ? new UriBuilder(Uri) { Scheme = "http", Port = -1 }.Uri : Uri;
             var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, target);
             if (fields.Count > 0 || MethodType == HTTPMethods.Post) message.Content = new FormUrlEncodedContent(fields);
+            foreach (var header in headers) message.Headers.TryAddWithoutValidation(header.Key, header.Value);
             cancel = new CancellationTokenSource();
             var timeout = Timeout;
             var timer = new Timer(_ => { timedOut = true; cancel.Cancel(); }, null, timeout, System.Threading.Timeout.InfiniteTimeSpan);
