@@ -26,9 +26,13 @@ public class L2DLoader : MonoBehaviour
         // .moc3ファイルのロード。fetchが使えそうだけど、fetchサンプルが見つからない
         using (var uwr = UnityWebRequest.Get(inServer + inChar + ".moc3")) 
         {
-            // Response status is not checked here, so a failed request leaves whatever body data
-            // came back.
+            // A failed request stops the load before any body data is stored.
             yield return uwr.SendWebRequest();
+            if (!string.IsNullOrEmpty(uwr.error))
+            {
+                Debug.LogError("moc3 load failed [" + uwr.error + "]");
+                yield break;
+            }
             moc3 = uwr.downloadHandler.data;
         }
 
@@ -36,6 +40,11 @@ public class L2DLoader : MonoBehaviour
         using (var uwr = UnityWebRequest.Get(inServer + inChar + ".model3.json")) 
         {
             yield return uwr.SendWebRequest();
+            if (!string.IsNullOrEmpty(uwr.error))
+            {
+                Debug.LogError("model3.json load failed [" + uwr.error + "]");
+                yield break;
+            }
             json = uwr.downloadHandler.text;
         }
 
@@ -43,6 +52,11 @@ public class L2DLoader : MonoBehaviour
         using (var uwr = UnityWebRequest.Get(inServer + inChar + ".png"))
         {
             yield return uwr.SendWebRequest();
+            if (!string.IsNullOrEmpty(uwr.error))
+            {
+                Debug.LogError("png load failed [" + uwr.error + "]");
+                yield break;
+            }
             //  2回目のためにテクスチャとしてオブジェクト破棄
             if (tex2d)
             {
