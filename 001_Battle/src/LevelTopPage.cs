@@ -59,10 +59,14 @@ public class LevelTopPage : PagePresenter,IRightNavigationParts,IHelpParts,ILowe
         // The next level is the first master entry whose level is above the current one; this
         // relies on the master list being ordered by level.
         int nowLevel = SingletonMonoBehaviour<UserDataRepository>.Instance.common.GetUserLevelMaster().Level;
-        // At the highest level no entry matches, nextlevel is null and the lines below throw.
+        // At the highest level no entry matches and nextlevel is null, so only the level is shown.
         MasterUserLevelModel nextlevel = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterUserLevels.FirstOrDefault(x=>x.Level > nowLevel);
         //現在のレベル
         _level.text = nowLevel.ToString();
+        if (nextlevel == null)
+        {
+            return;
+        }
         //経験値
         _levelPg.text =string.Format("{0}/{1}",SingletonMonoBehaviour<UserDataRepository>.Instance.common.Exp, nextlevel.TotalExp);
         //報酬
