@@ -63,10 +63,10 @@ public class LoadingManager : SingletonMonoBehaviour<LoadingManager>
 
     private void InternalHide()
     {
-        _displayCount--;
+        _displayCount = Math.Max(0, _displayCount - 1);
 
-        // Uses <= so extra hides still fade out; the count can drop below zero and a later show
-        // then fades in only when it returns to 1.
+        // Uses <= so extra hides still fade out; the count stops at zero, so a later show
+        // always fades in again.
         if (_displayCount <= 0)
         {
             ResetPlayingTweens();
