@@ -47,11 +47,13 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
         }
         var v = ObservableClient.Get<VersionResponse>("versions", false);
         yield return v;
-        // Only logged; v.Result is still read below, so a failed version request fails at that
-        // point.
+        // Logged and shown, and a failed version request returns to the title scene.
         if (v.Error != null)
         {
             Debug.LogError(v.Error.ToString());
+            yield return ObservableClient.DialogHandler(v);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Scene.Title.ToString());
+            yield break;
         }
 
         // With no local version file every master named by the server is fetched; otherwise only
@@ -119,11 +121,11 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
 
             yield return dialog.WaitForDecide();
 
-            // Waits while the decision is Yes, then returns to the title scene; the code below
-            // still runs after the scene load.
+            // Waits while the decision is Yes, then returns to the title scene and stops here.
             yield return new WaitWhile(() => dialog.decisionType == DecisionType.Yes);
             SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
             UnityEngine.SceneManagement.SceneManager.LoadScene(Scene.Title.ToString());
+            yield break;
         }
 
         var fieldList = p.Result.Masters.GetType().GetFields();
