@@ -202,15 +202,15 @@ public class MultiRoomPage : PagePresenter, IRightNavigationParts, IHelpParts, I
 		SingletonMonoBehaviour<UserDataRepository>.Instance.isFriendMatch = false;
 
 		// 共通情報を取得
-		var api = ObservableClient.Get<CommonResponse>("commons");
+		var api = ObservableClient.Get<CommonResponse>("commons", true);
 		yield return api;
-		// Api.Result is read without checking HasError.
+		// Each request raises its error at the yield, so Result is read only after a success.
 		SingletonMonoBehaviour<UserDataRepository>.Instance.common = api.Result.Commons;
 
 		if (_displayType == DisplayType.Room)
 		{
 			SingletonMonoBehaviour<UserDataRepository>.Instance.isRoomMatch = true;
-			var roomMatchApi = ObservableClient.Get<MultiRoomMatchStatusResponse>("multibattle/roommatch/status/");
+			var roomMatchApi = ObservableClient.Get<MultiRoomMatchStatusResponse>("multibattle/roommatch/status/", true);
 			yield return roomMatchApi;
 			SingletonMonoBehaviour<UserDataRepository>.Instance.multiStatusModel = roomMatchApi.Result.Status;
 			statusDiaplayType = ReuseProfile.ProfileType.RoomMatch;
@@ -218,13 +218,13 @@ public class MultiRoomPage : PagePresenter, IRightNavigationParts, IHelpParts, I
 		else
 		{
 			SingletonMonoBehaviour<UserDataRepository>.Instance.isFriendMatch = true;
-			var friendMatchApi = ObservableClient.Get<MultiFriendMatchStatusResponse>("multibattle/friendmatch/status/");
+			var friendMatchApi = ObservableClient.Get<MultiFriendMatchStatusResponse>("multibattle/friendmatch/status/", true);
 			yield return friendMatchApi;
 			SingletonMonoBehaviour<UserDataRepository>.Instance.multiStatusModel = friendMatchApi.Result.Status;
 			statusDiaplayType = ReuseProfile.ProfileType.FriendMatch;
 
 			// フレンド情報の取得
-			var friendApi = ObservableClient.Get<FriendResponse>("friends");
+			var friendApi = ObservableClient.Get<FriendResponse>("friends", true);
 			yield return friendApi;
 			SingletonMonoBehaviour<UserDataRepository>.Instance.friends = friendApi.Result.Friends;
 
