@@ -48,10 +48,10 @@ public class MultiTopPage : PagePresenter, IRightNavigationParts, IHelpParts, IB
 				// lead to the closed-period dialog.
 				if (SingletonMonoBehaviour<UserDataRepository>.Instance.multiBattleHomeModel.Schedule.Length >= 1)
 				{
-					// DateTime.Parse yields a Local or Unspecified kind and the comparison ignores
-					// kind, so the end time is compared with UtcNow as though it were UTC.
+					// DateTime.Parse yields a Local or Unspecified kind, so the end time is converted
+					// to UTC before it is compared with UtcNow.
 					var endDate = System.DateTime.Parse(SingletonMonoBehaviour<UserDataRepository>.Instance.multiBattleHomeModel.Schedule[0].EndDate);
-					if (endDate > System.DateTime.UtcNow)
+					if (endDate.ToUniversalTime() > System.DateTime.UtcNow)
 					{
 						SingletonMonoBehaviour<UserDataRepository>.Instance.isBattleResult = true;
 						UIManager.Instance.ShowPage(Page.MultiRankMatch);
