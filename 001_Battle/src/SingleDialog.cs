@@ -41,6 +41,11 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
     /// </summary>
     private bool isUpdate;
 
+    /// <summary>
+    /// True once the maintenance buttons have their click handlers.
+    /// </summary>
+    private bool isMaintenanceBound;
+
 
 
     // 初期化
@@ -98,24 +103,28 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
                     var textName = "Maintenance/mContentText";
                     var contentText = GetComponent<Text>(textName);
                     contentText.text = _data.text.Replace("\\n", "\n");
-                    // These subscriptions are added on every show, so showing the dialog again
-                    // stacks more handlers on the same buttons.
-                    GetGameObject("Maintenance/mContact").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+                    // These subscriptions are added on the first show only, so each button keeps
+                    // a single handler.
+                    if (!isMaintenanceBound)
                     {
-                        var deviceModel = string.Empty;
-                        deviceModel = SystemInfo.deviceModel;
-                        var url = string.Format("http://support.example/webview/support/?user_id={0}&app_version={1}&device_model={2}&os={3}",
-                            SingletonMonoBehaviour<UserDataRepository>.Instance.common.PlayerId, Application.version, deviceModel, SystemInfo.operatingSystem);
-                        OpenWebView(url);
-                    }).AddTo(gameObject);
-                    GetGameObject("Maintenance/mNews").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
-                    {
-                        SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Notification, new NotificationDialogData() { categoty = 0 }, true);
-                    }).AddTo(gameObject);
-                    GetGameObject("Maintenance/mCancel").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
-                    {
-                        OnCancel();
-                    }).AddTo(gameObject);
+                        isMaintenanceBound = true;
+                        GetGameObject("Maintenance/mContact").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+                        {
+                            var deviceModel = string.Empty;
+                            deviceModel = SystemInfo.deviceModel;
+                            var url = string.Format("http://support.example/webview/support/?user_id={0}&app_version={1}&device_model={2}&os={3}",
+                                SingletonMonoBehaviour<UserDataRepository>.Instance.common.PlayerId, Application.version, deviceModel, SystemInfo.operatingSystem);
+                            OpenWebView(url);
+                        }).AddTo(gameObject);
+                        GetGameObject("Maintenance/mNews").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+                        {
+                            SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Notification, new NotificationDialogData() { categoty = 0 }, true);
+                        }).AddTo(gameObject);
+                        GetGameObject("Maintenance/mCancel").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
+                        {
+                            OnCancel();
+                        }).AddTo(gameObject);
+                    }
                 }
                 else
                 {
