@@ -145,6 +145,11 @@ public class TutorialWindowPage : PagePresenter, IDataReceiver
         var mainStoryApi = ObservableClient.Get<QuestResponse>("story/main");
         yield return mainStoryApi;
 
+        yield return ObservableClient.DialogHandler(mainStoryApi);
+
+        if (mainStoryApi.HasError)
+            yield break;
+
         SingletonMonoBehaviour<UserDataRepository>.Instance.quests = mainStoryApi.Result.Quests;
         // Quest 2 must be in the list; if it is not, quest is null and the QuestId access below
         // throws.
