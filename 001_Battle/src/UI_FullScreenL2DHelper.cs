@@ -6,6 +6,17 @@ using DG.Tweening;
 /// </summary>
 public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
 {
+    // Background scale before going full screen, recorded when the first sequence is built.
+    private Vector3? bgStartScale;
+
+    private Vector3 GetBgStartScale()
+    {
+        if (!bgStartScale.HasValue)
+        {
+            bgStartScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.localScale;
+        }
+        return bgStartScale.Value;
+    }
     // Use this for initialization
     void Start ()
     {
@@ -15,6 +26,7 @@ public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
     public override Sequence GetSequence()
     {
         var l = base.GetSequence();
+        GetBgStartScale();
         var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(-0.6f, DURATION_VALUE);
         var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1.6f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
         var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(new Vector3(1.5f, 1.5f, 1.5f), DURATION_VALUE);
@@ -31,9 +43,8 @@ public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
         var l = base.GetSequenceRewind();
         var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(0f, DURATION_VALUE);
         var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
-        // The rewind background scale is 1.6, not the 1.0 camera size, so the background does not
-        // go back to its start scale.
-        var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(new Vector3(1.6f, 1.6f, 1.6f), DURATION_VALUE);
+        // The rewind background scale returns to the scale recorded before going full screen.
+        var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(GetBgStartScale(), DURATION_VALUE);
         var bgTone = SingletonMonoBehaviour<BgEffectParts>.Instance.BGToneSet(0);
 
         l.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
