@@ -167,9 +167,9 @@ namespace UniRx
                 else
                 {
                     // if eschew Progress -> one frame delay but can return www.assetBundle(UnityEngine's bug, sometimes can't get bundle)
-                    if (!www.isDone)
+                    while (!www.isDone && !cancel.IsCancellationRequested)
                     {
-                        yield return www;
+                        yield return null;
                     }
                 }
 
