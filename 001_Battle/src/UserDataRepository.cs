@@ -220,8 +220,8 @@ public class UserDataRepository : SingletonMonoBehaviour<UserDataRepository> {
 			data.Add ("device_info", "2");
 			api = ObservableClient.Post<AuthResponse>("auth" + embedUri, data);
 			yield return api;
-			// Without errCallback this check is skipped, and reading api.Result for the uuid can
-			// then throw.
+			// Without errCallback this check is skipped, and the error is left for DialogHandler
+			// below.
 			if (api.HasError && errCallback != null)
 			{
 				errCallback (new ObservableClient.ReturnTitleException(api.Error.Message));
@@ -229,7 +229,10 @@ public class UserDataRepository : SingletonMonoBehaviour<UserDataRepository> {
 			}
 			// The uuid is saved as soon as the account exists, so later launches take the GET
 			// branch.
-			UnityEngine.PlayerPrefs.SetString("prefix_playerprefs_uuid", api.Result.Auth.Uuid);
+			if (!api.HasError)
+			{
+				UnityEngine.PlayerPrefs.SetString("prefix_playerprefs_uuid", api.Result.Auth.Uuid);
+			}
 		}
 		else
 		{
