@@ -17,6 +17,7 @@ namespace Utage
         [SerializeField] Button _skip;
         [SerializeField] bool _isDebugPlay = false;
         [SerializeField] string _debugScenarioLabel;
+        bool _isServerError = false;
         /// <summary>
         /// Both properties search the scene on every access, and return null until the engine
         /// object exists.
@@ -51,6 +52,10 @@ namespace Utage
                 yield return ServerRequest(advStruct);
                 CRISoundPlayer.Instance.StopSe();
                 CRISoundPlayer.Instance.StopListVoice();
+                if (_isServerError)
+                {
+                    yield break;
+                }
 
                 // Reads mustPlayEndAdv after SetScenario has changed it, so it reflects whether an
                 // end scenario is still pending.
@@ -135,6 +140,7 @@ namespace Utage
                     {
                         // On an API error the flow returns to Home and skips the tutorial flag and
                         // the normal next scene.
+                        _isServerError = true;
                         SceneManager.LoadScene(Scene.Home.ToString());
                         yield break;
                     }
@@ -146,6 +152,7 @@ namespace Utage
                     yield return ObservableClient.DialogHandler(api2);
                     if (api2.HasError)
                     {
+                        _isServerError = true;
                         SceneManager.LoadScene(Scene.Home.ToString());
                         yield break;
                     }
