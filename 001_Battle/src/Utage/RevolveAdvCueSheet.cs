@@ -24,7 +24,7 @@ namespace Utage
                 return;
             }
 
-            // The sheet is loaded as soon as the row is parsed, not when the command runs.
+            // The sheet is loaded as soon as the row is parsed, and again when the command runs.
             SingletonMonoBehaviour<Assets.CRISoundPlayer>.Instance.ADVCueAdd(cuesheet);
             if (listCuesheet == null)
             {
@@ -45,6 +45,7 @@ namespace Utage
         {
             // Here the cell is parsed with the throwing ParseCell.
             cuesheet = ParseCell<string>(AdvColumnName.Text);
+            SingletonMonoBehaviour<Assets.CRISoundPlayer>.Instance.ADVCueAdd(cuesheet);
             
             // The static cueSheet makes the last executed cue-sheet row apply to every voice that
             // follows, across all instances.
