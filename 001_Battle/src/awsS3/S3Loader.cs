@@ -180,15 +180,15 @@ namespace awsS3
                 {
                     Debug.Log($"{c.Key} 更新 ##");
                     int retryCount = 5;
-                    // Up to 5 attempts, waiting 2 seconds after each exception. On the fifth
-                    // exception a dialog is shown and the game returns to the title.
+                    // Up to 5 attempts, waiting 2 seconds after each failed request. On the fifth
+                    // failure a dialog is shown and the game returns to the title.
                     for (int i = 0; i < retryCount; i++)
                     {
                         var file_req = new HTTPRequest(new System.Uri(Path.Combine(inS3Bucket, c.Key)));
                         file_req.Send();
                         yield return file_req;
 
-                        if (file_req.Exception != null)
+                        if (!HTTPUtil.StatusCheck(file_req, file_req.Response))
                         {
                             if (i == retryCount -1)
                             {
@@ -206,7 +206,7 @@ namespace awsS3
                                 yield return new WaitForSeconds(2);
                             }
                         }
-                        else if (HTTPUtil.StatusCheck(file_req, file_req.Response))
+                        else
                         {
                             var data = file_req.Response.Data;
                             try
