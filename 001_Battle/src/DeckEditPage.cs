@@ -398,7 +398,7 @@ public class DeckEditPage : PagePresenter, IRightNavigationParts, IHelpParts, IB
     {
         // Reloads decks and the card collection each time the page opens, then resets sort and
         // filter to their defaults.
-        var api = ObservableClient.Get<DeckResponse>("decks?embed=cards");
+        var api = ObservableClient.Get<DeckResponse>("decks?embed=cards", true);
         yield return api;
         SingletonMonoBehaviour<UserDataRepository>.Instance.decks = api.Result.Decks;
         SingletonMonoBehaviour<UserDataRepository>.Instance.cards = api.Result.Cards;

@@ -16,7 +16,7 @@ public class DeckTopPage : PagePresenter, IRightNavigationParts, IHelpParts, ILo
     public override IEnumerator OnPreShow()
     {
         // Reloads decks and sleeves each time the page opens, so the list matches the server.
-        var api = ObservableClient.Get<DeckResponse>("decks?embed=cardsleeves");
+        var api = ObservableClient.Get<DeckResponse>("decks?embed=cardsleeves", true);
         yield return api;
         SingletonMonoBehaviour<UserDataRepository>.Instance.decks = api.Result.Decks;
         SingletonMonoBehaviour<UserDataRepository>.Instance.cardSleeves = api.Result.Sleeves;

@@ -137,12 +137,12 @@ public class MultiTopPage : PagePresenter, IRightNavigationParts, IHelpParts, IB
 	#region AppPresenter methods
 	public override IEnumerator OnPreShow()
 	{
-		var homeApi = ObservableClient.Get<MultiBattleHomeResponse>("multibattle/home");
+		var homeApi = ObservableClient.Get<MultiBattleHomeResponse>("multibattle/home", true);
 		yield return homeApi;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.multiBattleHomeModel = homeApi.Result.MultiBattleHome;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.multiBattleUserDataModel = homeApi.Result.MultiBattleHome.UserData;
 
-		var api = ObservableClient.Get<CommonResponse>("commons");
+		var api = ObservableClient.Get<CommonResponse>("commons", true);
 		yield return api;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.common = api.Result.Commons;
 	}

@@ -19,10 +19,10 @@ public class SoloMainStoryPage : PagePresenter,
 
     public override IEnumerator OnPreShow()
 	{
-		var api = ObservableClient.Get<QuestResponse>("story/main", false);
+		var api = ObservableClient.Get<QuestResponse>("story/main", true);
 
 		yield return api;
-		// There is no error check, so a failed request reaches api.Result directly.
+		// A failed request raises its error at the yield, so api.Result is read only after a success.
 		SingletonMonoBehaviour<UserDataRepository>.Instance.quests = api.Result.Quests;
 
 		// Sets ChapterId on every quest before OnShowStart groups them by chapter.

@@ -29,7 +29,7 @@ public class SoloPartnerStoryPage : PagePresenter,
 
 	public override IEnumerator OnPreShow()
 	{
-		var api = ObservableClient.Get<PartnerQuestResponse>("story/partner?embed=partners", false);
+		var api = ObservableClient.Get<PartnerQuestResponse>("story/partner?embed=partners", true);
 		yield return api;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.partnerQuests = api.Result.PartnerQuests;
 		SingletonMonoBehaviour<UserDataRepository>.Instance.partners = api.Result.Partners;
