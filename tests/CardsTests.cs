@@ -38,6 +38,18 @@ public class CardsTests
         Assert.Equal(2, view.pageIndex);
         var page = view.GetComponentsInChildren<LayoutElementEx>().Single(e => e.index == 2);
         Assert.Equal("影の悪魔", ((Text)Scenes.Get(page.GetComponentInChildren<CardItemDetail>(), "_name")).text);
+
+        // With the server out of reach, the list's load shows the network error and returns to the title.
+        Journey.Back();
+        Journey.Back();
+        var top = Player.Wait<CardTopPage>();
+        server.Stop();
+        Player.Tap((Component)Scenes.Get(top, "_cardList"), "_button");
+        SingleDialog error = null;
+        Player.Until(() => (error = Player.Find<SingleDialog>()) != null && error.displayState == DisplayState.Show, "the error dialog");
+        Assert.StartsWith("エラーコード：440", Journey.DialogText(error));
+        Player.Tap(error, "_cancel");
+        Player.Until(() => EngineHost.ActiveScene == "Title", "the title");
     }
 
     [Fact]

@@ -68,5 +68,10 @@ public class ProfileTests
         Player.Wait<LevelRewardPage>();
         var rows = Object.FindObjectsOfType<LevelRewardItem>().OrderBy(r => Text(r, "_title"));
         Assert.Equal(new[] { "Lv.3 到達報酬 ジェムx50", "Lv.4 到達報酬 ジェムx50", "Lv.5 到達報酬 ジェムx100", "Lv.6 到達報酬 ジェムx150" }, rows.Select(r => Text(r, "_title") + " " + Text(r, "_reward")));
+
+        // At the top level no level lies ahead: the page shows the level alone.
+        server.Players.Values.Single().Exp = 1100;
+        Player.Tap(Player.Find<FooterParts>(), "_back");
+        Assert.Equal("6", Text(Player.Wait<LevelTopPage>(), "_level"));
     }
 }

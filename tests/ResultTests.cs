@@ -92,4 +92,26 @@ public class ResultTests
         var campaign = (BattleResultCampaignUI)Scenes.Get(Player.Wait<BattleResultCampaignPage>(), "resultUI");
         Assert.Equal(("ジェム　×10", "残り　<color=#FFFF00>2回</color>"), (campaign.rewardText.text, campaign.receiveNum.text));
     }
+
+    [Fact]
+    public void TwoPointRewardsWithoutARankChangeAreShownOneByOne()
+    {
+        using var server = StartTests.Boot();
+        Journey.ToHome(server, 1000, Log);
+        server.Masters["master_rankmatch_point_reward"].AddFirst(new Newtonsoft.Json.Linq.JObject
+            { ["event_id"] = 1, ["point"] = 20, ["item_type"] = 11, ["item_id"] = 0, ["num"] = 10, ["text"] = "ジェム" });
+        var rival = Journey.RankMatch(server, Log);
+        Journey.MyTurn(Log);
+        Assert.Null(rival.Call($"battle/{server.Battles.Values.Single().Id}?command=give_up")["errors"]);
+        rival.Send("TurnEndPing");
+        Journey.BattleMessage();
+        Journey.BattleUntil(() => Player.Find<BattleResultRankmatchPage>() != null, "the rank-match result");
+        var ui = (BattleResultRankmatchUI)Scenes.Get(Player.Wait<BattleResultRankmatchPage>(), "resultUI");
+        Assert.Equal("ジェム　×10", ui.rewardName.text);
+        Journey.Next<BattleResultRankmatchPage>();
+        Assert.Equal("ジェム　×20", ui.rewardName.text);
+        // Bronze 1 still: Next goes on without the rank-up page.
+        Journey.Next<BattleResultRankmatchPage>();
+        Journey.BattleUntil(() => Player.Find<BattleResultLevelupPage>() != null, "the level-up");
+    }
 }
