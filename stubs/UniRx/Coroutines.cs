@@ -68,10 +68,18 @@ namespace UniRx
         }
     }
 
-    // Yieldable in a coroutine (a nested IEnumerator): waits until the source terminates.
-    public class ObservableYieldInstruction<T> : IEnumerator
+    // A yield instruction whose error the coroutine wrapper that yields it can take over, instead of having it thrown at the yield.
+    internal interface IYieldInstructionError
     {
-        readonly bool throwOnError;
+        Exception Error { get; }
+        bool ThrowOnError { get; set; }
+    }
+
+    // Yieldable in a coroutine (a nested IEnumerator): waits until the source terminates.
+    public class ObservableYieldInstruction<T> : IEnumerator, IDisposable, IYieldInstructionError
+    {
+        bool throwOnError;
+        readonly IDisposable subscription;
         bool done, hasValue;
         T result;
         Exception error;
@@ -79,7 +87,7 @@ namespace UniRx
         internal ObservableYieldInstruction(IObservable<T> source, bool throwOnError)
         {
             this.throwOnError = throwOnError;
-            source.Subscribe(new AnonymousObserver<T>(
+            subscription = source.Subscribe(new AnonymousObserver<T>(
                 v => { hasValue = true; result = v; },
                 e => { error = e; done = true; },
                 () => done = true));
@@ -90,6 +98,7 @@ namespace UniRx
         public Exception Error { get { return error; } }
         internal bool IsDone { get { return done; } }
         internal bool HasResult { get { return hasValue; } }
+        bool IYieldInstructionError.ThrowOnError { get { return throwOnError; } set { throwOnError = value; } }
 
         object IEnumerator.Current { get { return null; } }
 
@@ -101,6 +110,8 @@ namespace UniRx
         }
 
         void IEnumerator.Reset() { }
+
+        public void Dispose() { subscription.Dispose(); }
     }
 
     public static partial class Observable

@@ -114,6 +114,16 @@ namespace UniRx
                 try { more = inner.MoveNext(); }
                 catch (Exception e) { onError(e); yield break; }
                 if (!more) break;
+                // As in UniRx, an instruction yielded here that would throw hands its error to this coroutine's observer.
+                var instruction = inner.Current as IYieldInstructionError;
+                if (instruction != null && instruction.ThrowOnError)
+                {
+                    instruction.ThrowOnError = false;
+                    yield return inner.Current;
+                    instruction.ThrowOnError = true;
+                    if (instruction.Error != null) { onError(instruction.Error); yield break; }
+                    continue;
+                }
                 yield return inner.Current;
             }
             if (onDone != null && !cancel.IsDisposed) onDone();
@@ -228,6 +238,16 @@ namespace UniRx
                 catch (Exception e) { o.OnError(e); return; }
                 o.OnNext(v);
             }, o.OnError, o.OnCompleted)));
+        }
+
+        public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted)
+        {
+            return Create<T>(o => source.Subscribe(Obs<T>(v =>
+            {
+                try { onNext(v); }
+                catch (Exception e) { o.OnError(e); return; }
+                o.OnNext(v);
+            }, e => { onError(e); o.OnError(e); }, () => { onCompleted(); o.OnCompleted(); })));
         }
 
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source)
