@@ -19,7 +19,7 @@ public static class Program
         PhotonCloud.Reset();
         if (Directory.Exists(persistentDataPath)) Directory.Delete(persistentDataPath, true);
         EngineHost.PersistentDataPath = persistentDataPath;
-        EngineHost.ResourcesPath = Path.Combine(Root, "001_Battle", "Resources");
+        EngineHost.ResourcesPath = Path.Combine(Root, "Resources");
         if (server == null)
         {
             server = new GameServerStandIn.GameServer();
