@@ -76,7 +76,6 @@ namespace UnityEngine.EventSystems
         public bool used { get; private set; }
         public void Use() => used = true;
     }
-    public enum PointerInputButton { Left, Right, Middle }
     public struct RaycastResult { public GameObject gameObject; public float distance; public Vector2 screenPosition; public bool isValid => gameObject != null; }
     public class PointerEventData : BaseEventData
     {
