@@ -128,7 +128,7 @@ public class SortFilterDialog : DialogPresenter, IBackButton, IDataReceiver
 		}
 		
 		// Only the shown side is saved; the other side's edits in this session are dropped.
-		_decisionType = (DecisionType?)DecisionType.Yes;
+		_decisionType = DecisionType.Yes;
 	}
 
 	/// <summary>
@@ -146,12 +146,12 @@ public class SortFilterDialog : DialogPresenter, IBackButton, IDataReceiver
 			SetFilterDefault();
 			break;
 		}
-		_decisionType = (DecisionType?)DecisionType.Yes;
+		_decisionType = DecisionType.Yes;
 	}
 	
 	private void OnCancel()
 	{
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 	}
 	
 	private void OnUITabChanged(int index)

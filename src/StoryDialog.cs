@@ -41,19 +41,19 @@ public class StoryDialog : DialogPresenter, IBackButton, IDataReceiver
 		_cancel.OnClickAsObservable().Subscribe(_ => OnCancel()).AddTo(gameObject);
 		_deckEdit.OnClickAsObservable().Subscribe(_ => OnDeckEdit()).AddTo(gameObject);
 		_battleStart.OnClickAsObservable().Subscribe(_ => {
-			_decisionType = (DecisionType?)DecisionType.Yes;
+			_decisionType = DecisionType.Yes;
 		}).AddTo(gameObject);
 	}
 
 	private void OnCancel()
 	{
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 	}
 
 	private void OnDeckEdit()
 	{
 		// Deck editing closes this dialog as a No, so callers must not treat No as a plain cancel.
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 
     	// Throws if no deck matches the common DeckId.
     	UserDeckModel homeDeck = SingletonMonoBehaviour<UserDataRepository>.Instance.decks.First(x => x.DeckId == SingletonMonoBehaviour<UserDataRepository>.Instance.common.DeckId);

@@ -72,12 +72,12 @@ public class TitleDialog : DialogPresenter, IBackButton
 
 	private void OnSubmit()
 	{
-		_decisionType = (DecisionType?)DecisionType.Yes;
+		_decisionType = DecisionType.Yes;
 	}
 	
 	private void OnCancel()
 	{
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 	}
 
 	protected override void OnShowStart()

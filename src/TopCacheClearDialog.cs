@@ -23,7 +23,7 @@ public class TopCacheClearDialog : DialogPresenter, IBackButton
 
 	private void OnCancel()
 	{
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 		SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
 	}
 
@@ -76,7 +76,7 @@ public class TopCacheClearDialog : DialogPresenter, IBackButton
 
 		// The first HideDialog closes the result dialog, the second closes this one.
 		SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
-		_decisionType = (DecisionType?)DecisionType.Yes;
+		_decisionType = DecisionType.Yes;
 		SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
 	}
 

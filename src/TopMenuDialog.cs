@@ -58,7 +58,7 @@ public class TopMenuDialog : DialogPresenter, IBackButton
 
 	private void OnCancel()
 	{
-		_decisionType = (DecisionType?)DecisionType.No;
+		_decisionType = DecisionType.No;
 		SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
 	}
 
