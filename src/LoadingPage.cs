@@ -207,7 +207,7 @@ public class LoadingPage : PagePresenter
         {
             // Creates one page toggle per tip, named to match the lookup in OnValueChange; only
             // the first starts on.
-            GameObject obj = Instantiate(_pageToggle) as GameObject;
+            GameObject obj = Instantiate(_pageToggle);
             obj.name = string.Format("PageElement" + i);
             obj.transform.SetParent(_pageParent.transform);
             obj.transform.localScale = Vector3.one;

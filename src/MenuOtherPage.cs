@@ -68,7 +68,7 @@ public class MenuOtherPage : PagePresenter,IRightNavigationParts, IHelpParts, IL
     /// </summary>
     void OpenWebView(string url)
     {
-        GameObject view = Instantiate(_webviewProto) as GameObject;
+        GameObject view = Instantiate(_webviewProto);
         UniWebView webview = view.GetComponentInChildren<UniWebView>();
         var guard = GetGuardDisposable();
         webview.OnShouldClose += (UniWebView _view) => {

@@ -375,7 +375,7 @@ namespace Battle {
         public EffectAction CreateBattleEffect(EffectAction prefab)
         {
             if (prefab == null) { return null; }
-            var instance = GameObject.Instantiate(prefab) as EffectAction;
+            var instance = GameObject.Instantiate(prefab);
             BattleManager.SetLayer(instance.gameObject, LayerMask.NameToLayer(BattleConst.PARTICLES_LAYER));
             return instance;
         }
