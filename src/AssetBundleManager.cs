@@ -88,8 +88,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 			// An opened bundle stays cached by key and is never unloaded here, so repeat loads
 			// reuse it instead of opening the file again.
 			if (!bundleDic.ContainsKey (key)) {
-				AssetBundle assetBundle = null;
-				assetBundle = AssetBundle.LoadFromFile (GetPath(path));
+				AssetBundle assetBundle = AssetBundle.LoadFromFile (GetPath(path));
 				if (assetBundle != null) {
 					bundleDic.Add (key, assetBundle);
 				}

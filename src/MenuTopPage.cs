@@ -38,8 +38,7 @@ public class MenuTopPage : PagePresenter, IRightNavigationParts, IHelpParts, IBg
         // string so the report can identify the device.
         _contact.button.OnClickAsObservable().Subscribe(_ =>
         {
-            string deviceModel = string.Empty;
-            deviceModel = SystemInfo.deviceModel;
+            string deviceModel = SystemInfo.deviceModel;
             // The values are inserted without URL encoding, so spaces or symbols in the model or
             // OS name go into the URL unchanged.
             var whole_url =

@@ -110,8 +110,7 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
                         isMaintenanceBound = true;
                         GetGameObject("Maintenance/mContact").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
                         {
-                            var deviceModel = string.Empty;
-                            deviceModel = SystemInfo.deviceModel;
+                            var deviceModel = SystemInfo.deviceModel;
                             var url = string.Format("http://support.example/webview/support/?user_id={0}&app_version={1}&device_model={2}&os={3}",
                                 SingletonMonoBehaviour<UserDataRepository>.Instance.common.PlayerId, Application.version, deviceModel, SystemInfo.operatingSystem);
                             OpenWebView(url);

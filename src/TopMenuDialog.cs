@@ -24,9 +24,7 @@ public class TopMenuDialog : DialogPresenter, IBackButton
 		_contact.OnClickAsObservable().Subscribe(_ => {
 			// The support page gets player id, app version, device model and OS as query values,
 			// not URL-escaped.
-			var deviceModelCache = string.Empty;
-
-			deviceModelCache = SystemInfo.deviceModel;
+			var deviceModelCache = SystemInfo.deviceModel;
 			string url = string.Format("https://support.example/webview/support/?user_id={0}&app_version={1}&device_model={2}&os={3}",
 										SingletonMonoBehaviour<UserDataRepository>.Instance.common.PlayerId,
 										Application.version,
