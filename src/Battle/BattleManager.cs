@@ -372,18 +372,18 @@ namespace Battle
 					switch (exception.error.Code) {
 					// 90000 means the server needs a target choice; the same cmd and args are kept
 					// in SelectionData so the command can be resent with the selection.
-					case 90000:
+					case BattleConst.ApiExceptionCode.BattleSkillTargetRequired:
 						int selectId = exception.error.selectId;
 						int[] candidates = exception.error.candidates;
 						var data = new SelectionData (cmd, args, selectId, candidates);
 						inputController.StartSelectMode (data);
 						break;
 
-					case 90001:
+					case BattleConst.ApiExceptionCode.NotMeetsTheRequirementsToSkill:
 						battleDialog.OpenMessageDialog (exception.error.Message); 
 						break;
 
-					case 90002:
+					case BattleConst.ApiExceptionCode.NotEnoughCostToSkill:
 						battleDialog.OpenMessageDialog ("エナジーが不足しています。");
 						break;
 
