@@ -66,7 +66,7 @@ namespace Battle
             turnBackTimeSequence = DOTween.Sequence().Append(DOTween.To(() => RemainingTime, delegate(float value)
             {
                 RemainingTime = value;
-            }, TimeLimit, 0.5f));
+            }, TimeLimit, TurnBackTimeTweenSeconds));
             turnBackTimeSequence.Play();
         }
 
