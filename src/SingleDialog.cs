@@ -117,7 +117,7 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
                         }).AddTo(gameObject);
                         GetGameObject("Maintenance/mNews").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
                         {
-                            SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Notification, new NotificationDialogData() { categoty = 0 }, true);
+                            SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Notification, new NotificationDialogData() { categoty = NotificationDialog.Category.Information }, true);
                         }).AddTo(gameObject);
                         GetGameObject("Maintenance/mCancel").GetComponent<Button>().OnClickAsObservable().Subscribe(_ =>
                         {
