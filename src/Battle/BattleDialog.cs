@@ -217,7 +217,7 @@ namespace Battle
             {
                 title = "アシスト効果",
                 message = message,
-                posiviteSpriteType = 0
+                posiviteSpriteType = BattleDoubleDialogData.AssistSprite
             };
 
             // In the tutorial battle the negative button is disabled, so the player can only
@@ -236,7 +236,7 @@ namespace Battle
             {
                 title = string.Empty,
                 message = "ギブアップをしますか？",
-                posiviteSpriteType = 1
+                posiviteSpriteType = BattleDoubleDialogData.GiveupSprite
             };
             yield return OpenConfirmDialogCoroutine(data, yes, no);
         }
