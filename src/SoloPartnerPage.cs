@@ -70,7 +70,7 @@ public class SoloPartnerPage : PagePresenter,
 			}
 
 			// First throws if the id is not in the list.
-			if (SingletonMonoBehaviour<UserDataRepository>.Instance.partners.First(x => x.PartnerId == id).Status != 1)
+			if (SingletonMonoBehaviour<UserDataRepository>.Instance.partners.First(x => x.PartnerId == id).Status != UnlockType.Released)
 			{
 				SingletonMonoBehaviour<UserDataRepository>.Instance.editingPartner =
 					SingletonMonoBehaviour<UserDataRepository>.Instance.partners
@@ -87,7 +87,7 @@ public class SoloPartnerPage : PagePresenter,
 				yield break;
 			}
 
-			if (SingletonMonoBehaviour<UserDataRepository>.Instance.costumes.First(x => x.CostumeId == id).Status != 1)
+			if (SingletonMonoBehaviour<UserDataRepository>.Instance.costumes.First(x => x.CostumeId == id).Status != UnlockType.Released)
 			{
 				SingletonMonoBehaviour<UserDataRepository>.Instance.editingCostume =
 					SingletonMonoBehaviour<UserDataRepository>.Instance.costumes
