@@ -285,7 +285,7 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 		if (model.ItemType == 21)
 		{
 			itemCount = SingletonMonoBehaviour<UserDataRepository>.Instance.currencies
-				.Where(x => x.Type == 21).Sum(x => x.Num);
+				.Where(x => x.Type == (int)AccountingCategory.Gem).Sum(x => x.Num);
 			confirmText = SingletonMonoBehaviour<LangaugeManager>.Instance.LocalizeText("DialogText_GachaConfirm");
 		}
 		else
@@ -433,7 +433,7 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 
 		// The confirm text always uses the type 21 balance, whatever the item type is.
 		var gem = SingletonMonoBehaviour<UserDataRepository>.Instance.currencies
-				.Where(x => x.Type == 21).Sum(x => x.Num);
+				.Where(x => x.Type == (int)AccountingCategory.Gem).Sum(x => x.Num);
 		var confirm = SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Double, new DoubleDialogData { text = string.Format(SingletonMonoBehaviour<LangaugeManager>.Instance.LocalizeText("DialogText_DeckConfirm"), gem, gem - model.Num) });
 		yield return confirm.WaitForDecide();
 		SingletonMonoBehaviour<UIManager>.Instance.HideDialog();
