@@ -191,13 +191,13 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 	/// </summary>
 	private void DisplayDetail(bool isDisplayGacha)
 	{
-		_gacha.SetActive(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1);
+		_gacha.SetActive(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily);
 		_deck.SetActive(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 2);
 
-		var parent = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1 ? _gacha : _deck;
+		var parent = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily ? _gacha : _deck;
 		var detailGroup = parent.GetComponentsInChildren<GachaContentPageDetailItemGroup>();
 
-		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1)
+		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily)
 		{
 			// Within each rarity, owned type 1 items take priority; if none is owned, only type 21
 			// entries are offered. With 2 owned normal tickets and a rare ticket not owned, the
@@ -264,7 +264,7 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 		{
 			return;
 		}
-		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1)
+		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily)
 		{
 			StartCoroutine(OnExec(model, isExecOnce));
 		}
@@ -487,7 +487,7 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 			yield break;
 		}
 
-		DisplayDetail(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1);
+		DisplayDetail(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily);
 
 		isTask = false;
 	}
@@ -507,10 +507,10 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 		base.OnShowStart();
 		DisplayBanner();
 
-		DisplayDetail(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1);
+		DisplayDetail(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily);
 		DisplayFeature();
 
-		_list.GetComponent<UI_SpriteSwitch>().Change(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1? 0 : 1);
+		_list.GetComponent<UI_SpriteSwitch>().Change(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily? 0 : 1);
 	}
 
 	public override IEnumerator OnShowAwake()
@@ -528,7 +528,7 @@ public class GachaContentPage : PagePresenter, IRightNavigationParts, IHelpParts
 
 	void IHelpParts.OnHelp()
 	{
-		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1)
+		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily)
 		{
 			Application.OpenURL("http://help.example/webview/help/gacha.html#sub01");
 		}

@@ -50,7 +50,7 @@ public class GachaContentPageDetailItemGroup : MonoBehaviour
 		}
 		// Type 1 gacha shows the help text and badge, and the ticket box only for item-type 1;
 		// other types always show the ticket box.
-		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1)
+		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily)
 		{
 			_ticket.transform.parent.gameObject.SetActive(userGachaDetailModel.ItemType == 1);
 			_help.SetHelpTextDirect(string.Format(SingletonMonoBehaviour<LangaugeManager>.Instance.LocalizeText("Help_GachaContent_DrawNumber"), userGachaDetailModel.DrawNumber));
@@ -70,7 +70,7 @@ public class GachaContentPageDetailItemGroup : MonoBehaviour
 	/// </summary>
 	private int GetTitleSpriteKey(UserGachaDetailModel model)
 	{
-		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == 1)
+		if (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGacha.Type == (int)UserGachaType.Daily)
 		{
 			return (model.IsRare != 1) ? 0 : 1;
 		}

@@ -122,7 +122,7 @@ public class GachaTopPage : PagePresenter, IRightNavigationParts, IHelpParts, IB
       if (displayType == DisplayType.Gacha) {
           // Item count is the number of gachas with Type 1; Deck uses Type 2, so the scroll's item
           // builder must filter the same way.
-          _scroll.RefreshItems(SingletonMonoBehaviour<UserDataRepository>.Instance.gachas.Where(x => x.Type == 1).Count());
+          _scroll.RefreshItems(SingletonMonoBehaviour<UserDataRepository>.Instance.gachas.Where(x => x.Type == (int)UserGachaType.Daily).Count());
           _scroll.ResetNormalizedPosition();
       }
       else {

@@ -40,7 +40,7 @@ public class GachaTopPageBannerItem : MonoBehaviour, IScrollItem
 		_gachaModelCache = ((SingletonMonoBehaviour<UserDataRepository>.Instance.gachaTopPageDisplayType != GachaTopPage.DisplayType.Gacha) ? (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
 			where x.Type == 2
 			select x).ToArray()[count] : (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
-			where x.Type == 1
+			where x.Type == (int)UserGachaType.Daily
 			select x).ToArray()[count]);
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_gachaModelCache.BannerImgPath, ImageSize.UnSpecified, _banner).Subscribe();
 	}
