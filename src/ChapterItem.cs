@@ -43,7 +43,7 @@ public class ChapterItem : MonoBehaviour, IScrollItem
             _imageList.Change(0);
             _imageList.gameObject.SetActive(true);
         }
-        else if(quests.All(x => x.State == 2))
+        else if(quests.All(x => x.State == (int)StateType.CLEAR))
         {
             _imageList.Change(1);
             _imageList.gameObject.SetActive(true);

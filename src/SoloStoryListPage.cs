@@ -75,7 +75,7 @@ public class SoloStoryListPage : PagePresenter, IRightNavigationParts, IHelpPart
 			// Quests in state 4 are left out, and the newest quest id comes first, so index 0 is
 			// the highest quest id.
 			var stories = SingletonMonoBehaviour<UserDataRepository>.Instance.quests
-				.Where(q => q.State != 4)
+				.Where(q => q.State != (int)StateType.FINISH)
 				.Where(x => x.GetChapterMaster().Id == _dataCache.chapterId)
 				.OrderByDescending(x => x.QuestId)
 				.ToArray();
@@ -90,7 +90,7 @@ public class SoloStoryListPage : PagePresenter, IRightNavigationParts, IHelpPart
 			// The multiplayer entry is shown only on the last chapter (highest master id or
 			// beyond) and only when every quest has state 2.
 			if (SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterChapters.Select(c => c.Id).Max() <= _dataCache.chapterId) {
-				if (SingletonMonoBehaviour<UserDataRepository> .Instance.quests.All (q => q.State == 2)) {
+				if (SingletonMonoBehaviour<UserDataRepository> .Instance.quests.All (q => q.State == (int)StateType.CLEAR)) {
 					_multiObj.SetActive (true);
 				}
 			}
@@ -99,7 +99,7 @@ public class SoloStoryListPage : PagePresenter, IRightNavigationParts, IHelpPart
 		case DisplayType.Partner:
 		{
 			var stories = SingletonMonoBehaviour<UserDataRepository>.Instance.partnerQuests
-				.Where(p => p.State != 4)
+				.Where(p => p.State != (int)StateType.FINISH)
 				.Where(x => x.GetQuestMaster().PartnerId == _dataCache.partnerId)
 				.OrderByDescending(x => x.QuestId)
 				.ToArray();
