@@ -107,7 +107,7 @@ public class MissionPage : PagePresenter, IRightNavigationParts, IHelpParts, IBa
         }
         yield return ObservableClient.DialogHandler(missionApi);
         // State 4 is set on the local model only when the claim succeeded.
-        if (!missionApi.HasError) model.State = 4;
+        if (!missionApi.HasError) model.State = (int)MissionState.Received;
 
         // Currencies are fetched even when the claim failed.
         var currenciesApi = ObservableClient.Get<CurrencyResponse>("currencies", false);
