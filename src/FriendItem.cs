@@ -47,12 +47,12 @@ public class FriendItem : MonoBehaviour, IScrollItem
             // nothing.
             switch (friend.Status)
             {
-                case 0: // フォローしていないとき
-                case 2: // フォローされていられないとき
+                case (int)FriendStatus.None: // フォローしていないとき
+                case (int)FriendStatus.Follower: // フォローされていられないとき
                     StartCoroutine(_friendListPage.OnClickFollow(friend.PlayerId, (int)FriendListPage.RequestFollow.Follow));
                     break;
-                case 1: // フォローしているとき
-                case 3: // フォローされているとき
+                case (int)FriendStatus.Follow: // フォローしているとき
+                case (int)FriendStatus.Mutual: // フォローされているとき
                     StartCoroutine(_friendListPage.OnClickFollow(friend.PlayerId, (int)FriendListPage.RequestFollow.Unfollow));
                     break;
             }
@@ -73,7 +73,7 @@ public class FriendItem : MonoBehaviour, IScrollItem
         _defCard.SetImformation(friend.GetLeaderCardMaster());
 
         // Status 0 shows no status image.
-        _statusImageList.gameObject.SetActive(friend.Status != 0);
+        _statusImageList.gameObject.SetActive(friend.Status != (int)FriendStatus.None);
         _statusImageList.Change(friend.Status);
 
         _name.text = friend.Name;
