@@ -61,8 +61,8 @@ public static class ObservableClient
     private static IEnumerator ShowDialog(string message)
     {
         int errorCode = 0;
-        if (message.Contains(998.ToString())) errorCode = 998;
-        else if(message.Contains(999.ToString())) errorCode = 999;
+        if (message.Contains(Const.ERROR_CODE_APP_UPDATE.ToString())) errorCode = Const.ERROR_CODE_APP_UPDATE;
+        else if(message.Contains(Const.ERROR_CODE_MAINTENANCE.ToString())) errorCode = Const.ERROR_CODE_MAINTENANCE;
         else if(message.Contains("440")) errorCode = 440;
 
         var dialog = SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.Single, new SingleDialogData { text = message, errorCode = errorCode }, false);
@@ -98,11 +98,11 @@ public static class ObservableClient
                     // サーバーエラー処理
                     if (model.Errors != null)
                     {
-                        if (model.Errors.Code == 998)
+                        if (model.Errors.Code == Const.ERROR_CODE_APP_UPDATE)
                         {
                             observer.OnError(new ApiException(model.Errors));
                         }
-                        else if (model.Errors.Code == 999)
+                        else if (model.Errors.Code == Const.ERROR_CODE_MAINTENANCE)
                         {
                             observer.OnError(new ApiException(model.Errors));
                         }

@@ -82,7 +82,7 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
         // text.
         switch (_data.errorCode)
         {
-            case 998:
+            case Const.ERROR_CODE_APP_UPDATE:
                 isUpdate = true;
                 // The text arrives with literal "\n" sequences, which are turned into real line
                 // breaks.
@@ -94,7 +94,7 @@ public class SingleDialog : DialogPresenter, IBackButton, IDataReceiver
                     g.SetActive(false);
                 }
                 break;
-            case 999:
+            case Const.ERROR_CODE_MAINTENANCE:
                 objName = "Maintenance";
                 g = GetGameObject(objName);
                 if (g != null)

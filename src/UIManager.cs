@@ -102,11 +102,11 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
             // 999 counts as that code.
             if(ex.Message.Contains("998"))
             {
-                errorCode = 998;
+                errorCode = Const.ERROR_CODE_APP_UPDATE;
             }
             else if(ex.Message.Contains("999"))
             {
-                errorCode = 999;
+                errorCode = Const.ERROR_CODE_MAINTENANCE;
             }
             var dialog = ShowDialog(Dialog.Single, new SingleDialogData
             {
@@ -120,7 +120,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 
         // Return-to-title errors and codes 998 and 999 reload the title scene once the dialog is
         // closed.
-        if (ex is ObservableClient.ReturnTitleException || errorCode == 998 || errorCode == 999)
+        if (ex is ObservableClient.ReturnTitleException || errorCode == Const.ERROR_CODE_APP_UPDATE || errorCode == Const.ERROR_CODE_MAINTENANCE)
             {
                 SceneManager.LoadScene(Scene.Title.ToString());
             }
