@@ -83,7 +83,7 @@ public static class ObservableClient
     private static UniRx.IObservable<TModel> CommonHandler<TModel>(this UniRx.IObservable<UnityWebRequest> self, bool throwOnError = false) where TModel : ResponseBase
     {
         return self
-            .Timeout(TimeSpan.FromSeconds(30)) // 30秒でタイムアウト
+            .Timeout(TimeSpan.FromSeconds(Const.WEBREQUEST_TIMEOUT_SECONDS)) // 30秒でタイムアウト
             .Do(obj =>
             {
 #if !RELEASE
