@@ -37,14 +37,14 @@ public class SoloMainStoryPage : PagePresenter,
 
 		// Finished quests are removed here. The inner filter below also removes cleared ones, so a
 		// chapter is listed only if at least one quest is in neither state.
-		var vulnerabilities = SingletonMonoBehaviour<UserDataRepository>
+		var unfinishedQuestsByChapter = SingletonMonoBehaviour<UserDataRepository>
 			.Instance
 			.quests
 			.Where(q => q.State != (int) StateType.FINISH)
 			.GroupBy(q => q.ChapterId)
 			.ToArray();
 
-		vulnerabilities
+		unfinishedQuestsByChapter
 			.ToList()
 			.ForEach(chapter =>
 			{
