@@ -394,17 +394,17 @@ namespace Battle.Network
         {
             isRefreshRoomList = true;
 
-            RoomInfo[] txts = PhotonNetwork.GetRoomList();
+            RoomInfo[] rooms = PhotonNetwork.GetRoomList();
 
-            if (txts.Length == 0)
+            if (rooms.Length == 0)
             {
                 Debug.Log("ルームが一つもありません");
             }
             else
             {
-                for (int i = 0; i < txts.Length; i++)
+                for (int i = 0; i < rooms.Length; i++)
                 {
-                    Debug.Log("RoomName:" + txts[i].name);
+                    Debug.Log("RoomName:" + rooms[i].name);
                 }
             }
         }
@@ -478,13 +478,13 @@ namespace Battle.Network
             var message = rpcMess.text;
             // Arguments must not contain "_", because they would be split into extra parts.
             string[] text_args = message.Split('_');
-            string text = text_args[0];
+            string commandName = text_args[0];
             BattleRPCCommand command;
             // The case-insensitive parse lets unknown or malformed commands be dropped with a
             // warning instead of throwing.
-            if (!Enum.TryParse(text, true, out command))
+            if (!Enum.TryParse(commandName, true, out command))
             {
-                Debug.LogWarning("Unknown RPC command: " + text);
+                Debug.LogWarning("Unknown RPC command: " + commandName);
                 return;
             }
             switch (command)
@@ -526,8 +526,8 @@ namespace Battle.Network
                         // Closing the room stops a third player from joining while the battle is
                         // being created.
                         PhotonNetwork.room.IsOpen = false;
-                        var playerId_ = text_args[1];
-                        SingletonMonoBehaviour<UserDataRepository>.Instance.battleEnemyPid = playerId_;
+                        var enemyPlayerId = text_args[1];
+                        SingletonMonoBehaviour<UserDataRepository>.Instance.battleEnemyPid = enemyPlayerId;
 
                         var CreateBattleCallback = new Action<string>(battleId =>
                         {
@@ -537,7 +537,7 @@ namespace Battle.Network
                             SendCommand(BattleRPCCommand.SceneChange, PhotonTargets.All, battleId);
                         });
                         var myPlayerID = SingletonMonoBehaviour<UserDataRepository>.Instance.common.PlayerId;
-                        StartCoroutine(SingletonMonoBehaviour<BattleStarter>.Instance.CreatePVP(myPlayerID, playerId_, matchType, CreateBattleCallback));
+                        StartCoroutine(SingletonMonoBehaviour<BattleStarter>.Instance.CreatePVP(myPlayerID, enemyPlayerId, matchType, CreateBattleCallback));
                     }
                     break;
                 case BattleRPCCommand.SceneChange:
@@ -681,11 +681,11 @@ namespace Battle.Network
 
 
         /******************** ターンエンド*******************************/
-        public void SetTurnEndTimerAbortFlag(bool b)
+        public void SetTurnEndTimerAbortFlag(bool abort)
         {
             Debug.Log("change abort turn end timer to");
-            Debug.Log(b);
-            this.abortTurnEndTimer = b;
+            Debug.Log(abort);
+            this.abortTurnEndTimer = abort;
         }
 
         // 開始
@@ -814,11 +814,11 @@ namespace Battle.Network
         /******************** Photon自己診断 終わり *******************/
 
         /******************** ハンドシェイク **************************/
-        public void SetHandshakeTimerAbortFlag(bool b)
+        public void SetHandshakeTimerAbortFlag(bool abort)
         {
             Debug.Log("change handshake flag to");
-            Debug.Log(b);
-            this.abortHandshake = b;
+            Debug.Log(abort);
+            this.abortHandshake = abort;
         }
 
         // 開始
