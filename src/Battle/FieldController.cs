@@ -20,9 +20,9 @@ namespace Battle {
     /// Player 1 uses 101 to 107 and 199, player 2 uses 201 to 207 and 299: 1 to 3 are attack slots,
     /// 4 to 6 trigger slots, 7 energy, 99 the player. Any other number keeps the previous locate.
     /// </summary>
-    public void SetFieldNumber(int num, bool flag) {
-      _fieldNumber = num;
-      _isSelf = flag;
+    public void SetFieldNumber(int fieldNumber, bool isSelf) {
+      _fieldNumber = fieldNumber;
+      _isSelf = isSelf;
       _trans = this.gameObject.transform;
 
       if ((_fieldNumber >= 101 && _fieldNumber <= 103) ||

@@ -41,21 +41,21 @@ namespace Battle {
     /// The first player takes the 100 range, so the local side's numbers depend on turn order.
     /// </summary>
     public void FieldInit(bool isSelfFirst) {
-      var playerFieldFlag = isSelfFirst ? 100 : 200;
+      var playerFieldBase = isSelfFirst ? 100 : 200;
       for (var i = 0; i < PlayerFields.Length; i++) {
-        PlayerFields[i].SetFieldNumber(playerFieldFlag + 1 + i, true);
+        PlayerFields[i].SetFieldNumber(playerFieldBase + 1 + i, true);
       }
 
-      PlayerEnergyField.SetFieldNumber(playerFieldFlag + 7, true);
-      PlayerTarget.SetFieldNumber(playerFieldFlag + 99, true);
+      PlayerEnergyField.SetFieldNumber(playerFieldBase + 7, true);
+      PlayerTarget.SetFieldNumber(playerFieldBase + 99, true);
 
-      var enemyFieldFlag = !isSelfFirst ? 100 : 200;
+      var enemyFieldBase = !isSelfFirst ? 100 : 200;
       for (var i = 0; i < EnemyFields.Length; i++) {
-        EnemyFields[i].SetFieldNumber(enemyFieldFlag + 1 + i, false);
+        EnemyFields[i].SetFieldNumber(enemyFieldBase + 1 + i, false);
       }
 
-      EnemyEnergyField.SetFieldNumber(enemyFieldFlag + 7, false);
-      EnemyTarget.SetFieldNumber(enemyFieldFlag + 99, false);
+      EnemyEnergyField.SetFieldNumber(enemyFieldBase + 7, false);
+      EnemyTarget.SetFieldNumber(enemyFieldBase + 99, false);
 
       // Resets the selector before the table is rebuilt below.
       BattleManager.Instance.FieldSelector.Reset();
