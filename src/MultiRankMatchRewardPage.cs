@@ -130,14 +130,14 @@ public class MultiRankMatchRewardPage : PagePresenter, IRightNavigationParts, IH
             var count = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward.Length;
             _scrollPointReward.RefreshItems(count);
 
-            var point = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward.Where(r => r.IsGet).Count();
+            var claimedCount = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward.Where(r => r.IsGet).Count();
             // Zero or one claimed reward keeps the list at the top; all claimed jumps to the
             // bottom.
-            if (point <= 1)
+            if (claimedCount <= 1)
             {
                 _scrollPointReward.SetNotmalizedPosition(1.0f);
             }
-            else if (point == count)
+            else if (claimedCount == count)
             {
                 _scrollPointReward.SetNotmalizedPosition(0.0f);
             }
@@ -148,9 +148,9 @@ public class MultiRankMatchRewardPage : PagePresenter, IRightNavigationParts, IH
                 // With five or fewer rewards, count - 5 is zero or negative, so the division
                 // yields infinity, NaN or a value above 1.
                 var maxHeight = cellHeight_p * (count - 5);
-                var currentHeight = cellHeight_p * (point - 1);
+                var currentHeight = cellHeight_p * (claimedCount - 1);
                 // Maps the claimed count to a scroll offset, 1 at the top and 0 at the bottom,
-                // with 105 per cell and five cells treated as visible. Example: count 20, point 4
+                // with 105 per cell and five cells treated as visible. Example: count 20, claimedCount 4
                 // gives 1 - 315/1575 = 0.8.
                 var position = 1.0f - (currentHeight / maxHeight);
                 _scrollPointReward.SetNotmalizedPosition(position);
@@ -159,10 +159,10 @@ public class MultiRankMatchRewardPage : PagePresenter, IRightNavigationParts, IH
             // Takes the threshold of the first unclaimed reward in array order. When every reward
             // is claimed, FirstOrDefault gives 0, the difference goes negative and is clamped to
             // 0pt.
-            var x = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward.Where(r => !r.IsGet).Select(r => r.Point).FirstOrDefault();
-            var dif = x - SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchStatus.Point;
-            dif = (dif < 0) ? 0 : dif;
-            _nextPoint.text = string.Format("{0}pt", dif);
+            var nextRewardPoint = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward.Where(r => !r.IsGet).Select(r => r.Point).FirstOrDefault();
+            var pointsToNextReward = nextRewardPoint - SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchStatus.Point;
+            pointsToNextReward = (pointsToNextReward < 0) ? 0 : pointsToNextReward;
+            _nextPoint.text = string.Format("{0}pt", pointsToNextReward);
         }
     }
 
