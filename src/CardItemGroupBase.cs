@@ -14,34 +14,34 @@ public abstract class CardItemGroupBase : MonoBehaviour
         get { return _childrenCache ?? (_childrenCache = GetComponentsInChildren<CardItemBase>()); }
     }
 
-    protected void UpdateItems(UserCardModel[] models, CardItemBase.DisplayType displayType, int count, int leaderCardId = 0)
+    protected void UpdateItems(UserCardModel[] models, CardItemBase.DisplayType displayType, int index, int leaderCardId = 0)
     {
-        SetChildren(count, models.Length, (i, item) =>
+        SetChildren(index, models.Length, (i, item) =>
         {
             item.SetInformation(models[i], displayType, leaderCardId);
         });
     }
-    protected void UpdateItems(MasterCardModel[] models, CardItemBase.DisplayType displayType, int count)
+    protected void UpdateItems(MasterCardModel[] models, CardItemBase.DisplayType displayType, int index)
     {
-        SetChildren(count, models.Length, (i, item) =>
+        SetChildren(index, models.Length, (i, item) =>
         {
             item.SetInformation(models[i], displayType, true);
         });
     }
-    protected void UpdateItems(UserGachaResultModel[] models, CardItemBase.DisplayType displayType, int count)
+    protected void UpdateItems(UserGachaResultModel[] models, CardItemBase.DisplayType displayType, int index)
     {
-        SetChildren(count, models.Length, (i, item) =>
+        SetChildren(index, models.Length, (i, item) =>
         {
             item.SetInformation(models[i], displayType);
         });
 
     }
-    protected void UpdateItems(EvolutionsCardModel[] models, CardItemBase.DisplayType displayType, int count)
+    protected void UpdateItems(EvolutionsCardModel[] models, CardItemBase.DisplayType displayType, int index)
     {
-        SetChildren(count, models.Length, (i, item) =>
+        SetChildren(index, models.Length, (i, item) =>
         {
-            // count is the row index here, not a card count.
-            item.SetInformation(models[i], count, displayType);
+            // index is the row index here, not a card index.
+            item.SetInformation(models[i], index, displayType);
         });
     }
 

@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class CardItemGroupCardPowerupPage : CardItemGroupBase, IScrollItem
 {
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingMaterialCards, CardItemBase.DisplayType.CardPowerup, count);
+        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingMaterialCards, CardItemBase.DisplayType.CardPowerup, index);
     }
 }

@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class CardItemGroupEditingDeck : CardItemGroupBase, IScrollItem
 {
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.editingDeck.GetUserCardModels(), CardItemBase.DisplayType.DeckEdit, count, SingletonMonoBehaviour<UserDataRepository>.Instance.editingDeck.LeaderCardId);
+        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.editingDeck.GetUserCardModels(), CardItemBase.DisplayType.DeckEdit, index, SingletonMonoBehaviour<UserDataRepository>.Instance.editingDeck.LeaderCardId);
     }
 }

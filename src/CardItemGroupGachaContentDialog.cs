@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class CardItemGroupGachaContentDialog : CardItemGroupBase, IScrollItem
 {
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGachaContent.GetCardMasters(), CardItemBase.DisplayType.GachaContent, count);
+        UpdateItems(SingletonMonoBehaviour<UserDataRepository>.Instance.displayingGachaContent.GetCardMasters(), CardItemBase.DisplayType.GachaContent, index);
     }
 }

@@ -28,10 +28,10 @@ public class CardSleeveItem : MonoBehaviour, IScrollItem
         }).AddTo(gameObject);
     }
 
-    void IScrollItem.UpdateItem(int count)
+    void IScrollItem.UpdateItem(int index)
     {
-        // count is the sleeve index; the model is cached for the click handler.
-        _modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.cardSleeves[count];
+        // index is the sleeve index; the model is cached for the click handler.
+        _modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.cardSleeves[index];
         SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_modelCache.GetCardSleeveMaster().ImgPath, ImageSize.S, _image).Subscribe();
 
         var deck = SingletonMonoBehaviour<UserDataRepository>.Instance.decks[dialog._indexCache];

@@ -28,9 +28,9 @@ public class ChapterItem : MonoBehaviour, IScrollItem
         }).AddTo(gameObject);
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        MasterChapterModel chapter = UserDataRepository.Instance.displayingChapters[count];
+        MasterChapterModel chapter = UserDataRepository.Instance.displayingChapters[index];
         // Matches chapters by reference, so GetChapterMaster must return the same instance held in
         // displayingChapters.
         var quests = UserDataRepository.Instance.quests.Where(x => x.GetChapterMaster() == chapter);

@@ -32,14 +32,14 @@ public class DebugContentItem : MonoBehaviour, IScrollItem
         _toggle.OnToggleChanged = (enable) => { OnValueChanged(enable); };
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
         _toggle.gameObject.SetActive(false);
         _inputField.gameObject.SetActive(false);
         _button.gameObject.SetActive(false);
         // Items are reused by the scroll view, so all three controls are hidden first and only the
         // one for this entry's type is shown again.
-        model = _parent.debug[count];
+        model = _parent.debug[index];
         _displayText.text = string.Format("{0}", model.DisplayText);
         switch (model.Type)
         {

@@ -50,9 +50,9 @@ public class DeckItem : MonoBehaviour, IScrollItem
         SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(sleeveMaster.ImgPath, ImageSize.S, _cardSleeveImage).Subscribe();
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        _indexCache = count;
+        _indexCache = index;
         var deck = SingletonMonoBehaviour<UserDataRepository>.Instance.decks[_indexCache];
 
         // Marks the deck that matches the deck id in the common user data.

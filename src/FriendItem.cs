@@ -60,9 +60,9 @@ public class FriendItem : MonoBehaviour, IScrollItem
 
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        friend = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends[count];
+        friend = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends[index];
         SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(friend.GetPartnerMaster().ImgPath, ImageSize.M, _chara).Subscribe();
 
         // The "God" title uses a single image with no rank number; others use title and rank, e.g.

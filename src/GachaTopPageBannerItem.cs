@@ -33,15 +33,15 @@ public class GachaTopPageBannerItem : MonoBehaviour, IScrollItem
 		});
 	}
 
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
-		// count indexes the filtered list of gachas, Type 1 for the rare view and Type 2
+		// index addresses the filtered list of gachas, Type 1 for the rare view and Type 2
 		// otherwise, not the full list, so it must be below that filtered count.
 		_gachaModelCache = ((SingletonMonoBehaviour<UserDataRepository>.Instance.gachaTopPageDisplayType != GachaTopPage.DisplayType.Gacha) ? (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
 			where x.Type == 2
-			select x).ToArray()[count] : (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
+			select x).ToArray()[index] : (from x in SingletonMonoBehaviour<UserDataRepository>.Instance.gachas
 			where x.Type == (int)UserGachaType.Daily
-			select x).ToArray()[count]);
+			select x).ToArray()[index]);
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_gachaModelCache.BannerImgPath, ImageSize.UnSpecified, _banner).Subscribe();
 	}
 }

@@ -38,7 +38,7 @@ public interface IRightNavigationParts
 
 public interface IScrollItem
 {
-    void UpdateItem(int count);
+    void UpdateItem(int index);
 }
 
 public interface IUpperSubTitleParts

@@ -52,11 +52,11 @@ public class LessonItem : MonoBehaviour, IScrollItem
 	}
 
 	/// <summary>
-	/// count indexes the repository lesson list.
+	/// index addresses the repository lesson list.
 	/// </summary>
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
-		_model = SingletonMonoBehaviour<UserDataRepository>.Instance.lessonModel[count];
+		_model = SingletonMonoBehaviour<UserDataRepository>.Instance.lessonModel[index];
 		_title.text = $"{_model.Title}";
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_reward, _model.ItemType, _model.ItemId).Subscribe();
 		_rewardNum.text = $"{_model.Num}";

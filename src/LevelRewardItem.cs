@@ -20,10 +20,10 @@ public class LevelRewardItem : MonoBehaviour, IScrollItem
 	{
 	}
 
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
-		// count indexes the repository's displayingLevels list.
-		MasterUserLevelModel masterUserLevelModel = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingLevels[count];
+		// index addresses the repository's displayingLevels list.
+		MasterUserLevelModel masterUserLevelModel = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingLevels[index];
 		_title.text = string.Format(SingletonMonoBehaviour<LangaugeManager>.Instance.LocalizeText("LevelText_Reward"), masterUserLevelModel.Level);
 		// Shown as name followed by "x" and count, e.g. "Coin" and 5 give "Coinx5".
 		_reward.text = $"{masterUserLevelModel.ItemName}x{masterUserLevelModel.Num}";

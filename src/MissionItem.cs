@@ -50,10 +50,10 @@ public class MissionItem : MonoBehaviour, IScrollItem
                 .AddTo(gameObject);
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
         // The index addresses displayingMissions, so the scroll count must match its length.
-        _modelCache = UserDataRepository.Instance.displayingMissions[count];
+        _modelCache = UserDataRepository.Instance.displayingMissions[index];
         SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_modelCache.ImgPath, ImageSize.UnSpecified, _charaImg).Subscribe();
         _clear.SetActive(_modelCache.IsClear());
         _lock.SetActive(_modelCache.IsNotRelease());

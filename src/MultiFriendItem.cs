@@ -51,9 +51,9 @@ public class MultiFriendItem : MonoBehaviour, IScrollItem
 		}).AddTo(base.gameObject);
 	}
 
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
-		friend = SingletonMonoBehaviour<UserDataRepository>.Instance.friends[count];
+		friend = SingletonMonoBehaviour<UserDataRepository>.Instance.friends[index];
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(friend.GetPartnerMaster().ImgPath, ImageSize.M, _chara).Subscribe();
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(friend.RankImgPath, ImageSize.UnSpecified, _rank).Subscribe();
 		_defCard.SetImformation(friend.GetLeaderCardMaster());

@@ -44,9 +44,9 @@ public class NotificationItem : MonoBehaviour, IScrollItem
 		}).AddTo(base.gameObject);
 	}
 
-	void IScrollItem.UpdateItem(int count)
+	void IScrollItem.UpdateItem(int index)
 	{
-		_modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingNotifications.list[count];
+		_modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingNotifications.list[index];
 		// Marked new while its id is not in the parent's idList.
 		_new.gameObject.SetActive(!_parent.idList.Contains(_modelCache.id));
 		// start_datetime must hold at least 12 characters as yyyyMMddHHmm, e.g. "202001021530"

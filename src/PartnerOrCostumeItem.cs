@@ -85,11 +85,11 @@ public class PartnerOrCostumeItem : MonoBehaviour, IScrollItem
         _frame.sprite = selected ? _selected : _normal;
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
         // Kept so the click handler resolves the same row that was last drawn; recycled items
         // rebind here.
-        _indexCache = count;
+        _indexCache = index;
         if(UserDataRepository.Instance.soloPartnerPageDisplayType == SoloPartnerPage.DisplayType.Partner)
         {
             SetPartnerInformation(_indexCache);

@@ -35,10 +35,10 @@ public class PresentBoxItem : MonoBehaviour, IScrollItem
                 .AddTo(gameObject);
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
         // The index addresses displayingPresents, so the scroll count must match its length.
-        _modelCache = UserDataRepository.Instance.displayingPresents[count];
+        _modelCache = UserDataRepository.Instance.displayingPresents[index];
         _itemtext.text = string.Format("{0}x{1}", _modelCache.ItemName, _modelCache.Num);
         _message.text = _modelCache.Text;
         // State 1 means not yet received: show the receive deadline and the button; any other

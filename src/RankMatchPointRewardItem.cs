@@ -36,9 +36,9 @@ public class RankMatchPointRewardItem : MonoBehaviour, IScrollItem
 		}).AddTo(base.gameObject);
 	}
 
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
-		_modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward[count];
+		_modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.rankMatchPointReward[index];
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(_itemImg, _modelCache.ItemType, _modelCache.ItemId).Subscribe();
 		// Reads as "obtained at 500pt or more" for Point 500.
 		_pointText.text = string.Format("{0}pt以上で獲得", _modelCache.Point);

@@ -9,7 +9,7 @@ public class ReplayItem : MonoBehaviour, IScrollItem
 	{
 	}
 
-	public void UpdateItem(int count)
+	public void UpdateItem(int index)
 	{
 	}
 }

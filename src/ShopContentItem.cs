@@ -36,10 +36,10 @@ public class ShopContentItem : MonoBehaviour, IScrollItem
     /// <summary>
     /// コンテンツ情報を更新する
     /// </summary>
-    /// <param name="count">コンテンツ情報を参照するカウント</param>
-    void IScrollItem.UpdateItem(int count)
+    /// <param name="index">コンテンツ情報を参照するインデックス</param>
+    void IScrollItem.UpdateItem(int index)
     {
-        _modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.shops[count];
+        _modelCache = SingletonMonoBehaviour<UserDataRepository>.Instance.shops[index];
 
         _title.text = _modelCache.Name;
         _message.text = _modelCache.Description;

@@ -95,9 +95,9 @@ public class StoryItem : MonoBehaviour, IScrollItem
         StartCoroutine(_parent.StartStory(_indexCache, isPlayAdvOnly));
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int index)
     {
-        _indexCache = count;
+        _indexCache = index;
         string title = string.Empty;
         string questImage = string.Empty;
         string itemImage = string.Empty;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One scroll row holds several title buttons; row count covers titles in groups of
+/// One scroll row holds several title buttons; the row at rowIndex covers titles in groups of
 /// _children.Length.
 /// </summary>
 public class TitleItems : MonoBehaviour, IScrollItem
@@ -15,11 +15,11 @@ public class TitleItems : MonoBehaviour, IScrollItem
     {
     }
 
-    public void UpdateItem(int count)
+    public void UpdateItem(int rowIndex)
     {
         var titles = UserDataRepository.Instance.displayingTitles;
         // With 3 children, row 2 shows titles 6, 7 and 8.
-        var index = _children.Length * count;
+        var index = _children.Length * rowIndex;
         for(int i = 0; i < _children.Length; i++)
         {
             _children[i].gameObject.SetActive(false);
