@@ -63,12 +63,12 @@ public class ItemControllerLimitedEx : UIBehaviour, IInfiniteScrollSetup
 	}
 
 	/// <summary>
-	/// itemCount is the data index of the item, not a count.
+	/// itemIndex is the data index of the item.
 	/// </summary>
-	public void OnUpdateItem(int itemCount, GameObject obj)
+	public void OnUpdateItem(int itemIndex, GameObject obj)
 	{
 		// 領域外では非表示
-		if ((itemCount < 0) || (itemCount >= max))
+		if ((itemIndex < 0) || (itemIndex >= max))
 		{
 			obj.SetActive(false);
 		}
@@ -88,7 +88,7 @@ public class ItemControllerLimitedEx : UIBehaviour, IInfiniteScrollSetup
 			var scrollItemController = _itemCeche[obj];
 
 			// UI更新
-			scrollItemController.UpdateItem(itemCount);
+			scrollItemController.UpdateItem(itemIndex);
 		}
 	}
 
