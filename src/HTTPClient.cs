@@ -27,8 +27,8 @@ public class HTTPClient
     public static UniRx.IObservable<HTTPResult> Get(string uri, Dictionary<string, string> header)
     {
         string path = uri.Replace("\\", "/");
-        var test = new Uri(path);
-        return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, test, HTTPMethods.Get, null, header));
+        var requestUri = new Uri(path);
+        return Observable.FromCoroutine<HTTPResult>(obs => Request(obs, requestUri, HTTPMethods.Get, null, header));
     }
 
     public static UniRx.IObservable<HTTPResult> Post(string uri, Dictionary<string, string> values,
