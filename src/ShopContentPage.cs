@@ -43,14 +43,14 @@ public class ShopContentPage : PagePresenter, IRightNavigationParts, ILowerSubTi
     /// </summary>
     private void OpenWebView(string url)
     {
-        GameObject cache = GameObject.Instantiate(_webviewProto);
+        GameObject webViewObject = GameObject.Instantiate(_webviewProto);
 
-        var uwv = cache.GetComponentInChildren<UniWebView>();
+        var uwv = webViewObject.GetComponentInChildren<UniWebView>();
         var guard = GetGuardDisposable();
         uwv.OnShouldClose +=
             (view) =>
             {
-                GameObject.Destroy(cache);
+                GameObject.Destroy(webViewObject);
                 guard.Dispose();
                 return true;
             };
