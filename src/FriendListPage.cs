@@ -109,12 +109,12 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
     }
     
     /// <summary>
-    /// _enable == 1 means follow, any other value means unfollow. The value is sent as "status" and
+    /// followRequest == 1 means follow, any other value means unfollow. The value is sent as "status" and
     /// also picks the Follow or Remove confirmation dialog.
     /// </summary>
-    public IEnumerator OnClickFollow(string _playerID, int _enable)
+    public IEnumerator OnClickFollow(string _playerID, int followRequest)
     {
-        var _dialogDisplayType = _enable == 1 ? FriendFollowDialog.DisplayType.Follow : FriendFollowDialog.DisplayType.Remove;
+        var _dialogDisplayType = followRequest == 1 ? FriendFollowDialog.DisplayType.Follow : FriendFollowDialog.DisplayType.Remove;
         var dialog = SingletonMonoBehaviour<UIManager>.Instance.ShowDialog(Dialog.FriendFollow, new FriendFollowDialogData
         {
             displayType = _dialogDisplayType
@@ -128,7 +128,7 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
 
         Dictionary<string,string> data = new Dictionary<string, string>();
         data.Add("player_id", _playerID);
-        data.Add("status", _enable.ToString());
+        data.Add("status", followRequest.ToString());
 
         var api =
                 ObservableClient.Post<FriendResponse>("friends", data, false);
@@ -146,7 +146,7 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
         {
             // Starts from the current list, so the Follower case edits entries in place and then
             // writes back the same array.
-            var _obj = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends;
+            var shownFriends = SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends;
             switch (_displayType)
             {
                 default:
@@ -154,21 +154,21 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
                 case  DisplayType.Search:
                     // In Search mode the list is replaced with the server's reply, and the search
                     // dialog opens again straight away.
-                    _obj = api.Result.Friends;
+                    shownFriends = api.Result.Friends;
                     StartCoroutine(SearchTask());
                     break;
                 case  DisplayType.Follow:
                 case  DisplayType.Mutual:
                     // Follow and Mutual drop the affected player from the shown list, whether the
                     // action was a follow or an unfollow.
-                    _obj = (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends.Where((_f,i) => _f.PlayerId != _playerID ).ToArray());
+                    shownFriends = (SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends.Where((_f,i) => _f.PlayerId != _playerID ).ToArray());
                     break;
                 case  DisplayType.Follower:
                     
                     // Follower keeps the row but updates its Status, 3 after a follow and 2 after
                     // an unfollow. If no row matches, FirstOrDefault returns null and the
                     // assignment throws.
-                    if (_enable == 1)
+                    if (followRequest == 1)
                     {
                         SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends
                             .Where((_f, i) => _f.PlayerId == _playerID)
@@ -184,8 +184,8 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
                     break;
             }
 
-            SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends = _obj;
-            _scroll.RefreshItems(_obj.Length);
+            SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends = shownFriends;
+            _scroll.RefreshItems(shownFriends.Length);
             _scroll.ResetNormalizedPosition();
             
         }
@@ -217,39 +217,39 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
         
         if (_displayType != DisplayType.Search)
         {
-            UserFriendModel[] _obj;
+            UserFriendModel[] shownFriends;
             
             switch (_displayType)
             {
                 default:
                     // This default branch is only reached for values outside the enum. It reuses
                     // the raw status-number match.
-                    _obj =
+                    shownFriends =
                         (SingletonMonoBehaviour<UserDataRepository>.Instance.friends.Where(x => (x.Status == (int) _displayType)))
                         .ToArray();
                     break;
                 case DisplayType.Follow:
-                    _obj =
+                    shownFriends =
                         (SingletonMonoBehaviour<UserDataRepository>.Instance.friends.Where(x => (x.IsDisplayFollow())))
                         .ToArray();
                     break;
                 case DisplayType.Follower:
-                    _obj =
+                    shownFriends =
                         (SingletonMonoBehaviour<UserDataRepository>.Instance.friends.Where(x => (x.IsDisplayFollower())))
                         .ToArray();
                     break;
                 case DisplayType.Mutual:
                     // Mutual matches when Status equals the enum's int value, 3. Follow and
                     // Follower use the model's own predicates instead.
-                    _obj =
+                    shownFriends =
                         (SingletonMonoBehaviour<UserDataRepository>.Instance.friends.Where(x => (x.Status == (int) _displayType)))
                         .ToArray();
                     break;
             }
             
 
-            SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends = _obj;
-            if (_obj.Length == 0)
+            SingletonMonoBehaviour<UserDataRepository>.Instance.displayingFriends = shownFriends;
+            if (shownFriends.Length == 0)
             {
                 // Clears old rows before the notice is shown. The scroll position is not reset
                 // here.
@@ -270,7 +270,7 @@ public class FriendListPage : PagePresenter, IRightNavigationParts, IHelpParts, 
             }
             else
             {
-                _scroll.RefreshItems(_obj.Length);
+                _scroll.RefreshItems(shownFriends.Length);
                 _scroll.ResetNormalizedPosition();
             }
             
