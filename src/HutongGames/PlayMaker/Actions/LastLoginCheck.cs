@@ -14,7 +14,7 @@ namespace HutongGames.PlayMaker.Actions {
 
         public override void OnEnter()
         {
-            var now = LastLoginCheck.now();
+            var now = LastLoginCheck.NowShiftedBackFourHours();
             // Packs the date as yyyymmdd so numeric order follows calendar order. 03:59 still
             // counts as the previous day.
             int intnow = now.Year * 10000 + now.Month * 100 + now.Day;
@@ -26,7 +26,7 @@ namespace HutongGames.PlayMaker.Actions {
             Finish();
         }
 
-        static DateTime now()
+        static DateTime NowShiftedBackFourHours()
         {
             var d = DateTime.Now;
             d = d.AddHours(-4d);
