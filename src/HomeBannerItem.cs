@@ -36,7 +36,7 @@ public class HomeBannerItem : MonoBehaviour
 		}
 		else
 		{
-			StartCoroutine(Api(bannerModel.LinkType()));
+			StartCoroutine(OpenLinkedContent(bannerModel.LinkType()));
 		}
 	}
 
@@ -55,7 +55,7 @@ public class HomeBannerItem : MonoBehaviour
 	/// Type 1 reloads gacha data and opens the matching gacha; type 2 checks age before opening the
 	/// shop. Other types do nothing.
 	/// </summary>
-	private IEnumerator Api(int type)
+	private IEnumerator OpenLinkedContent(int type)
 	{
 		switch (type)
 		{
