@@ -99,14 +99,14 @@ public class L2DCrossFade : SingletonMonoBehaviour<L2DCrossFade> {
         // with "S_" is hidden while the master is fully faded out.
         var draw = inCharacter.transform.Find("Drawables");
 
-        List<GameObject> l = new List<GameObject>();
-        var ary = draw.GetComponentsInChildren<Transform>();
-        foreach (var a in ary) {
+        List<GameObject> sPrefixedParts = new List<GameObject>();
+        var drawables = draw.GetComponentsInChildren<Transform>();
+        foreach (var a in drawables) {
             if (a.name.IndexOf("S_", System.StringComparison.Ordinal) == 0) {
-                l.Add(a.gameObject);
+                sPrefixedParts.Add(a.gameObject);
             }
         }
-        disablePanels = l.ToArray();
+        disablePanels = sPrefixedParts.ToArray();
 
         uGUIRawShadow.GetComponent<RawImage>().material = shadowMaterial;
 
@@ -114,16 +114,16 @@ public class L2DCrossFade : SingletonMonoBehaviour<L2DCrossFade> {
     }
 
 
-    void SetMasterCamera(bool insw)
+    void SetMasterCamera(bool active)
     {
-        SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.gameObject.SetActive(insw);
-        uGUIRawMaster.SetActive(insw);
+        SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.gameObject.SetActive(active);
+        uGUIRawMaster.SetActive(active);
 
     }
-    void SetShadowCamera(bool insw)
+    void SetShadowCamera(bool active)
     {
-        SingletonMonoBehaviour<L2DCameraCtrl>.Instance.shadowCamera.gameObject.SetActive(insw);
-        uGUIRawShadow.SetActive(insw);
+        SingletonMonoBehaviour<L2DCameraCtrl>.Instance.shadowCamera.gameObject.SetActive(active);
+        uGUIRawShadow.SetActive(active);
 
     }
 
@@ -182,9 +182,9 @@ public class L2DCrossFade : SingletonMonoBehaviour<L2DCrossFade> {
     /// <summary>
     /// true shows only the master, false shows only the shadow.
     /// </summary>
-    public void CrossFadeDirect(bool sw)
+    public void CrossFadeDirect(bool showMaster)
     {
-        if(sw)
+        if(showMaster)
         {
             CrossFadeDirect(1f);
         }
@@ -311,11 +311,11 @@ public class L2DCrossFade : SingletonMonoBehaviour<L2DCrossFade> {
     {
         // The object is activated to assign the material and then put back in its previous active
         // state.
-        var sw = uGUIRawMaster.activeSelf;
+        var wasActive = uGUIRawMaster.activeSelf;
         uGUIRawMaster.SetActive(true);
         masterMaterialIndex = mode;
         uGUIRawMaster.GetComponent<RawImage>().material = masterMaterial;
-        uGUIRawMaster.SetActive(sw);
+        uGUIRawMaster.SetActive(wasActive);
     }
 
 }

@@ -125,8 +125,8 @@ public class L2DDraw : SingletonMonoBehaviour<L2DDraw>
         L2DSelectAndPlay.sayEnd = true;
     }
 
-    public void SetActiveUguiClickSender(bool sw)
+    public void SetActiveUguiClickSender(bool active)
     {
-        clickSender.gameObject.SetActive(sw);
+        clickSender.gameObject.SetActive(active);
     }
 }
