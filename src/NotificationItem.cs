@@ -51,12 +51,12 @@ public class NotificationItem : MonoBehaviour, IScrollItem
 		_new.gameObject.SetActive(!_parent.idList.Contains(_modelCache.id));
 		// start_datetime must hold at least 12 characters as yyyyMMddHHmm, e.g. "202001021530"
 		// gives "2020/1/02 15:30".
-		string text = _modelCache.start_datetime.Substring(0, 4);
-		string text2 = _modelCache.start_datetime.Substring(4, 2);
-		string text3 = _modelCache.start_datetime.Substring(6, 2);
-		string text4 = _modelCache.start_datetime.Substring(8, 2);
-		string text5 = _modelCache.start_datetime.Substring(10, 2);
-		DateTime dateTime = DateTime.Parse(string.Format("{0}/{1}/{2} {3}:{4}", text, text2, text3, text4, text5));
+		string year = _modelCache.start_datetime.Substring(0, 4);
+		string month = _modelCache.start_datetime.Substring(4, 2);
+		string day = _modelCache.start_datetime.Substring(6, 2);
+		string hour = _modelCache.start_datetime.Substring(8, 2);
+		string minute = _modelCache.start_datetime.Substring(10, 2);
+		DateTime dateTime = DateTime.Parse(string.Format("{0}/{1}/{2} {3}:{4}", year, month, day, hour, minute));
 		_dateTIme.text = dateTime.ToString("yyyy/M/dd HH:mm");
 		// A blank note gives a text row on the default background; otherwise note is loaded as the
 		// banner image path.
