@@ -149,32 +149,32 @@ namespace Battle
         private string GetNaviVoiceForPlayerElapsedSeconds()
         {
             int availableEnergyCount = BattleManager.Instance.PlayerData.AvailableEnergyCount;
-            IEnumerable<FieldController> enumerable = from x in FieldManager.Instance.PlayerFields
+            IEnumerable<FieldController> attackFields = from x in FieldManager.Instance.PlayerFields
                 where x.GetLocate() == CardLocate.Attack
                 select x;
             BattleCardItem[] playerHandCards = CardManager.Instance.GetPlayerHandCards();
-            IEnumerable<FieldController> enumerable2 = from x in enumerable
+            IEnumerable<FieldController> placeableAttackFields = from x in attackFields
                 where x.CanPlace
                 select x;
-            IEnumerable<BattleCardItem> enumerable3 = from x in playerHandCards
+            IEnumerable<BattleCardItem> affordableHandCards = from x in playerHandCards
                 where x.GetCost() <= availableEnergyCount
                 select x;
-            IEnumerable<FieldController> enumerable4 = from x in enumerable
+            IEnumerable<FieldController> attackReadyFields = from x in attackFields
                 where x.CanAttack
                 select x;
             // Summoning needs both a free attack field and a hand card costing no more than the
             // available energy.
-            bool flag = enumerable2.Any() && enumerable3.Any();
-            bool flag2 = enumerable4.Any();
+            bool canSummon = placeableAttackFields.Any() && affordableHandCards.Any();
+            bool canAttack = attackReadyFields.Any();
             bool canPlaceTrigger = BattleManager.Instance.PlayerData.CanPlaceTrigger;
             bool canPlaceEnergy = BattleManager.Instance.PlayerData.CanPlaceEnergy;
             List<string> list = new List<string>();
             list.AddRange(BattleTimerNaviVoice.PlayerNaviVoices.Time);
-            if (flag)
+            if (canSummon)
             {
                 list.AddRange(BattleTimerNaviVoice.PlayerNaviVoices.CanSummon);
             }
-            if (flag2)
+            if (canAttack)
             {
                 list.AddRange(BattleTimerNaviVoice.PlayerNaviVoices.CanAttack);
             }
@@ -199,34 +199,34 @@ namespace Battle
         private string GetNaviVoiceForEnemyElapsedSeconds()
         {
             int availableEnergyCount = BattleManager.Instance.EnemyData.AvailableEnergyCount;
-            IEnumerable<FieldController> enumerable = from x in FieldManager.Instance.EnemyFields
+            IEnumerable<FieldController> enemyAttackFields = from x in FieldManager.Instance.EnemyFields
                 where x.GetLocate() == CardLocate.Attack
                 select x;
-            IEnumerable<FieldController> enumerable2 = from x in FieldManager.Instance.EnemyFields
+            IEnumerable<FieldController> enemyTriggerFields = from x in FieldManager.Instance.EnemyFields
                 where x.GetLocate() == CardLocate.Trigger
                 select x;
-            IEnumerable<FieldController> source = from x in enumerable
+            IEnumerable<FieldController> occupiedAttackFields = from x in enemyAttackFields
                 where x != null && x.card != null
                 select x;
             // Max is only taken when an occupied attack field exists, since Max throws on an empty
             // sequence; otherwise power is 0.
-            int attackerHighestPower = source.Any() ? source.Max((FieldController x) => x.card.GetPower()) : 0;
-            FieldController fieldController = source.FirstOrDefault((FieldController x) => x.card.GetPower() == attackerHighestPower);
-            bool flag = fieldController != null;
-            bool flag2 = enumerable2.Any((FieldController x) => x.card != null);
+            int attackerHighestPower = occupiedAttackFields.Any() ? occupiedAttackFields.Max((FieldController x) => x.card.GetPower()) : 0;
+            FieldController strongestAttacker = occupiedAttackFields.FirstOrDefault((FieldController x) => x.card.GetPower() == attackerHighestPower);
+            bool hasAttacker = strongestAttacker != null;
+            bool hasTrigger = enemyTriggerFields.Any((FieldController x) => x.card != null);
             // The energy hint plays only when the enemy has at least 3 energy available.
-            bool flag3 = availableEnergyCount >= 3;
+            bool hasEnoughEnergy = availableEnergyCount >= 3;
             List<string> list = new List<string>();
             list.AddRange(BattleTimerNaviVoice.EnemyNaviVoices.Time);
-            if (flag)
+            if (hasAttacker)
             {
                 list.AddRange(BattleTimerNaviVoice.EnemyNaviVoices.GetAttacker(attackerHighestPower));
             }
-            if (flag2)
+            if (hasTrigger)
             {
                 list.AddRange(BattleTimerNaviVoice.EnemyNaviVoices.Trigger);
             }
-            if (flag3)
+            if (hasEnoughEnergy)
             {
                 list.AddRange(BattleTimerNaviVoice.EnemyNaviVoices.Energy);
             }
