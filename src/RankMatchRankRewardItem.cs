@@ -48,31 +48,31 @@ public class RankMatchRankRewardItem : MonoBehaviour
 	/// </summary>
 	private void SetSpriteNumber(string intString, GameObject imagesParent)
 	{
-		bool flag = true;
-		Image[] array = (from x in imagesParent.Children()
+		bool skippingLeadingZeros = true;
+		Image[] digitImages = (from x in imagesParent.Children()
 			select x.GetComponent<Image>()).ToArray();
-		Image[] array2 = array;
-		foreach (Image image in array2)
+		Image[] digitImagesToHide = digitImages;
+		foreach (Image image in digitImagesToHide)
 		{
 			image.gameObject.SetActive(value: false);
 		}
 		for (int j = 0; j < intString.Length; j++)
 		{
-			int num = int.Parse(intString[j].ToString());
+			int digit = int.Parse(intString[j].ToString());
 			// Leading zeros are hidden, but the last slot never is.
-			if (flag && num == 0 && j != array.Length - 1)
+			if (skippingLeadingZeros && digit == 0 && j != digitImages.Length - 1)
 			{
-				array[j].gameObject.SetActive(value: false);
+				digitImages[j].gameObject.SetActive(value: false);
 				continue;
 			}
-			array[j].sprite = _rankNumberlist.GetSprite(num);
-			array[j].gameObject.SetActive(value: true);
-			flag = false;
+			digitImages[j].sprite = _rankNumberlist.GetSprite(digit);
+			digitImages[j].gameObject.SetActive(value: true);
+			skippingLeadingZeros = false;
 		}
 		// The last child always gets sprite 10 and replaces any digit drawn there, so the number
 		// uses at most children minus one digits.
-		array[array.Length - 1].sprite = _rankNumberlist.GetSprite(10);
-		array[array.Length - 1].gameObject.SetActive(value: true);
+		digitImages[digitImages.Length - 1].sprite = _rankNumberlist.GetSprite(10);
+		digitImages[digitImages.Length - 1].gameObject.SetActive(value: true);
 	}
 
 	/// <summary>
@@ -95,21 +95,21 @@ public class RankMatchRankRewardItem : MonoBehaviour
 	{
 		string path = string.Empty;
 		path = "Rank/GOD.png";
-		MultiBattleRankMatchRankRewardRankingModel[] array = model;
+		MultiBattleRankMatchRankRewardRankingModel[] rankingRewards = model;
 		// When min equals max, e.g. 3 and 3, only one rank is shown and the bottom badge is
 		// hidden.
-		if (array[0].RankingMin == array[0].RankingMax)
+		if (rankingRewards[0].RankingMin == rankingRewards[0].RankingMax)
 		{
 			_rankObject.SetActive(value: false);
 		}
 		else
 		{
 			_rankObject.SetActive(value: true);
-			SetSpriteNumber(array[0].RankingMin.ToString(), _rankBottom);
+			SetSpriteNumber(rankingRewards[0].RankingMin.ToString(), _rankBottom);
 			SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(path, ImageSize.UnSpecified, _rankImgBottom).Subscribe();
 		}
 		StartCoroutine(Wait());
-		SetSpriteNumber(array[0].RankingMax.ToString(), _rankTop);
+		SetSpriteNumber(rankingRewards[0].RankingMax.ToString(), _rankTop);
 		SingletonMonoBehaviour<AssetLoader>.Instance.SetTextureAsObservable(path, ImageSize.UnSpecified, _rankImgTop).Subscribe();
 		// Only the first model.Length reward slots are turned on; slots past that keep their
 		// earlier state.
