@@ -112,25 +112,25 @@ namespace Battle
                 return;
             }
             // Fewer than 5 is treated as 5, which keeps the divisor at least 4 and so never zero.
-            int num = (cardMax <= 5) ? 5 : cardMax;
+            int fanSlots = (cardMax <= 5) ? 5 : cardMax;
             // Spreads 18 degrees, from StartAngle 90 to EndAngle 108, across the cards: with 5
             // that is 4.5 degrees apart.
-            float num2 = 18f / (float)(num - 1);
+            float angleStep = 18f / (float)(fanSlots - 1);
             // The constant converts degrees to radians; at index 0 the offset is straight up (0,
             // CardRadius).
-            Vector3 a = new Vector3(Mathf.Cos((90f + num2 * (float)number) * 0.0174532924f) * CardRadius, Mathf.Sin((90f + num2 * (float)number) * 0.0174532924f) * CardRadius, 0f);
+            Vector3 arcOffset = new Vector3(Mathf.Cos((90f + angleStep * (float)number) * 0.0174532924f) * CardRadius, Mathf.Sin((90f + angleStep * (float)number) * 0.0174532924f) * CardRadius, 0f);
             Vector3 vector;
             if (self)
             {
                 // Subtracting CardRadius puts card 0 exactly at PlayerHandPos, with later cards
                 // fanning left and down.
-                vector = PlayerHandPos + a - new Vector3(0f, CardRadius, 0f);
+                vector = PlayerHandPos + arcOffset - new Vector3(0f, CardRadius, 0f);
                 // A card being dragged keeps its position and rotation so the tween does not pull
                 // it out of the finger; scale and stored hand position still update.
                 if (!card.isDrag)
                 {
                     card.transform.DOLocalMove(vector, duration).SetEase(Ease.OutCubic);
-                    card.transform.DOLocalRotate(new Vector3(0f, 0f, num2 * (float)number), duration).SetEase(Ease.OutCubic);
+                    card.transform.DOLocalRotate(new Vector3(0f, 0f, angleStep * (float)number), duration).SetEase(Ease.OutCubic);
                 }
                 card.transform.DOScale(0.5f, duration).SetEase(Ease.OutCubic);
             }
@@ -139,8 +139,8 @@ namespace Battle
                 // Enemy cards are flipped to show their backs and mirrored, so the fan opens from
                 // EnemyHandPos the opposite way.
                 card.transform.rotation = Quaternion.AngleAxis(180f, Vector3.up);
-                card.transform.rotation *= Quaternion.AngleAxis(num2 * (float)number + 180f, Vector3.back);
-                vector = EnemyHandPos - a + new Vector3(0f, CardRadius, 0f);
+                card.transform.rotation *= Quaternion.AngleAxis(angleStep * (float)number + 180f, Vector3.back);
+                vector = EnemyHandPos - arcOffset + new Vector3(0f, CardRadius, 0f);
                 card.transform.DOLocalMove(vector, duration).SetEase(Ease.OutCubic);
                 card.transform.DOScale(0.5f, duration).SetEase(Ease.OutCubic);
             }
@@ -151,17 +151,17 @@ namespace Battle
 
         private void CardPositionZoom(int number, int cardMax, ref BattleCardItem card, float duration = 0.3f)
         {
-            int num = (cardMax <= 5) ? 5 : cardMax;
+            int fanSlots = (cardMax <= 5) ? 5 : cardMax;
             // Zoomed layout spreads 16 degrees from 82 to 98, e.g. 4 degrees apart for 5 cards, on
             // the larger CardZoomRadius.
-            float num2 = 16f / (float)(num - 1);
-            Vector3 a = new Vector3(Mathf.Cos((82f + num2 * (float)number) * 0.0174532924f) * CardZoomRadius, Mathf.Sin((82f + num2 * (float)number) * 0.0174532924f) * CardZoomRadius, 0f);
-            Vector3 vector = PlayerHandZoomPos + a - new Vector3(0f, CardZoomRadius, 0f);
+            float angleStep = 16f / (float)(fanSlots - 1);
+            Vector3 arcOffset = new Vector3(Mathf.Cos((82f + angleStep * (float)number) * 0.0174532924f) * CardZoomRadius, Mathf.Sin((82f + angleStep * (float)number) * 0.0174532924f) * CardZoomRadius, 0f);
+            Vector3 vector = PlayerHandZoomPos + arcOffset - new Vector3(0f, CardZoomRadius, 0f);
             if (!card.isDrag)
             {
                 card.transform.DOLocalMove(vector, duration).SetEase(Ease.OutCubic);
                 // Subtracting 8 centers the tilt, so five cards rotate from -8 to +8 degrees.
-                card.transform.DOLocalRotate(new Vector3(0f, 0f, num2 * (float)number - 8f), duration).SetEase(Ease.OutCubic);
+                card.transform.DOLocalRotate(new Vector3(0f, 0f, angleStep * (float)number - 8f), duration).SetEase(Ease.OutCubic);
             }
             // Uses 0.6 on all devices; the iPhone X zoom scale constant is not read here.
             card.transform.DOScale(0.6f, duration).SetEase(Ease.OutCubic);
