@@ -59,8 +59,8 @@ public class GachaEffectController : MonoBehaviour
 
         // At most 33 results can be shown, apparently one per GachaBall child; larger sets are
         // rejected before any state changes.
-        int num = datas.Length;
-        if(num > 33)
+        int resultCount = datas.Length;
+        if(resultCount > 33)
         {
             Debug.LogError("ガチャの回数が表示できる回数を超えた！！");
             return;
@@ -69,7 +69,7 @@ public class GachaEffectController : MonoBehaviour
         if(IsNormal)
         {
             //ノーマルガチャのカード表示数は３の倍数のはず
-            int div = num % 3;
+            int div = resultCount % 3;
             // Each normal round reads three results, so a count such as 10 would index past the
             // end on the last round.
             if(div != 0)
@@ -286,12 +286,12 @@ public class GachaEffectController : MonoBehaviour
 
                         // A result without a card model falls back to index 0, the N effect.
                         int rarityInt = 0;
-                        MasterCardModel p = gachaEffectOrderDatas[ballCount].cardModel;
-                        if (p != null)
+                        MasterCardModel cardModel = gachaEffectOrderDatas[ballCount].cardModel;
+                        if (cardModel != null)
                         {
                             // Rarity is 1-based; 1 through 4 map to N, R, SR and LE in rarityStr.
                             // A value outside that range throws.
-                            rarityInt = p.Rarity - 1;
+                            rarityInt = cardModel.Rarity - 1;
                         }
                         foreach (Transform childEffect in childBall.transform)
                         {
@@ -379,16 +379,16 @@ public class GachaEffectController : MonoBehaviour
 
         GameObject gachaPre = null;
 
-        int num = 0;
+        int cardsPerRound = 0;
         // ノーマルガチャかどうか
         if (isNormalGacha)
         {
-            num = 3;
+            cardsPerRound = 3;
             gachaPre = gachaEffectNResetPart1Prefab;
         }
         else
         {
-            num = 1;
+            cardsPerRound = 1;
             gachaPre = gachaEffectSResetPart1Prefab;
         }
 
@@ -415,7 +415,7 @@ public class GachaEffectController : MonoBehaviour
             }
             bool isRare = false;
             // 表示するカードの枚数分エフェクトを設定
-            for (int i=0;i< num;i++)
+            for (int i=0;i< cardsPerRound;i++)
             {
                 // 親のGameObjectを取得
                 Transform effectCard = FindTargetChild(gachaPre, "CardEffect" + i);
@@ -423,12 +423,12 @@ public class GachaEffectController : MonoBehaviour
                 {
                     int rarityInt = 0;
                     // gachaCount is where this round starts, so the cards are gachaCount to
-                    // gachaCount+num-1.
+                    // gachaCount+cardsPerRound-1.
                     int index = gachaCount + i;
-                    MasterCardModel p = gachaEffectOrderDatas[index].cardModel;
-                    if (p != null)
+                    MasterCardModel cardModel = gachaEffectOrderDatas[index].cardModel;
+                    if (cardModel != null)
                     {
-                        rarityInt = p.Rarity - 1;
+                        rarityInt = cardModel.Rarity - 1;
                         // Index 2 and up is SR or LE, so this stage counts only SR or better as
                         // rare.
                         if (rarityInt >= 2)
@@ -527,16 +527,16 @@ public class GachaEffectController : MonoBehaviour
 
         GameObject gachaPre = null;
 
-        int num = 0;
+        int cardsPerRound = 0;
         // ノーマルガチャかどうか
         if (isNormalGacha)
         {
-            num = 3;
+            cardsPerRound = 3;
             gachaPre = gachaEffectNResetPart2Prefab;
         }
         else
         {
-            num = 1;
+            cardsPerRound = 1;
             gachaPre = gachaEffectSResetPart2Prefab;
         }
 
@@ -553,7 +553,7 @@ public class GachaEffectController : MonoBehaviour
             {
                 // カードの結果がレアカードならSEを分ける
                 bool isRare = false;
-                for (int i=0;i< num;i++)
+                for (int i=0;i< cardsPerRound;i++)
                 {
                     // ノーマルガチャならCardを３枚、単発なら１枚取り出す
                     Transform cards = FindTargetChild(parentTransform.gameObject, "Card" + i);
@@ -566,11 +566,11 @@ public class GachaEffectController : MonoBehaviour
                         if (detail != null)
                         {
                             int index = gachaCount + i;
-                            MasterCardModel p = gachaEffectOrderDatas[index].cardModel;
-                            detail.SetInformation(p, CardItemBase.DisplayType.Unspecified,true);
+                            MasterCardModel cardModel = gachaEffectOrderDatas[index].cardModel;
+                            detail.SetInformation(cardModel, CardItemBase.DisplayType.Unspecified,true);
 
                             // R以上ならレア扱い
-                            if (p.Rarity >= 2)
+                            if (cardModel.Rarity >= 2)
                             {
                                 isRare = true;
                             }
@@ -604,7 +604,7 @@ public class GachaEffectController : MonoBehaviour
             }
 
             // 変身させるレアリティのパーツを有効化する
-            for (int i=0;i<num;i++)
+            for (int i=0;i<cardsPerRound;i++)
             {
                 // 親のGameObjectを取得
                 Transform effectCard = FindTargetChild(gachaPre, "CardEffect" + i);
@@ -612,10 +612,10 @@ public class GachaEffectController : MonoBehaviour
                 {
                     int rarityInt = 0;
                     int index = gachaCount + i;
-                    MasterCardModel p = gachaEffectOrderDatas[index].cardModel;
-                    if (p != null)
+                    MasterCardModel cardModel = gachaEffectOrderDatas[index].cardModel;
+                    if (cardModel != null)
                     {
-                        rarityInt = p.Rarity - 1;
+                        rarityInt = cardModel.Rarity - 1;
                     }
 
                     // 該当するカードのエフェクトが表示される
