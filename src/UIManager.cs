@@ -37,7 +37,7 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 	/// Shared result of the last SafeCallEnumerator step; every step stores into it and the next
 	/// line reads it back.
 	/// </summary>
-	private bool _flg;
+	private bool _lastStepSucceeded;
 	private List<PagePresenter> _displayPages = new List<PagePresenter>();
 	private List<DialogPresenter> _displayDialogs = new List<DialogPresenter>();
 
@@ -167,8 +167,8 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 		using (oldTopPage != null ? oldTopPage.GetGuardDisposable() : Disposable.Empty)
 		{
 			SetReceivableData(newTopPage, data);
-			yield return SafeCallEnumerator(newTopPage.OnPreShow(), (obj) => _flg = obj);
-			if(_flg == false) yield break;
+			yield return SafeCallEnumerator(newTopPage.OnPreShow(), (obj) => _lastStepSucceeded = obj);
+			if(_lastStepSucceeded == false) yield break;
 
 			// Pages are hidden top first; only the top one runs OnHideAwake and gets a transition,
 			// the rest are hidden at once.
@@ -177,8 +177,8 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 			{
 				if (i == 0)
 				{
-					yield return SafeCallEnumerator(hideList[i].OnHideAwake(), (obj) => _flg = obj);
-					if(_flg == false) yield break;
+					yield return SafeCallEnumerator(hideList[i].OnHideAwake(), (obj) => _lastStepSucceeded = obj);
+					if(_lastStepSucceeded == false) yield break;
 					hideList[i].Hide(true);
 				}
 				else
@@ -194,10 +194,10 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 				_displayPages.Clear();
 			}
 
-			yield return SafeCallEnumerator(newTopPage.OnShowAwake(), (obj) => _flg = obj);
+			yield return SafeCallEnumerator(newTopPage.OnShowAwake(), (obj) => _lastStepSucceeded = obj);
 			// A failed step stops here and leaves the old pages hidden, with the new page not yet
 			// added.
-			if(_flg == false) yield break;
+			if(_lastStepSucceeded == false) yield break;
 			_displayPages.Add(newTopPage);
 
 			newTopPage.Show(true);
@@ -225,16 +225,16 @@ public class UIManager : SingletonMonoBehaviour<UIManager>
 		{
 			if (newTopPage != null)
 			{
-				yield return SafeCallEnumerator(newTopPage.OnPreShow(), (obj) => _flg = obj);
-				if(_flg == false) yield break;
+				yield return SafeCallEnumerator(newTopPage.OnPreShow(), (obj) => _lastStepSucceeded = obj);
+				if(_lastStepSucceeded == false) yield break;
 			}
-			yield return SafeCallEnumerator(oldTopPage.OnHideAwake(), (obj) => _flg = obj);
-			if(_flg == false) yield break;
+			yield return SafeCallEnumerator(oldTopPage.OnHideAwake(), (obj) => _lastStepSucceeded = obj);
+			if(_lastStepSucceeded == false) yield break;
 			oldTopPage.Hide(true);
 			if (newTopPage != null)
 			{
-				yield return SafeCallEnumerator(newTopPage.OnShowAwake(), (obj) => _flg = obj);
-				if(_flg == false) yield break;
+				yield return SafeCallEnumerator(newTopPage.OnShowAwake(), (obj) => _lastStepSucceeded = obj);
+				if(_lastStepSucceeded == false) yield break;
 				newTopPage.Show(true);
 			}
 			SafeCallPageChanged();
