@@ -10,10 +10,10 @@ namespace Battle
         [SerializeField] private TMPro.TextMeshPro _text;
         private int _cost;
 
-        public void SetCost(int num)
+        public void SetCost(int cost)
         {
-            _cost = num;
-            _text.text = "" + num;
+            _cost = cost;
+            _text.text = "" + cost;
         }
     }
 }
