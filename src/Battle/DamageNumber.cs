@@ -13,10 +13,10 @@ namespace Battle
 
         private Animator _animator;
 
-        public void SetDamage(int num, Vector3 pos)
+        public void SetDamage(int amount, Vector3 pos)
         {
             // Concatenating with an empty string turns the int into text.
-            _text.text = string.Empty + num;
+            _text.text = string.Empty + amount;
             base.gameObject.transform.position = pos;
             if (_animator == null)
             {
