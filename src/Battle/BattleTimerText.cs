@@ -22,8 +22,8 @@ namespace Battle
             {
                 // Rounds up so the display reads 1 until time actually hits zero, e.g. 0.2 seconds
                 // shows 1; above 10 the text stays hidden.
-                int num = Mathf.CeilToInt(timer.RemainingTime);
-                timerText.text = ((num > 10) ? string.Empty : num.ToString());
+                int secondsLeft = Mathf.CeilToInt(timer.RemainingTime);
+                timerText.text = ((secondsLeft > 10) ? string.Empty : secondsLeft.ToString());
             }
             else
             {
