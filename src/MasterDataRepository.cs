@@ -45,13 +45,13 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
         {
             Directory.CreateDirectory(GetDirectory());
         }
-        var v = ObservableClient.Get<VersionResponse>("versions", false);
-        yield return v;
+        var versionRequest = ObservableClient.Get<VersionResponse>("versions", false);
+        yield return versionRequest;
         // Logged and shown, and a failed version request returns to the title scene.
-        if (v.Error != null)
+        if (versionRequest.Error != null)
         {
-            Debug.LogError(v.Error.ToString());
-            yield return ObservableClient.DialogHandler(v);
+            Debug.LogError(versionRequest.Error.ToString());
+            yield return ObservableClient.DialogHandler(versionRequest);
             UnityEngine.SceneManagement.SceneManager.LoadScene(Scene.Title.ToString());
             yield break;
         }
@@ -61,11 +61,11 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
         var localV = BinaryUtil.Read<VersionModel[]>(GetPath("Versions"));
         if (localV == null)
         {
-            yield return GetMasterDataFromServer(v.Result.Versions.Select(x => x.Name).ToArray(), inProgress);
+            yield return GetMasterDataFromServer(versionRequest.Result.Versions.Select(x => x.Name).ToArray(), inProgress);
         }
         else
         {
-            var diff = GetVersionDiff(localV, v.Result.Versions).Select(x => x.Name).ToArray();
+            var diff = GetVersionDiff(localV, versionRequest.Result.Versions).Select(x => x.Name).ToArray();
             if (diff.Length > 0)
             {
                 yield return GetMasterDataFromServer(diff, inProgress);
@@ -85,11 +85,11 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
         }
         // Versions are written only after the data is loaded, so an interrupted run downloads the
         // diff again next time.
-        BinaryUtil.Write(GetPath("Versions"), v.Result.Versions);
+        BinaryUtil.Write(GetPath("Versions"), versionRequest.Result.Versions);
 
         // Later requests send the version of the entry named "versions" and throw if the server
         // list has none.
-        ObservableClient.headers["X-Master-Version"] = v.Result.Versions.First(x => x.Name == "versions").Version.ToString();
+        ObservableClient.headers["X-Master-Version"] = versionRequest.Result.Versions.First(x => x.Name == "versions").Version.ToString();
 
         SafeReport(inProgress, 1f);
         _isInit = true;
@@ -103,13 +103,13 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
     private IEnumerator GetMasterDataFromServer(string[] list, UniRx.IProgress<float> inProgress = null)
     {
         // All needed masters are fetched in one request, e.g. "masters/a,b".
-        var p = ObservableClient.Get<MatersResponse>("masters/" + string.Join(",", list), false);
+        var masterRequest = ObservableClient.Get<MatersResponse>("masters/" + string.Join(",", list), false);
 
-        yield return p;
+        yield return masterRequest;
 
-        if (p.Error != null)
+        if (masterRequest.Error != null)
         {
-            Debug.LogError(p.Error.ToString());
+            Debug.LogError(masterRequest.Error.ToString());
 
             // マスタ取得 失敗
             var dialog = SingletonMonoBehaviour<UIManager>.Instance
@@ -128,15 +128,15 @@ public class MasterDataRepository : SingletonMonoBehaviour<MasterDataRepository>
             yield break;
         }
 
-        var fieldList = p.Result.Masters.GetType().GetFields();
+        var fieldList = masterRequest.Result.Masters.GetType().GetFields();
         for (int i = 0; i < fieldList.Length; i++)
         {
-            var f = fieldList[i];
-            var v = p.Result.Masters.GetType().GetField(f.Name).GetValue(p.Result.Masters);
+            var masterField = fieldList[i];
+            var masterRows = masterRequest.Result.Masters.GetType().GetField(masterField.Name).GetValue(masterRequest.Result.Masters);
 
-            if (v != null)
+            if (masterRows != null)
             {
-                BinaryUtil.Write(GetPath(f.Name), v);
+                BinaryUtil.Write(GetPath(masterField.Name), masterRows);
             }
             // Progress runs per field, e.g. 3 of 12 fields gives 0.25.
             SafeReport(inProgress, (float)(i + 1) / fieldList.Length);
