@@ -461,8 +461,8 @@ public class HomePage : PagePresenter
     // means no earlier list, which does not count as a change.
     if (!string.IsNullOrEmpty(listJson))
     {
-      List<int> tmp = JsonUtility.FromJson<NewsList>(listJson).IdList;
-      if (!newsIdList.SequenceEqual(tmp))
+      List<int> lastNewsIdList = JsonUtility.FromJson<NewsList>(listJson).IdList;
+      if (!newsIdList.SequenceEqual(lastNewsIdList))
       {
         isOpen = true;
       }
@@ -493,19 +493,19 @@ public class HomePage : PagePresenter
 
     // Counts news ids not yet recorded as opened, each distinct id once. For example, newsIdList
     // 3, 5, 5, 7 with opened 5 gives a badge of 2.
-    System.Collections.ArrayList al = new System.Collections.ArrayList(newsIdList.Count);
+    System.Collections.ArrayList unopenedNewsIds = new System.Collections.ArrayList(newsIdList.Count);
     foreach (int item in newsIdList)
     {
       if (0 > System.Array.IndexOf(idList.ToArray(), item))
       {
-        if (al.Contains(item) == false)
+        if (unopenedNewsIds.Contains(item) == false)
         {
-          al.Add(item);
+          unopenedNewsIds.Add(item);
         }
       }
     }
-    _newsNum.text = al.Count.ToString();
-    _newsNum.transform.parent.gameObject.SetActive(al.Count > 0);
+    _newsNum.text = unopenedNewsIds.Count.ToString();
+    _newsNum.transform.parent.gameObject.SetActive(unopenedNewsIds.Count > 0);
   }
 
   public override System.Collections.IEnumerator OnShowAwake()
