@@ -56,7 +56,7 @@ namespace awsS3
                 yield break;
             }
 
-            SortedDictionary<string, bool> ret = new SortedDictionary<string, bool>();
+            SortedDictionary<string, bool> currentByName = new SortedDictionary<string, bool>();
             S3Object s3obj = JsonSerializer.Deserialize<S3Object>(req.Response.Data);
 
 
@@ -68,7 +68,7 @@ namespace awsS3
                     continue;
                 }
 
-                var fineNum = TakeOnlyNumFromPathEnd(c.Key);
+                var fileNumber = TakeOnlyNumFromPathEnd(c.Key);
 
                 string storeFile = Path.Combine(UnityEngine.Application.persistentDataPath, c.Key);
                 // A file counts as current only if the saved list has its key with the same
@@ -79,17 +79,17 @@ namespace awsS3
                     new FileInfo(storeFile).Length == c.Size)
                 {
                     //古い情報を比較し、古いものと新規のものが一緒だったときにtrueを返す
-                    ret.Add(Path.GetFileNameWithoutExtension(c.Key), true);
+                    currentByName.Add(Path.GetFileNameWithoutExtension(c.Key), true);
                 }
                 else
                 {
                     // The result key is the bare file name without extension, so two keys with the
                     // same name in different folders collide and Add throws.
-                    ret.Add(Path.GetFileNameWithoutExtension(c.Key), false);
+                    currentByName.Add(Path.GetFileNameWithoutExtension(c.Key), false);
                 }
             }
 
-            observer.OnNext(ret);
+            observer.OnNext(currentByName);
             observer.OnCompleted();
         }
 
@@ -303,11 +303,11 @@ namespace awsS3
         {
             var paths = inStr.Split('/');
             //見てるのは最後だけ
-            var idxback =  paths[paths.Length - 1];
+            var fileName =  paths[paths.Length - 1];
             int num = -1;
             // Every non-digit is removed, so digits anywhere in the name join up. For example,
             // "a1_b2.unity3d" gives 12, and "unity3d" itself adds a 3.
-            var endNum = RegexOnlyNumber.Replace(idxback, "");
+            var endNum = RegexOnlyNumber.Replace(fileName, "");
             if (!string.IsNullOrEmpty(endNum))
             {
                 if (int.TryParse(endNum, out num))
