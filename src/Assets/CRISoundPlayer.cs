@@ -140,49 +140,49 @@ namespace Assets
 				Debug.Log (string.Format ("Voice {0} : {1}", voice, cueSheet));
 			}
 
-			string str = string.Empty;
+			string cueSheetPath = string.Empty;
 			//チュートリアル 001までの時だけはADVフォルダの音声を利用
 			if(SingletonMonoBehaviour<UserDataRepository>.Instance.common.Tutorial < 10){
 			if(cueSheet.Equals("000_None")){
-				str = AdvVoiceNoneSoucePath;
+				cueSheetPath = AdvVoiceNoneSoucePath;
 				}
 			else if(cueSheet.Equals("001_Minato")){
-				str = AdvVoiceMinatoSoucePath;
+				cueSheetPath = AdvVoiceMinatoSoucePath;
 				}
 			}else{
 				//成功
-				str = Path.Combine(voiceDirPath, cueSheet);
+				cueSheetPath = Path.Combine(voiceDirPath, cueSheet);
 			}
 					
-				var s = GetCueSource (str);
-				s.loop = false;
-				s.Play (voice);
+				var source = GetCueSource (cueSheetPath);
+				source.loop = false;
+				source.Play (voice);
 		}
 
 		//音声 最後まで再生を見る場合
 		public UniRx.IObservable<global::UniRx.Unit> PlayVoiceAsObservable(string voice,string cueSheet)
 		{
 			//ADVの場合
-			string str = string.Empty;
+			string cueSheetPath = string.Empty;
 			// Quests 1 and 2 always use the built-in tutorial sheet, ignoring the cueSheet
 			// argument.
 			if(SingletonMonoBehaviour<UserDataRepository>.Instance.playingQuest != null && SingletonMonoBehaviour<UserDataRepository>.Instance.playingQuest.QuestId <= 2)
 			{
-				str = AdvSoucePath;
+				cueSheetPath = AdvSoucePath;
 			}else{
 				//成功
-				str = cueSheet;
+				cueSheetPath = cueSheet;
 			}
 
-			var s = GetCueSource (str);
+			var source = GetCueSource (cueSheetPath);
 
 			//statusを監視する
-			if (!VoiceAtomSource.Exists (x => x == s)) {
-				VoiceAtomSource.Add (s);
+			if (!VoiceAtomSource.Exists (x => x == source)) {
+				VoiceAtomSource.Add (source);
 			}
 
 
-			s.Play (voice);
+			source.Play (voice);
 
 			var playSubject = new Subject<Unit> ();
 			// Completes after a fixed one second, not when the voice ends, so longer lines keep
@@ -197,11 +197,11 @@ namespace Assets
 		}
 
 		//音声 最後まで再生を見る場合 for新ADV
-		public UniRx.IObservable<global::UniRx.Unit> PlayVoiceWaitAsObservable(string voice,string cueSheet, int sw = 0)
+		public UniRx.IObservable<global::UniRx.Unit> PlayVoiceWaitAsObservable(string voice,string cueSheet, int sheetSource = 0)
 		{
-			// sw 1 plays from the navi sheet, 2 from the downloaded voice folder; any other value
+			// sheetSource 1 plays from the navi sheet, 2 from the downloaded voice folder; any other value
 			// uses cueSheet as given.
-			switch (sw) {
+			switch (sheetSource) {
 			case 1:
 				cueSheet = NaviSoucePath;
 				break;
