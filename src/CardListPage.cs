@@ -222,8 +222,8 @@ public class CardListPage : PagePresenter, IRightNavigationParts, IHelpParts, IU
 
         DisplayUI();
 
-        var tmp = SingletonMonoBehaviour<UserDataRepository>.Instance.cards.ToDictionary(x => x.CardId, x => x.Num);
-        _userCardNumCache = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterCards.ToDictionary(x=>x.CardId,x => tmp.ContainsKey(x.CardId) ? tmp[x.CardId] : 0);
+        var ownedNumByCardId = SingletonMonoBehaviour<UserDataRepository>.Instance.cards.ToDictionary(x => x.CardId, x => x.Num);
+        _userCardNumCache = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterCards.ToDictionary(x=>x.CardId,x => ownedNumByCardId.ContainsKey(x.CardId) ? ownedNumByCardId[x.CardId] : 0);
         
         Refresh();
     }
