@@ -75,12 +75,12 @@ public class MultiMatchingDialog : DialogPresenter, IBackButton
     /// </summary>
     public void MatchingSuccess(int partnerId, int leaderCardId)
     {
-        var p = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterPartners
+        var partner = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterPartners
             .FirstOrDefault(x => x.Id == partnerId);
-        if (p != null)
+        if (partner != null)
         {
             SingletonMonoBehaviour<AssetLoader>.Instance
-                .SetTextureAsObservable(p.ImgPath, ImageSize.M, _enemyChara).Subscribe();
+                .SetTextureAsObservable(partner.ImgPath, ImageSize.M, _enemyChara).Subscribe();
         }
 
         var card = SingletonMonoBehaviour<MasterDataRepository>.Instance.master.MasterCards
@@ -90,7 +90,7 @@ public class MultiMatchingDialog : DialogPresenter, IBackButton
             _enemyLeaderCard.SetImformation(card);
         }
 
-        if (p != null && card != null)
+        if (partner != null && card != null)
         {
             InternalHide();
             _enemyInfo.SetActive(true);
