@@ -25,7 +25,7 @@ public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
 
     public override Sequence GetSequence()
     {
-        var l = base.GetSequence();
+        var sequence = base.GetSequence();
         GetBgStartScale();
         var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(-0.6f, DURATION_VALUE);
         var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1.6f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
@@ -34,20 +34,20 @@ public class UI_FullScreenL2DHelper : UI_FullScreenHelperBase
 
         // Append starts the first tween and each Join runs at the same time, so the whole sequence
         // lasts DURATION_VALUE.
-        l.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
-        return l;
+        sequence.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
+        return sequence;
     }
 
     public override Sequence GetSequenceRewind()
     {
-        var l = base.GetSequenceRewind();
+        var sequence = base.GetSequenceRewind();
         var l2dhorizontal = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.DOLocalMoveY(0f, DURATION_VALUE);
         var l2dvertical = SingletonMonoBehaviour<L2DCameraCtrl>.Instance.upperCamera.GetComponent<Camera>().DOOrthoSize(1f, DURATION_VALUE); // Joinを使ったほうが速度が安定する
         // The rewind background scale returns to the scale recorded before going full screen.
         var bgScale = SingletonMonoBehaviour<BgEffectParts>.Instance._bg.transform.DOScale(GetBgStartScale(), DURATION_VALUE);
         var bgTone = SingletonMonoBehaviour<BgEffectParts>.Instance.BGToneSet(0);
 
-        l.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
-        return l;
+        sequence.Append(l2dhorizontal).Join(l2dvertical).Join(bgScale).Join(bgTone);
+        return sequence;
     }
 }

@@ -75,27 +75,27 @@ public class UI_FullScreenUIHelper : UI_FullScreenHelperBase
 
     public override Sequence GetSequence()
     {
-        var l = base.GetSequence();
-        var t = GetLocalMoveTween();
+        var sequence = base.GetSequence();
+        var moveTween = GetLocalMoveTween();
         var alpha = GetAlphaTween(false);
         // Deactivated only once the fade finishes, so it stops taking input after it is invisible.
-        l.Append(t).Join(alpha).OnComplete(() =>
+        sequence.Append(moveTween).Join(alpha).OnComplete(() =>
          {
              gameObject.SetActive(false);
          });
-        return l;
+        return sequence;
     }
 
     public override Sequence GetSequenceRewind()
     {
-        var l = base.GetSequenceRewind();
-        var t = GetLocalMoveTweenRewind();
+        var sequence = base.GetSequenceRewind();
+        var moveTween = GetLocalMoveTweenRewind();
         var alpha = GetAlphaTween(true);
         // Reactivated when the sequence starts so the fade in and move back can be seen.
-        l.Append(t).Join(alpha).OnStart(() =>
+        sequence.Append(moveTween).Join(alpha).OnStart(() =>
          {
              gameObject.SetActive(true);
          });
-        return l;
+        return sequence;
     }
 }
