@@ -108,8 +108,8 @@ namespace HutongGames.PlayMaker.Actions {
         /// Example "0.5,Hi,Other/Bye": wait 0.5 s, play Hi from the CUENAME sheet, then Bye from
         /// sheet Other. Each cue is awaited before the next token.
         /// </summary>
-        IEnumerator VoiceChainPlay(string str) {
-            var token = str.Split(',');
+        IEnumerator VoiceChainPlay(string voiceChain) {
+            var token = voiceChain.Split(',');
             foreach(var cmd in token) {
                 float wait;
                 // A cue name that parses as a float counts as a wait.
