@@ -37,16 +37,16 @@ namespace Battle.Input {
         private IEnumerable<GameObject> GetSelectedObjects(Vector3 screenPoint) {
             var worldPoint2d = camera2d.ScreenToWorldPoint(screenPoint);
             var layerMask1 = 1 << LayerMask.NameToLayer(BattleConst.BATTLE_FIELD_UI);
-            var hits1 = Physics2D.OverlapPointAll(worldPoint2d, layerMask1);
-            var gameObjects1 = hits1.Select(x => x.gameObject).ToList();
+            var fieldUiColliders = Physics2D.OverlapPointAll(worldPoint2d, layerMask1);
+            var selectedObjects = fieldUiColliders.Select(x => x.gameObject).ToList();
 
             var ray3d = camera3d.ScreenPointToRay(screenPoint);
-            var hit2 = new RaycastHit();
-            if (Physics.Raycast(ray3d, out hit2)) {
-                gameObjects1.Add(hit2.collider.gameObject);
+            var hit3d = new RaycastHit();
+            if (Physics.Raycast(ray3d, out hit3d)) {
+                selectedObjects.Add(hit3d.collider.gameObject);
             }
 
-            return gameObjects1;
+            return selectedObjects;
         }
     }
 }
