@@ -76,15 +76,15 @@ namespace Battle
         private void Reset()
         {
             commandConfigTable = new CommandConfig[Enum.GetNames(typeof(BattleCommand)).Length];
-            int num = 0;
+            int index = 0;
             foreach (BattleCommand value in Enum.GetValues(typeof(BattleCommand)))
             {
-                commandConfigTable[num] = new CommandConfig
+                commandConfigTable[index] = new CommandConfig
                 {
                     enumCommand = value,
                     stringCommand = BattleCommandToLowerString(value)
                 };
-                num++;
+                index++;
             }
         }
 
