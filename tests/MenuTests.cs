@@ -106,9 +106,9 @@ public class MenuTests
         // Shown again: the chapter is current, so nothing is offered or fetched.
         Player.Tap(Player.Find<FooterParts>(), "_back");
         TapMenu(Player.Wait<MenuTopPage>(), "_sound");
-        SingleDialog none = null; // shown while the page change waits on it
-        Player.Until(() => (none = Player.Find<SingleDialog>()) != null && none.displayState == DisplayState.Show, "the no-file dialog");
-        Assert.Equal(LangaugeManager.Instance.LocalizeText("DialogText_SoundDownload_Error_NoFile"), Text(none, "_content"));
+        SingleDialog noFileDialog = null; // shown while the page change waits on it
+        Player.Until(() => (noFileDialog = Player.Find<SingleDialog>()) != null && noFileDialog.displayState == DisplayState.Show, "the no-file dialog");
+        Assert.Equal(LangaugeManager.Instance.LocalizeText("DialogText_SoundDownload_Error_NoFile"), Text(noFileDialog, "_content"));
         Assert.Single(EngineHost.Logs, l => l.Contains("データ更新") && l.Contains("Sound/ADV_01.acb"));
     }
 }
