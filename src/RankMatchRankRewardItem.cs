@@ -51,8 +51,7 @@ public class RankMatchRankRewardItem : MonoBehaviour
 		bool skippingLeadingZeros = true;
 		Image[] digitImages = (from x in imagesParent.Children()
 			select x.GetComponent<Image>()).ToArray();
-		Image[] digitImagesToHide = digitImages;
-		foreach (Image image in digitImagesToHide)
+		foreach (Image image in digitImages)
 		{
 			image.gameObject.SetActive(value: false);
 		}
@@ -93,8 +92,7 @@ public class RankMatchRankRewardItem : MonoBehaviour
 	/// </summary>
 	public void UpdateRankingReward(MultiBattleRankMatchRankRewardRankingModel[] model)
 	{
-		string path = string.Empty;
-		path = "Rank/GOD.png";
+		string path = "Rank/GOD.png";
 		MultiBattleRankMatchRankRewardRankingModel[] rankingRewards = model;
 		// When min equals max, e.g. 3 and 3, only one rank is shown and the bottom badge is
 		// hidden.

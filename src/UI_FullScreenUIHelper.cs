@@ -62,8 +62,7 @@ public class UI_FullScreenUIHelper : UI_FullScreenHelperBase
 
     Tween GetLocalMoveTweenRewind()
     {
-        // Uses 0.5 directly, the same as DURATION_VALUE.
-        return transform.DOLocalMove(_localPositionCache, 0.5f);
+        return transform.DOLocalMove(_localPositionCache, DURATION_VALUE);
     }
 
     Tween GetAlphaTween(bool enable)

@@ -202,10 +202,10 @@ namespace Assets
 			// sheetSource 1 plays from the navi sheet, 2 from the downloaded voice folder; any other value
 			// uses cueSheet as given.
 			switch (sheetSource) {
-			case 1:
+			case PLAY_NAVI:
 				cueSheet = NaviSoucePath;
 				break;
-			case 2:
+			case PLAY_VOICE:
 				cueSheet = Path.Combine(voiceDirPath, cueSheet);
 				break;
 			default:

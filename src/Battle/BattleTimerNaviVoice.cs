@@ -117,28 +117,24 @@ namespace Battle
             if (BattleManager.Instance.IsSelfTurn)
             {
                 // Elapsed time is TimeLimit minus RemainingTime, e.g. with a 60 second limit this
-                // fires once 40 seconds or fewer remain; the literal matches
-                // PlayerNaviVoices.ElapsedSeconds.
-                if (!playerElapsedSecondsEnded && timer.TimeLimit - timer.RemainingTime >= 20f)
+                // fires once 40 seconds or fewer remain.
+                if (!playerElapsedSecondsEnded && timer.TimeLimit - timer.RemainingTime >= PlayerNaviVoices.ElapsedSeconds)
                 {
                     playerElapsedSecondsEnded = true;
-                    string naviVoiceName = GetNaviVoiceForPlayerElapsedSeconds();
-                    battleNavi.PlayNaviVoice(naviVoiceName);
+                    battleNavi.PlayNaviVoice(GetNaviVoiceForPlayerElapsedSeconds());
                 }
-                // Fires at 10 seconds left, matching PlayerNaviVoices.RemainingSeconds; with a
-                // limit of 30 or less both player lines fall due on the same frame.
-                if (!playerRemainingSecondsEnded && timer.RemainingTime <= 10f)
+                // Fires at 10 seconds left; with a limit of 30 or less both player lines fall due
+                // on the same frame.
+                if (!playerRemainingSecondsEnded && timer.RemainingTime <= PlayerNaviVoices.RemainingSeconds)
                 {
                     playerRemainingSecondsEnded = true;
-                    string naviVoiceName2 = GetNaviVoiceForPlayerRemainingSeconds();
-                    battleNavi.PlayNaviVoice(naviVoiceName2);
+                    battleNavi.PlayNaviVoice(GetNaviVoiceForPlayerRemainingSeconds());
                 }
             }
-            else if (!enemyElapsedSecondsEnded && timer.TimeLimit - timer.RemainingTime >= 10f)
+            else if (!enemyElapsedSecondsEnded && timer.TimeLimit - timer.RemainingTime >= EnemyNaviVoices.ElapsedSeconds)
             {
                 enemyElapsedSecondsEnded = true;
-                string naviVoiceName3 = GetNaviVoiceForEnemyElapsedSeconds();
-                battleNavi.PlayNaviVoice(naviVoiceName3);
+                battleNavi.PlayNaviVoice(GetNaviVoiceForEnemyElapsedSeconds());
             }
         }
 

@@ -53,7 +53,7 @@ namespace Battle
         {
             get
             {
-                return (!Configs.IS_IPHONEX) ? 8f : 7f;
+                return (!Configs.IS_IPHONEX) ? CardRadius_Other : CardRadius_iPhoneX;
             }
         }
 
@@ -61,7 +61,7 @@ namespace Battle
         {
             get
             {
-                return (!Configs.IS_IPHONEX) ? 16f : 13f;
+                return (!Configs.IS_IPHONEX) ? CardZoomRadius_Other : CardZoomRadius_iPhoneX;
             }
         }
 
@@ -88,14 +88,14 @@ namespace Battle
             {
                 // Passes 5 as the card count, so the arc spacing is always that of a full
                 // five-card hand however many cards are held.
-                CardPosition(true, i, 5, ref playerHandCards[i]);
+                CardPosition(true, i, CardHandsMax, ref playerHandCards[i]);
                 // Sorting order follows hand index, so later cards draw over earlier ones.
                 playerHandCards[i].SetOrderInLayer(i + 1);
             }
             BattleCardItem[] enemyHandCards = GetEnemyHandCards();
             for (int j = 0; j < enemyHandCards.Length; j++)
             {
-                CardPosition(false, j, 5, ref enemyHandCards[j]);
+                CardPosition(false, j, CardHandsMax, ref enemyHandCards[j]);
                 enemyHandCards[j].SetOrderInLayer(j + 1);
             }
         }
@@ -112,13 +112,12 @@ namespace Battle
                 return;
             }
             // Fewer than 5 is treated as 5, which keeps the divisor at least 4 and so never zero.
-            int fanSlots = (cardMax <= 5) ? 5 : cardMax;
+            int fanSlots = (cardMax <= CardHandsMax) ? CardHandsMax : cardMax;
             // Spreads 18 degrees, from StartAngle 90 to EndAngle 108, across the cards: with 5
             // that is 4.5 degrees apart.
-            float angleStep = 18f / (float)(fanSlots - 1);
-            // The constant converts degrees to radians; at index 0 the offset is straight up (0,
-            // CardRadius).
-            Vector3 arcOffset = new Vector3(Mathf.Cos((90f + angleStep * (float)number) * 0.0174532924f) * CardRadius, Mathf.Sin((90f + angleStep * (float)number) * 0.0174532924f) * CardRadius, 0f);
+            float angleStep = (EndAngle - StartAngle) / (float)(fanSlots - 1);
+            // At index 0 the offset is straight up (0, CardRadius).
+            Vector3 arcOffset = new Vector3(Mathf.Cos((StartAngle + angleStep * (float)number) * Mathf.Deg2Rad) * CardRadius, Mathf.Sin((StartAngle + angleStep * (float)number) * Mathf.Deg2Rad) * CardRadius, 0f);
             Vector3 vector;
             if (self)
             {
@@ -151,11 +150,11 @@ namespace Battle
 
         private void CardPositionZoom(int number, int cardMax, ref BattleCardItem card, float duration = 0.3f)
         {
-            int fanSlots = (cardMax <= 5) ? 5 : cardMax;
+            int fanSlots = (cardMax <= CardHandsMax) ? CardHandsMax : cardMax;
             // Zoomed layout spreads 16 degrees from 82 to 98, e.g. 4 degrees apart for 5 cards, on
             // the larger CardZoomRadius.
-            float angleStep = 16f / (float)(fanSlots - 1);
-            Vector3 arcOffset = new Vector3(Mathf.Cos((82f + angleStep * (float)number) * 0.0174532924f) * CardZoomRadius, Mathf.Sin((82f + angleStep * (float)number) * 0.0174532924f) * CardZoomRadius, 0f);
+            float angleStep = (EndZoomAngle - StartZoomAngle) / (float)(fanSlots - 1);
+            Vector3 arcOffset = new Vector3(Mathf.Cos((StartZoomAngle + angleStep * (float)number) * Mathf.Deg2Rad) * CardZoomRadius, Mathf.Sin((StartZoomAngle + angleStep * (float)number) * Mathf.Deg2Rad) * CardZoomRadius, 0f);
             Vector3 vector = PlayerHandZoomPos + arcOffset - new Vector3(0f, CardZoomRadius, 0f);
             if (!card.isDrag)
             {
@@ -164,7 +163,7 @@ namespace Battle
                 card.transform.DOLocalRotate(new Vector3(0f, 0f, angleStep * (float)number - 8f), duration).SetEase(Ease.OutCubic);
             }
             // Uses 0.6 on all devices; the iPhone X zoom scale constant is not read here.
-            card.transform.DOScale(0.6f, duration).SetEase(Ease.OutCubic);
+            card.transform.DOScale(CardZoomScale, duration).SetEase(Ease.OutCubic);
             card.SetHandPosition(vector);
         }
 

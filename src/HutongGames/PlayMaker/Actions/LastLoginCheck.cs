@@ -28,9 +28,7 @@ namespace HutongGames.PlayMaker.Actions {
 
         static DateTime NowShiftedBackFourHours()
         {
-            var d = DateTime.Now;
-            d = d.AddHours(-4d);
-            return d;
+            return DateTime.Now.AddHours(-4d);
         }
 
     }
