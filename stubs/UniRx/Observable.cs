@@ -232,12 +232,7 @@ namespace UniRx
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext)
         {
-            return Create<T>(o => source.Subscribe(Obs<T>(v =>
-            {
-                try { onNext(v); }
-                catch (Exception e) { o.OnError(e); return; }
-                o.OnNext(v);
-            }, o.OnError, o.OnCompleted)));
+            return source.Do(onNext, _ => { }, () => { });
         }
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted)
