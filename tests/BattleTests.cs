@@ -11,8 +11,10 @@ public class BattleTests
     {
         using var server = StartTests.Boot();
         Journey.ReachHome(server, _ => { });
+        server.Players.Values.Single().PlayerId = "5000000001"; // a user id past 32 bits, the turn's too
         Journey.StartAiBattle(_ => { });
         var battle = server.Battles.Values.Single();
+        Assert.True(Battle.BattleManager.Instance.IsSelfTurn);
         Assert.Equal((20, 1, 4, 1), (battle.Type, battle.Level, battle.First.Hands.Count, Battle.BattleManager.Instance.GetEnergy(true).Count));
 
         Journey.Place(1001, 101);

@@ -34,12 +34,8 @@ namespace Battle{
 		public long firstUserId;
 		[DataMember (Name = "after_user_id")]
 		public long afterUserId;
-		/// <summary>
-		/// Held as int while the user id fields are long, so it is widened to long before being
-		/// compared in IsSelfTurn.
-		/// </summary>
 		[DataMember (Name = "turn_user_id")]
-		public int turnUserId;
+		public long turnUserId;
 		[DataMember (Name = "afterwards_state")]
 		public int afterwardsState;
 		[DataMember (Name = "turn_number")]
