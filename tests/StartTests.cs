@@ -31,6 +31,21 @@ public class StartTests
         Assert.Equal(5, player.Tutorial);
         Assert.True(File.Exists(Path.Combine(EngineHost.PersistentDataPath, "Sound", "BGM.acb")));
 
+        // With the sound list out of reach, loading shows the download error and returns to the title.
+        var closed = new GameServerStandIn.GameServer();
+        closed.Start();
+        closed.Stop(); // its loopback port now refuses
+        var proxy = System.Net.Http.HttpClient.DefaultProxy;
+        System.Net.Http.HttpClient.DefaultProxy = new SoundListProxy { Rest = proxy, Refused = new System.Uri(closed.Url) };
+        EngineHost.LoadScene("Title");
+        var title = Player.Wait<TitlePage>();
+        Player.Tap(title, "_panel");
+        var error = Player.Wait<SingleDialog>();
+        Assert.Equal("ダウンロードに失敗しました。", Journey.DialogText(error));
+        System.Net.Http.HttpClient.DefaultProxy = proxy;
+        Player.Tap(error, "_cancel");
+        Assert.NotSame(title, Player.Wait<TitlePage>());
+
         var session = player.SessionId;
         Journey.Restart(_ => { });
         Assert.Single(server.Players);
@@ -57,5 +72,14 @@ public class StartTests
         Player.Tap(input, "_submit");
         Player.Until(() => EngineHost.ActiveScene == "Adventure", "the Adventure scene");
         Assert.Equal("アイウエオカキク", server.Players.Values.Single().Name);
+    }
+
+    class SoundListProxy : System.Net.IWebProxy
+    {
+        public System.Net.IWebProxy Rest;
+        public System.Uri Refused;
+        public System.Net.ICredentials Credentials { get; set; }
+        public System.Uri GetProxy(System.Uri destination) => destination.AbsolutePath.EndsWith("soundlist.json") ? Refused : Rest.GetProxy(destination);
+        public bool IsBypassed(System.Uri host) => false;
     }
 }

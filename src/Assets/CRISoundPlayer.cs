@@ -645,7 +645,7 @@ namespace Assets
 
 			// The coroutine waits for the download to finish, so the sheets are registered
 			// before the caller continues.
-			yield return Observable.FromCoroutine<float> (observer => awsS3.S3Loader.LoadFileList (Configs.STRAGE_URI,
+			var load = Observable.FromCoroutine<float> (observer => awsS3.S3Loader.LoadFileList (Configs.STRAGE_URI,
 				jsonPath,
 				Application.persistentDataPath,
 				awsS3.S3Loader.SOUND_NOT_ADVENTURE,
@@ -666,6 +666,17 @@ namespace Assets
 					})
 					.ToYieldInstruction (false)
 					.AddTo (gameObject);
+			yield return load;
+
+			// A failed download never completes the init, so the error is shown and the game
+			// returns to the title, as for a failed sound file.
+			if (load.HasError) {
+				var dialog = SingletonMonoBehaviour<UIManager>.Instance.ShowDialog (Dialog.Single, new SingleDialogData { text = "ダウンロードに失敗しました。", errorCode = 0 }, false);
+				yield return dialog.WaitForDecide ();
+				yield return new WaitWhile (() => dialog.decisionType == DecisionType.Yes);
+				SingletonMonoBehaviour<UIManager>.Instance.HideDialog ();
+				SceneManager.LoadScene (Scene.Title.ToString ());
+			}
 		}
 
 		/// <summary>
