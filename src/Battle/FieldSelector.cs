@@ -155,17 +155,17 @@ namespace Battle {
                 enemyField[i].OffSelector();
             }
 
+            playerEnergyField.isSelect = false;
+            playerTarget.isSelect = false;
+            enemyEnergyField.isSelect = false;
+            enemyTarget.isSelect = false;
+
             // Only the listed field ids are lit; an empty list leaves every slot unselectable.
             for (var i = 0; i < selects.Count; ++i) {
                 var field = SingletonMonoBehaviour<FieldManager>.Instance.GetField(selects[i]);
                 field.isSelect = true;
                 field.OnSelector();
             }
-
-            playerEnergyField.isSelect = false;
-            playerTarget.isSelect = false;
-            enemyEnergyField.isSelect = false;
-            enemyTarget.isSelect = false;
         }
 
         /// <summary>
