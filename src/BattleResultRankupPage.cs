@@ -251,8 +251,8 @@ public class BattleResultRankupPage : PagePresenter, IDataReceiver
         base.OnHideComplete();
 
 		resultUI.titleAnimSeq.Kill();
-		// Killing a Sequence that was never created throws, because the reward-up sequences exist
-		// only after a reward increase has been shown.
+		// The reward-up sequences exist only after a reward increase has been shown; Kill, an
+		// extension method, does nothing on one that was never created.
 		resultUI.rewardupAnimSeq.Kill();
 		resultUI.rewardupBgAnimSeq.Kill();
 	}
